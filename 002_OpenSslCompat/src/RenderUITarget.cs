@@ -1,0 +1,40 @@
+using UnityEngine;
+public class RenderUITarget : MonoBehaviour {
+
+  private IconGenerator ig;
+  private UITexture texture;
+  public Rect UV = new Rect(0,0.125f,1,0.75f);
+	void Start ()
+	{
+	}
+
+  /// <summary>
+  /// Requires an object named "IconGenerator" in the scene. Only ships get static textures; all
+  /// other types are animated.
+  /// </summary>
+  public void addGameObject(ref GameObject go, string objname, string type) {
+    if (!ig) 
+    {
+      ig = GameObject.Find("IconGenerator").GetComponent<IconGenerator>();
+    }
+    
+    texture = GetComponent<UITexture> ();
+    if (texture)
+    {
+      texture.enabled = true;
+      ig.setTexture (ref texture, objname, ref go, type, type == "ship" ? false : true);
+      if(type != "building")
+        texture.uvRect = UV;
+    }
+  }
+  /// <summary>
+  /// Hides the texture at once, even though the generator frees it only on a later fixed step.
+  /// </summary>
+  public void releaseTexture(string name) {
+    ig.releaseTexture(name);
+    texture.enabled = false;
+  }
+
+  void OnGUI() {
+  }
+}
