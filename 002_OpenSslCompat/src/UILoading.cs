@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Message;
 using System;
-using ClientDataModel; 
 /// <summary>
 /// Single full-screen loading overlay; a second instance throws in Awake.
 /// </summary>

@@ -1,0 +1,20 @@
+// Stand-in for the Unity engine (UnityEngine): Animator, its parameters stored by name (no state machine).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public class Animator : Behaviour
+    {
+        [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+
+        T Get<T>(string name) { object v; return parameters.TryGetValue(name, out v) && v is T ? (T)v : default(T); }
+        public void SetFloat(string name, float value) { parameters[name] = value; }
+        public float GetFloat(string name) { return Get<float>(name); }
+        public void SetBool(string name, bool value) { parameters[name] = value; }
+        public bool GetBool(string name) { return Get<bool>(name); }
+        public void SetInteger(string name, int value) { parameters[name] = value; }
+        public int GetInteger(string name) { return Get<int>(name); }
+        public void SetTrigger(string name) { parameters[name] = true; }
+    }
+}
