@@ -56,6 +56,7 @@ public class AssetBundleManager {
 			mList.Add(info);
 			MaxVersion = Math.Max(MaxVersion, info.version);
 		}
+		Debug.Log("Update list " + rootUrl + ": " + mList.Count + " bundles, max version " + MaxVersion);
 	}
 
 	public int Count() {
@@ -115,6 +116,7 @@ public class AssetBundleManager {
 					err = info.file + " is not a bundle";
 				} else {
 					mBundles[info.file] = bundle;
+					Debug.Log("Bundle downloaded: " + info.file);
 				}
 			}
 			Download.Dispose();

@@ -22,16 +22,16 @@ public class EventManager {
 
 	private class Subscription {
 		public EventHandler handler;
-		public bool keepOnRelogin;
+		public bool dropOnRelogin;
 	}
 
 	private static Dictionary<string, List<Subscription>> mSubscriptions = new Dictionary<string, List<Subscription>>();
 
 	/// <summary>
-	/// A handler subscribed twice for one name is kept once. Unless keepOnRelogin, Relogined()
-	/// drops the subscription.
+	/// A handler subscribed twice for one name is kept once. With dropOnRelogin, Relogined() drops
+	/// the subscription, so Login's re-subscription on each attempt is not doubled.
 	/// </summary>
-	public static void Subscribe(string name, EventHandler handler, bool keepOnRelogin = false) {
+	public static void Subscribe(string name, EventHandler handler, bool dropOnRelogin = true) {
 		List<Subscription> list;
 		if (!mSubscriptions.TryGetValue(name, out list)) {
 			list = new List<Subscription>();
@@ -40,7 +40,7 @@ public class EventManager {
 		if (list.Exists(s => s.handler == handler)) {
 			return;
 		}
-		list.Add(new Subscription { handler = handler, keepOnRelogin = keepOnRelogin });
+		list.Add(new Subscription { handler = handler, dropOnRelogin = dropOnRelogin });
 	}
 
 	public static void Unsubscribe(string name, EventHandler handler) {
@@ -55,7 +55,7 @@ public class EventManager {
 	/// </summary>
 	public static void Relogined() {
 		foreach (List<Subscription> list in mSubscriptions.Values) {
-			list.RemoveAll(s => !s.keepOnRelogin);
+			list.RemoveAll(s => s.dropOnRelogin);
 		}
 	}
 

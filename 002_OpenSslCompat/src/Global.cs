@@ -84,7 +84,6 @@ public class Global : MonoBehaviour {
 
 	// A failed call is sent again when the queue allows it, else the player logs in again.
 	void OnApiCallError(string err, string act, string pendingKey, bool isConnectError) {
-		Debug.LogWarning("API call " + act + " failed: " + err);
 		if (!Server.Retry(pendingKey, isConnectError)) {
 			ShowReloginMessageBox(Localization.Get("Error"), err, "Again");
 		}

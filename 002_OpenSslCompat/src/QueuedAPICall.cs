@@ -114,7 +114,7 @@ public class QueuedAPICall {
                     if(instruct == null || instruct.Count == 0 || !(instruct[0] is string)){
                         // A bad entry shows the message, but the loop goes on with later entries.
                         // The text shown is cut to at most 400 characters.
-                        Global.Instance.ShowReloginMessageBox("Error", "Server json not include 'EventName': "+jsontext.Substring(0, jsontext.Length > 400 ? 400 : jsontext.Length-1).Replace("\n", string.Empty), "Again");
+                        Global.Instance.ShowReloginMessageBox("Error", "Server json not include 'EventName': "+jsontext.Substring(0, jsontext.Length > 400 ? 400 : jsontext.Length).Replace("\n", string.Empty), "Again");
                     }else{
                         // Each valid instruction is fired with the original request, so listeners
                         // also get its ex fields.

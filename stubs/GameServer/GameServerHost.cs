@@ -152,7 +152,8 @@ public static class GameServerHost
 
     static IEnumerable<string> Bundles()
     {
-        return Directory.Exists(AssetsFolder) ? Directory.GetDirectories(AssetsFolder).OrderBy(d => d, StringComparer.Ordinal) : Enumerable.Empty<string>();
+        // Resources/ ships inside the player (Resources.Load), never in a bundle.
+        return Directory.Exists(AssetsFolder) ? Directory.GetDirectories(AssetsFolder).Where(d => Path.GetFileName(d) != "Resources").OrderBy(d => d, StringComparer.Ordinal) : Enumerable.Empty<string>();
     }
 
     static string BundleName(string dir)

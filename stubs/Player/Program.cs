@@ -48,13 +48,15 @@ static class Program
         while (!Host.QuitRequested && clock.Elapsed.TotalSeconds < seconds) {
             Host.Step(1f / 30f);
             if (click != null) { Host.ClickButton(click); click = null; }
-            if (loadingBar && loadingBar.value != lastBar) {
+            // Read even once the Login scene is gone, to show where the bar ended.
+            if ((object)loadingBar != null && loadingBar.value != lastBar) {
                 lastBar = loadingBar.value;
                 Console.WriteLine("[player] loading bar " + lastBar.ToString("0.000"));
             }
             if (Host.LoadedScene != lastScene) {
                 lastScene = Host.LoadedScene;
-                Console.WriteLine("[player] scene loaded: " + lastScene + " (loading bar " + lastBar.ToString("0.000") + ")");
+                Console.WriteLine("[player] scene loaded: " + lastScene + " (loading bar " + lastBar.ToString("0.000") + "; localization "
+                    + string.Join(",", Localization.knownLanguages) + ", language " + Localization.language + ")");
             }
             Thread.Sleep(5);
         }
@@ -81,6 +83,7 @@ static class Program
         ui.SetActive(false);
         Login login = ui.AddComponent<Login>();
         login.loadingBar = loadingBar = NGUITools.AddChild(ui).AddComponent<UISlider>();
+        loadingBar.value = 0f;
         login.labVersion = NGUITools.AddChild(ui).AddComponent<UILabel>();
         login.labLoading = NGUITools.AddChild(ui).AddComponent<UILabel>();
         login.activeWhenLoginOK = NGUITools.AddChild(ui);

@@ -253,10 +253,16 @@ namespace UnityEngine
                 }
         }
 
+        // At a frame's start the load moves on (0.5, then 1); a loaded scene is activated at that frame's end,
+        // after OnGUI, and only then isDone.
         static void LoadScene()
         {
-            if (pendingLoad == null) return;
-            if (pendingOp.progress < 0.5f) { pendingOp.progress = 0.5f; return; }
+            if (pendingLoad != null) pendingOp.progress = pendingOp.progress < 0.5f ? 0.5f : 1f;
+        }
+
+        static void ActivateScene()
+        {
+            if (pendingLoad == null || pendingOp.progress < 1f) return;
             string name = pendingLoad;
             AsyncOperation op = pendingOp;
             pendingLoad = null; pendingOp = null;
@@ -265,7 +271,6 @@ namespace UnityEngine
             Host.LoadedScene = name;
             if (builders.TryGetValue(name, out Action build))
                 try { build(); } catch (Exception e) { Debug.LogError(e.ToString()); }
-            op.progress = 1f;
             op.isDone = true;
         }
 
@@ -288,6 +293,7 @@ namespace UnityEngine
             RunCoroutines(true);
             foreach (KeyValuePair<Object, double> d in doomed.ToArray())
                 if (d.Value <= Time.now) { doomed.Remove(d); if (!d.Key.destroyed) DestroyNow(d.Key); }
+            ActivateScene();
             behaviours.RemoveAll(b => b.destroyed);
         }
     }

@@ -11,7 +11,13 @@ public static class Localization
 	static string mLanguage;
 	static int mIndex = -1;
 
-	public static string[] knownLanguages { get { return mLanguages; } }
+	public static string[] knownLanguages { get { LoadDefault(); return mLanguages; } }
+
+	// As NGUI does, an empty table is first filled from the "Localization" text asset in Resources.
+	static void LoadDefault()
+	{
+		if (mLanguages.Length == 0) LoadCSV(Resources.Load("Localization") as TextAsset);
+	}
 
 	// Setting an empty name forgets the table and the saved choice; a name the table lacks selects its first language.
 	public static string language
@@ -29,6 +35,7 @@ public static class Localization
 				return;
 			}
 			mLanguage = value;
+			LoadDefault();
 			Select();
 		}
 	}
@@ -83,6 +90,7 @@ public static class Localization
 	public static string Get(string key)
 	{
 		string[] vals;
+		LoadDefault();
 		if (key == null || mIndex < 0 || !mDictionary.TryGetValue(key, out vals)) return key;
 		string s = mIndex < vals.Length ? vals[mIndex] : null;
 		if (string.IsNullOrEmpty(s)) s = vals[0];
