@@ -8,19 +8,24 @@ using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
-static class Program
+public static class Player
 {
-    static readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
+    // Global's inspector values by field name; the tests set them too.
+    public static readonly Dictionary<string, string> Settings = new Dictionary<string, string>();
     static UIProgressBar loadingBar;
 
-    static int Main(string[] args)
+    // The server URIs of the stand-in at root ("http://127.0.0.1:5080/").
+    public static void UseServer(string root)
     {
-        string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "5080";
-        string root = "http://127.0.0.1:" + port + "/";
         Settings["MemberURI"] = root + "member/<act>?v=<ver>";
         Settings["ApiURI"] = root + "api/<act>?v=<ver>";
         Settings["MemberURI_TestRel"] = root + "member-test/<act>?v=<ver>";
         Settings["ApiURI_TestRel"] = root + "api-test/<act>?v=<ver>";
+    }
+
+    static int Main(string[] args)
+    {
+        UseServer("http://127.0.0.1:" + (Environment.GetEnvironmentVariable("GAME_SERVER_PORT") ?? "5080") + "/");
         // Environment GAME_<Field>=value, then arguments --<Field>=value, set Global's inspector fields.
         foreach (FieldInfo f in typeof(Global).GetFields(BindingFlags.Public | BindingFlags.Instance)) {
             string env = Environment.GetEnvironmentVariable("GAME_" + f.Name);
@@ -65,7 +70,7 @@ static class Program
     }
 
     // The Login scene: Global (kept across scene loads, so made once) and Login with its progress bar and labels.
-    static void BuildLoginScene()
+    public static void BuildLoginScene()
     {
         if (Global.Instance == null) {
             GameObject global = new GameObject("Global");
