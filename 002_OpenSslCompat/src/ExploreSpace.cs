@@ -49,10 +49,10 @@ public class ExploreSpace:MonoBehaviour
 		CityCameraData = getCameraData(CityCamera);
 
 		// Starts as a copy of the city rig, then moves the root to x = -20000 with a 500 x 500
-		// move range centred on it (-19750 + 250 = -19500 ... actually x spans -19750 to -19250).
+		// move range centred on it.
 		SpaceBaseCameraData = getCameraData(CityCamera);
 		SpaceBaseCameraData.cameraNodePosition = new Vector3(-20000, 0, 0);
-		SpaceBaseCameraData.cameraScriptX = -19750;
+		SpaceBaseCameraData.cameraScriptX = -20250;
 		SpaceBaseCameraData.cameraScriptY = -250;
 		SpaceBaseCameraData.cameraScriptW = 500;
 		SpaceBaseCameraData.cameraScriptH = 500;

@@ -49,6 +49,11 @@ public class ShipObject : MonoBehaviour {
 	}
 
 	private IEnumerator Moving(int id, Vector3 target) {
+		// A frame first, so engines of a ship built this frame have started (found their particles).
+		yield return null;
+		if (id != mMoveId) {
+			yield break;
+		}
 		Vector3 dir = target - transform.localPosition;
 		if (dir.magnitude <= 0f) {
 			yield break;

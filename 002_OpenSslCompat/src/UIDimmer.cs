@@ -84,6 +84,7 @@ public class UIDimmer : MonoBehaviour
 			if (!isExcludePanel)
 			{
 				maxPanel = uiPanel;
+				break;
 			}
 		}
 

@@ -25,6 +25,8 @@ public class libStore
 
 	public static void LoadStore()
 	{
+		// A rebuilt store replaces the China store of an earlier load.
+		mChinaStore = null;
 		if (Global.Instance.UseChinaMarket) {
 			mChinaStore = new ChinaStore();
 		} else if (Application.platform == RuntimePlatform.Android) {

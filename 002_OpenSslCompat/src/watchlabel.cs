@@ -56,7 +56,7 @@ public class WatchLabel : MonoBehaviour
 			
 			if (ls.Count >= 5 && !d.HasValue)
 			{
-				int? i = ls[4] as int?;
+				long? i = ls[4] as long?;
 				d = i.HasValue ? (double)i.Value : (double?)null;
 			}
 			

@@ -12,6 +12,8 @@ public static class GameServerHost
 
     // The login branch: OK, timeout (answered once, then back to OK), outofdate, keynotmatch or temptotest.
     public static string LoginReply = "OK";
+    // The update root an OK login names; null: this server's /update/ (tests point it elsewhere).
+    public static string UpdateRoot;
     // "http://127.0.0.1:<port>/" of the last started server.
     public static string BaseAddress { get; private set; }
     public static string AssetsFolder { get; private set; }
@@ -103,7 +105,7 @@ public static class GameServerHost
                 break;
             default:
                 ctx.Response.Cookies.Append("session", Guid.NewGuid().ToString("N"), new CookieOptions { Path = "/" });
-                result = new object[] { "Event.Login.Result", "OK", host + "update/" };
+                result = new object[] { "Event.Login.Result", "OK", UpdateRoot ?? host + "update/" };
                 break;
         }
         return new object[] { result };

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (UnityEngine): message options, script attributes and the Android bridge (inert).
+// Stand-in for the Unity engine (UnityEngine): message options, script attributes and the Android bridge (inert but for the device locale).
 using System;
 
 namespace UnityEngine
@@ -19,14 +19,33 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
     public sealed class HideInInspector : Attribute { }
 
-    // On the desktop there is no Java: calls do nothing and return default values.
+    // On the desktop there is no Java: calls do nothing and return default values, except the device locale
+    // (java.util.Locale.getDefault().toString(), e.g. "zh_CN"), taken from Host.Language.
     public class AndroidJavaObject : IDisposable
     {
-        public AndroidJavaObject(string className, params object[] args) { }
+        readonly string cls;
+        public AndroidJavaObject(string className, params object[] args) { cls = className; }
         public void Call(string methodName, params object[] args) { }
-        public T Call<T>(string methodName, params object[] args) { return default(T); }
+        public T Call<T>(string methodName, params object[] args)
+        {
+            return cls == "java.util.Locale" && methodName == "toString" && typeof(T) == typeof(string) ? (T)(object)Locale() : default(T);
+        }
         public void CallStatic(string methodName, params object[] args) { }
-        public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
+        public T CallStatic<T>(string methodName, params object[] args)
+        {
+            return cls == "java.util.Locale" && methodName == "getDefault" && typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(cls) : default(T);
+        }
+        static string Locale()
+        {
+            switch (Host.Language) {
+                case SystemLanguage.Chinese: return "zh";
+                case SystemLanguage.ChineseSimplified: return "zh_CN";
+                case SystemLanguage.ChineseTraditional: return "zh_TW";
+                case SystemLanguage.Japanese: return "ja_JP";
+                case SystemLanguage.French: return "fr_FR";
+                default: return "en_US";
+            }
+        }
         public void Dispose() { }
     }
 
