@@ -8,8 +8,8 @@ using OpenSslCompat;
 /// with its public key, and later values are AES-encrypted with it in OpenSSL's format.
 /// </summary>
 public class Cryptor {
-	// The game server's RSA public key (its private key stays with the server); a test may set its own.
-	public static string SERVER_PUBLIC_KEY =
+	// The game server's RSA public key (its private key stays with the server).
+	private const string SERVER_PUBLIC_KEY =
 		"-----BEGIN PUBLIC KEY-----\n" +
 		"MIIBIjANBgkqhkiG9w0BAQEFAAOCAQ8AMIIBCgKCAQEAzRlSVBsv4IJVMkAEGwaL\n" +
 		"MfqUAEgzK0Mncwy6I2HuXOUUpL0Gg3wqKTc7UU1FTs8ao8auO+RVBBFey52fzpyx\n" +

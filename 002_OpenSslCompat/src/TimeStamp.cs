@@ -27,6 +27,7 @@ public class TimeStamp {
 
   static void Ping() {
     mTimer = 0;
+    mLastPing = Time.time;
     var post_data = new List<KeyValuePair<string, string>>();
     Global.Instance.Server.ActAsGet("ping", string.Empty, post_data.ToArray());
   }

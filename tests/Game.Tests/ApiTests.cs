@@ -87,7 +87,7 @@ function OnEvent(name, a) got = got .. name .. '=' .. tostring(a) .. '/' .. tost
 
     [Theory]
     [InlineData(true, 10.1f)]   // GsAPI pings over the open socket every 10 s online
-    [InlineData(false, 100.1f)] // TimeStamp pings over HTTP every 100 s
+    [InlineData(false, 100.1f)] // TimeStamp pings over HTTP every 100 s; its lag is measured from that ping
     public void APongSetsTheServerTime(bool socket, float seconds)
     {
         LuaRunner lua = StartLua();
@@ -101,6 +101,6 @@ function OnEvent(name, a) got = got .. name .. '=' .. tostring(a) .. '/' .. tost
         Assert.False(Host.RunUntil(() => TimeStamp.getServerTimeStamp() > 1e9, 0.5f, 0f));
         Host.RunFor(seconds / 2);
         Assert.True(Host.RunUntil(() => TimeStamp.getServerTimeStamp() > 1e9, 10f, 0f));
-        Assert.InRange(TimeStamp.getServerTimeStamp(), DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 60, DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 2);
+        Assert.InRange(TimeStamp.getServerTimeStamp(), DateTimeOffset.UtcNow.ToUnixTimeSeconds() - (socket ? 60 : 5), DateTimeOffset.UtcNow.ToUnixTimeSeconds() + 2);
     }
 }

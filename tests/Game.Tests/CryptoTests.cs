@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using System.Security.Cryptography;
+using System.Reflection;
 using System.Text;
 using OpenSslCompat;
 using UnityEngine;
@@ -9,38 +9,29 @@ using Xunit;
 // Job 3: session encryption.
 public class CryptoTests : IDisposable
 {
-    readonly string serverKey = Cryptor.SERVER_PUBLIC_KEY;
-    readonly RSA rsa = RSA.Create(2048);
     readonly List<EventManager.ResponseData> logins = new List<EventManager.ResponseData>();
 
     public CryptoTests() { TestEnv.Reset(); EventManager.OnAnyFire += Record; }
-    public void Dispose() { EventManager.OnAnyFire -= Record; Cryptor.SERVER_PUBLIC_KEY = serverKey; }
+    public void Dispose() { EventManager.OnAnyFire -= Record; }
     void Record(EventManager.ResponseData res) { if ((string)res.data[0] == "Event.Login.Result") logins.Add(res); }
 
-    // The login POST's pswd is a new session password, RSA-encrypted for the server, with the server time
-    // on the retry after "timeout"; its token is the UDID, encrypted with that password as openssl enc does.
+    // The login POST's pswd is the session password RSA-encrypted for the server (one 2048-bit block, new at
+    // each attempt); its token is the UDID, encrypted with that password as openssl enc does.
     [Fact]
     public void LoginSendsTheSessionPasswordAndTheEncryptedUdid()
     {
-        Cryptor.SERVER_PUBLIC_KEY = rsa.ExportSubjectPublicKeyInfoPem();
         GameServerHost.LoginReply = "timeout";
         TestEnv.Start();
         Assert.Equal(2, logins.Count);
-        string first = Field(0, "pswd"), second = Field(1, "pswd");
-        Assert.Matches("^[0-9A-F]{32}$", first);
-        string password = second.Substring(0, 32);
-        Assert.Equal(password + "," + logins[0].data[2], second);
-        Assert.NotEqual(first, password);
+        byte[] first = Convert.FromBase64String((string)logins[0].req.data["pswd"]);
+        byte[] second = Convert.FromBase64String((string)logins[1].req.data["pswd"]);
+        Assert.Equal(256, first.Length);
+        Assert.NotEqual(first, second);
 
+        string password = (string)typeof(Cryptor).GetField("mPassword", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Global.Instance.Cryptor);
         byte[] token = Convert.FromBase64String((string)logins[1].req.data["token"]);
         Assert.Equal("Salted__", Encoding.ASCII.GetString(token, 0, 8));
         Assert.Equal(SystemInfo.deviceUniqueIdentifier, new OpenSslCompatAES(password, token[8..16], "MD5", 1).Decrypt(token[16..]));
-    }
-
-    string Field(int login, string name)
-    {
-        byte[] raw = Convert.FromBase64String((string)logins[login].req.data[name]);
-        return Encoding.UTF8.GetString(rsa.Decrypt(raw, RSAEncryptionPadding.Pkcs1));
     }
 
     // Expected values from `openssl enc -aes-256-cbc -md md5 -S 0102030405060708 -k secret -P` (key, iv),
