@@ -19,12 +19,7 @@ namespace UniLua
 
 	public enum ThreadStatus
 	{
-		LUA_OK = 0, LUA_YIELD, LUA_ERRRUN, LUA_ERRSYNTAX, LUA_ERRMEM, LUA_ERRGCMM, LUA_ERRERR, LUA_ERRFILE,
-	}
-
-	public static class LuaDef
-	{
-		public const int LUA_MULTRET = -1;
+		LUA_OK = 0, LUA_ERRRUN, LUA_ERRSYNTAX, LUA_ERRERR, LUA_ERRFILE,
 	}
 
 	public struct NameFuncPair
@@ -54,18 +49,10 @@ namespace UniLua
 	public interface ILuaState
 	{
 		int GetTop();
-		void SetTop(int index);
 		void Pop(int n);
-		void PushValue(int index);
-		void Insert(int index);
-		void Remove(int index);
 
 		LuaType Type(int index);
-		bool IsNil(int index);
-		bool IsNumber(int index);
 		bool IsString(int index);
-		bool IsTable(int index);
-		bool IsFunction(int index);
 		string ToString(int index);
 		double ToNumber(int index);
 		double ToNumberX(int index, out bool isnum);
@@ -82,26 +69,18 @@ namespace UniLua
 		void PushCSharpFunction(CSharpFunctionDelegate f);
 
 		void NewTable();
-		void GetTable(int index);
 		void SetTable(int index);
 		void GetField(int index, string key);
-		void SetField(int index, string key);
-		void RawGetI(int index, int n);
-		void RawSetI(int index, int n);
 		bool Next(int index);
 		void GetGlobal(string name);
-		void SetGlobal(string name);
 		ThreadStatus PCall(int nargs, int nresults, int errfunc);
 
 		void L_OpenLibs();
 		void L_RequireF(string modname, CSharpFunctionDelegate openf, bool glb);
 		void L_NewLib(NameFuncPair[] funcs);
-		ThreadStatus L_LoadString(string s);
-		ThreadStatus L_LoadFile(string filename);
 		ThreadStatus L_DoString(string s);
 		ThreadStatus L_DoFile(string filename);
 		int L_Error(string fmt, params object[] args);
-		int L_ArgError(int narg, string extramsg);
 		void L_CheckType(int index, LuaType t);
 		string L_CheckString(int index);
 		double L_CheckNumber(int index);
@@ -215,35 +194,9 @@ namespace UniLua
 			return stack.Count - frameBase;
 		}
 
-		public void SetTop(int index)
-		{
-			int top = index >= 0 ? frameBase + index : stack.Count + index + 1;
-			if (top < stack.Count)
-				stack.RemoveRange(top, stack.Count - top);
-			while (stack.Count < top)
-				stack.Add(DynValue.Nil);
-		}
-
 		public void Pop(int n)
 		{
-			SetTop(-n - 1);
-		}
-
-		public void PushValue(int index)
-		{
-			Push(At(index));
-		}
-
-		public void Insert(int index)
-		{
-			int i = Abs(index);
-			stack.Insert(i, PopValue());
-		}
-
-		public void Remove(int index)
-		{
-			At(index);
-			stack.RemoveAt(Abs(index));
+			stack.RemoveRange(stack.Count - n, n);
 		}
 
 		// ---- access ----
@@ -272,32 +225,10 @@ namespace UniLua
 			return TypeNames[(int)t + 1];
 		}
 
-		public bool IsNil(int index)
-		{
-			return Type(index) == LuaType.LUA_TNIL;
-		}
-
-		public bool IsNumber(int index)
-		{
-			bool isnum;
-			ToNumberX(index, out isnum);
-			return isnum;
-		}
-
 		public bool IsString(int index)
 		{
 			LuaType t = Type(index);
 			return t == LuaType.LUA_TSTRING || t == LuaType.LUA_TNUMBER;
-		}
-
-		public bool IsTable(int index)
-		{
-			return Type(index) == LuaType.LUA_TTABLE;
-		}
-
-		public bool IsFunction(int index)
-		{
-			return Type(index) == LuaType.LUA_TFUNCTION;
 		}
 
 		/// <summary>As lua_tolstring: a number is converted to a string in place; other non-strings give null.</summary>
@@ -424,12 +355,6 @@ namespace UniLua
 			t.Set(key, value);
 		}
 
-		public void GetTable(int index)
-		{
-			DynValue t = At(index);
-			Push(Index(t, PopValue()));
-		}
-
 		public void SetTable(int index)
 		{
 			Table t = TableAt(At(index));
@@ -441,23 +366,6 @@ namespace UniLua
 		public void GetField(int index, string key)
 		{
 			Push(Index(At(index), DynValue.NewString(key)));
-		}
-
-		public void SetField(int index, string key)
-		{
-			Table t = TableAt(At(index));
-			RawSet(t, DynValue.NewString(key), PopValue());
-		}
-
-		public void RawGetI(int index, int n)
-		{
-			Push(TableAt(At(index)).RawGet(n));
-		}
-
-		public void RawSetI(int index, int n)
-		{
-			Table t = TableAt(At(index));
-			t.Set(n, PopValue());
 		}
 
 		/// <summary>Pops a key, pushes the next key and its value; false (nothing pushed) at the end.</summary>
@@ -477,11 +385,6 @@ namespace UniLua
 		public void GetGlobal(string name)
 		{
 			Push(script.Globals.Get(name));
-		}
-
-		public void SetGlobal(string name)
-		{
-			script.Globals.Set(name, PopValue());
 		}
 
 		// ---- calls ----
@@ -617,13 +520,8 @@ namespace UniLua
 			}
 		}
 
-		public ThreadStatus L_LoadString(string s)
-		{
-			return Load(s, s.Length > 40 ? s.Substring(0, 40) + "..." : s);
-		}
-
 		/// <summary>Reads the script through the game's LuaFile (a name like "a/b.lua").</summary>
-		public ThreadStatus L_LoadFile(string filename)
+		ThreadStatus L_LoadFile(string filename)
 		{
 			string text;
 			try {
@@ -638,14 +536,14 @@ namespace UniLua
 
 		public ThreadStatus L_DoString(string s)
 		{
-			ThreadStatus status = L_LoadString(s);
-			return status != ThreadStatus.LUA_OK ? status : PCall(0, LuaDef.LUA_MULTRET, 0);
+			ThreadStatus status = Load(s, s.Length > 40 ? s.Substring(0, 40) + "..." : s);
+			return status != ThreadStatus.LUA_OK ? status : PCall(0, -1, 0);
 		}
 
 		public ThreadStatus L_DoFile(string filename)
 		{
 			ThreadStatus status = L_LoadFile(filename);
-			return status != ThreadStatus.LUA_OK ? status : PCall(0, LuaDef.LUA_MULTRET, 0);
+			return status != ThreadStatus.LUA_OK ? status : PCall(0, -1, 0);
 		}
 
 		/// <summary>Raises a Lua error (it never returns).</summary>
@@ -654,14 +552,9 @@ namespace UniLua
 			throw new ScriptRuntimeException(args == null || args.Length == 0 ? fmt : string.Format(fmt, args));
 		}
 
-		public int L_ArgError(int narg, string extramsg)
-		{
-			return L_Error("bad argument #" + narg + (funcName != null ? " to '" + funcName + "'" : "") + " (" + extramsg + ")");
-		}
-
 		int TypeError(int narg, string expected)
 		{
-			return L_ArgError(narg, expected + " expected, got " + TypeName(Type(narg)));
+			return L_Error("bad argument #" + narg + (funcName != null ? " to '" + funcName + "'" : "") + " (" + expected + " expected, got " + TypeName(Type(narg)) + ")");
 		}
 
 		public void L_CheckType(int index, LuaType t)

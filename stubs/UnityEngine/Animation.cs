@@ -9,48 +9,37 @@ namespace UnityEngine
     public class AnimationClip : Object
     {
         public float length { get; set; }
-        public WrapMode wrapMode { get; set; }
     }
 
-    public class AnimationState : TrackedReference
+    public class AnimationState
     {
         readonly Animation owner;
+        readonly AnimationClip clip;
         float mTime, clock;
         bool mEnabled;
 
-        internal AnimationState(Animation owner, AnimationClip clip, string name)
+        internal AnimationState(Animation owner, AnimationClip clip)
         {
             this.owner = owner;
             this.clip = clip;
-            this.name = name;
-            wrapMode = clip.wrapMode;
             clock = Time.time;
         }
 
-        public AnimationClip clip { get; private set; }
-        public string name { get; set; }
+        public string name { get { return clip.name; } }
         public float length { get { return clip.length; } }
         public float speed { get; set; } = 1f;
-        public float weight { get; set; } = 1f;
-        public WrapMode wrapMode { get; set; }
         public bool enabled { get { Sync(); return mEnabled; } set { Sync(); mEnabled = value; } }
         public float time { get { Sync(); return mTime; } set { Sync(); mTime = value; } }
-        public float normalizedTime
-        {
-            get { return length > 0f ? time / length : 0f; }
-            set { time = value * length; }
-        }
 
         // Brings time up to Time.time: it runs while the state is playing and its Animation is enabled and active.
-        // A clip that does not loop stops (and rewinds) once it passes its end (its start when speed < 0).
+        // The clip stops (and rewinds) once it passes its end (its start when speed < 0).
         void Sync()
         {
             float now = Time.time;
             if (mEnabled && owner.isActiveAndEnabled)
             {
                 mTime += (now - clock) * speed;
-                if (wrapMode != WrapMode.Loop && wrapMode != WrapMode.PingPong && wrapMode != WrapMode.ClampForever
-                    && (speed >= 0f ? mTime >= length : mTime <= 0f))
+                if (speed >= 0f ? mTime >= length : mTime <= 0f)
                 {
                     mEnabled = false;
                     mTime = 0f;
@@ -62,91 +51,40 @@ namespace UnityEngine
 
     public class Animation : Behaviour, IEnumerable
     {
-        // The clips and state names are what Instantiate copies; the states are built from them per instance.
+        // The clips are what Instantiate copies; the states are built from them per instance.
         AnimationClip mClip;
         List<AnimationClip> clipList = new List<AnimationClip>();
-        List<string> nameList = new List<string>();
         [NonSerialized] List<AnimationState> mStates;
 
-        List<AnimationState> states
-        {
-            get
-            {
-                if (mStates == null)
-                {
-                    mStates = new List<AnimationState>();
-                    for (int i = 0; i < clipList.Count; i++) mStates.Add(new AnimationState(this, clipList[i], nameList[i]));
-                }
-                return mStates;
-            }
-        }
+        List<AnimationState> states { get { return mStates ??= clipList.ConvertAll(c => new AnimationState(this, c)); } }
 
-        // The default clip; setting it adds its state when missing.
+        // The default clip; setting it adds its state (in place of one of the same name) when missing.
         public AnimationClip clip
         {
             get { return mClip; }
             set
             {
                 mClip = value;
-                if (value != null && !clipList.Contains(value)) AddClip(value, value.name);
+                if (value == null || clipList.Contains(value)) return;
+                int i = clipList.FindIndex(c => c.name == value.name);
+                if (i >= 0) { clipList.RemoveAt(i); states.RemoveAt(i); }
+                states.Add(new AnimationState(this, value));
+                clipList.Add(value);
             }
-        }
-        // The clips of the states (a prefab sets them).
-        public AnimationClip[] clips
-        {
-            get { return clipList.ToArray(); }
-            set
-            {
-                clipList.Clear();
-                nameList.Clear();
-                mStates = null;
-                if (value != null) foreach (AnimationClip c in value) if (c != null) AddClip(c, c.name);
-                if (mClip != null) clip = mClip;
-            }
-        }
-
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            int i = nameList.IndexOf(newName);
-            if (i >= 0) { clipList.RemoveAt(i); nameList.RemoveAt(i); states.RemoveAt(i); }
-            clipList.Add(clip);
-            nameList.Add(newName);
-            states.Add(new AnimationState(this, clip, newName));
         }
 
         public AnimationState this[string name] { get { return states.Find(s => s.name == name); } }
 
-        public bool Play() { return Play(PlayMode.StopSameLayer); }
-        public bool Play(PlayMode mode) { return mClip != null && Play(mClip.name, mode); }
-        public bool Play(string animation) { return Play(animation, PlayMode.StopSameLayer); }
-        // Every state is on layer 0, so both modes stop the others. A playing state goes on without rewinding.
-        public bool Play(string animation, PlayMode mode)
+        public bool Play() { return mClip != null && Play(mClip.name); }
+        // Every state is on layer 0, so playing one stops the others. A playing state goes on without rewinding.
+        public bool Play(string animation)
         {
             AnimationState state = this[animation];
             if (state == null) return false;
             foreach (AnimationState s in states) if (s != state) { s.enabled = false; s.time = 0f; }
-            state.weight = 1f;
             state.enabled = true;
             return true;
         }
-        public void CrossFade(string animation) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength) { Play(animation); }
-        public void CrossFade(string animation, float fadeLength, PlayMode mode) { Play(animation, mode); }
-
-        // Stopping rewinds, as Unity.
-        public void Stop() { foreach (AnimationState s in states) { s.enabled = false; s.time = 0f; } }
-        public void Stop(string name)
-        {
-            AnimationState s = this[name];
-            if (s != null) { s.enabled = false; s.time = 0f; }
-        }
-        public void Rewind() { foreach (AnimationState s in states) s.time = 0f; }
-        public void Rewind(string name)
-        {
-            AnimationState s = this[name];
-            if (s != null) s.time = 0f;
-        }
-        public void Sample() { }
 
         public bool isPlaying { get { return states.Exists(s => s.enabled); } }
         public bool IsPlaying(string name)

@@ -13,10 +13,8 @@ namespace UnityEngine
         public static RuntimePlatform platform { get { return Host.Platform; } }
         public static SystemLanguage systemLanguage { get { return Host.Language; } }
         public static bool isEditor { get { return false; } }
-        public static bool isPlaying { get { return true; } }
         public static bool genuineCheckAvailable { get { return false; } }
         public static bool genuine { get { return true; } }
-        public static string loadedLevelName { get { return Host.LoadedScene; } }
         public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
         public static void Quit() { Host.QuitRequested = true; }
 
@@ -38,7 +36,7 @@ namespace UnityEngine
 
         public static float time { get { return (float)now; } }
         public static float deltaTime { get; internal set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get; } = 0.02f;
         public static int frameCount { get; private set; }
         public static float realtimeSinceStartup { get { return (float)clock.Elapsed.TotalSeconds; } }
 
@@ -57,25 +55,23 @@ namespace UnityEngine
         internal static readonly bool[] mouse = new bool[8];
         internal static readonly int[] mouseDownFrame = new int[8], mouseUpFrame = new int[8];
         internal static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>();
-        internal static readonly Dictionary<KeyCode, int> keyDownFrame = new Dictionary<KeyCode, int>(), keyUpFrame = new Dictionary<KeyCode, int>();
+        internal static readonly Dictionary<KeyCode, int> keyDownFrame = new Dictionary<KeyCode, int>();
         internal static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
 
         public static Vector3 mousePosition { get; internal set; }
         public static Touch[] touches { get; internal set; } = new Touch[0];
         public static int touchCount { get { return touches.Length; } }
-        public static Touch GetTouch(int index) { return touches[index]; }
         public static bool GetMouseButton(int button) { return mouse[button]; }
         public static bool GetMouseButtonDown(int button) { return mouseDownFrame[button] == Time.frameCount; }
         public static bool GetMouseButtonUp(int button) { return mouseUpFrame[button] == Time.frameCount; }
         public static float GetAxis(string axisName) { return axes.TryGetValue(axisName, out float v) ? v : 0f; }
         public static bool GetKey(KeyCode key) { return keys.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return keyDownFrame.TryGetValue(key, out int f) && f == Time.frameCount; }
-        public static bool GetKeyUp(KeyCode key) { return keyUpFrame.TryGetValue(key, out int f) && f == Time.frameCount; }
 
         internal static void Reset()
         {
             Array.Clear(mouse); Array.Clear(mouseDownFrame); Array.Clear(mouseUpFrame);
-            keys.Clear(); keyDownFrame.Clear(); keyUpFrame.Clear(); axes.Clear();
+            keys.Clear(); keyDownFrame.Clear(); axes.Clear();
             mousePosition = Vector3.zero;
             touches = new Touch[0];
         }
@@ -84,7 +80,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Host.Log(LogType.Log, message); }
-        public static void Log(object message, Object context) { Host.Log(LogType.Log, message); }
         public static void LogWarning(object message) { Host.Log(LogType.Warning, message); }
         public static void LogWarning(object message, Object context) { Host.Log(LogType.Warning, message); }
         public static void LogError(object message) { Host.Log(LogType.Error, message); }

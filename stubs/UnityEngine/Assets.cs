@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine): Resources (a folder), AssetBundle (a zip) and WWW (HttpClient).
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
@@ -14,8 +15,7 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, Object> cache = new Dictionary<string, Object>();
 
-        public static Object Load(string path) { return Load(path, typeof(Object)); }
-        public static Object Load(string path, Type systemTypeInstance)
+        public static Object Load(string path)
         {
             string full = Path.Combine(Host.ResourcesFolder, path), file = full;
             if (!File.Exists(file))
@@ -25,7 +25,7 @@ namespace UnityEngine
                 if (file == null) return null;
             }
             if (!cache.TryGetValue(file, out Object o)) cache[file] = o = Prefab.LoadAsset(file, File.ReadAllBytes(file));
-            return systemTypeInstance.IsInstanceOfType(o) ? o : null;
+            return o;
         }
     }
 
@@ -51,8 +51,6 @@ namespace UnityEngine
             return null;
         }
 
-        public bool Contains(string name) { return Entry(name) != null; }
-        public Object Load(string name) { return Load(name, typeof(Object)); }
         public Object Load(string name, Type type)
         {
             ZipArchiveEntry e = Entry(name);
@@ -76,8 +74,8 @@ namespace UnityEngine
         }
     }
 
-    // A GET over HttpClient (or a file:// read) on a background task.
-    public class WWW : CustomYieldInstruction, IDisposable
+    // A GET over HttpClient on a background task.
+    public class WWW : IEnumerator, IDisposable
     {
         static readonly HttpClient client = new HttpClient();
         readonly CancellationTokenSource cancel = new CancellationTokenSource();
@@ -89,7 +87,6 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             Task.Run(() => Fetch(url));
         }
 
@@ -97,26 +94,22 @@ namespace UnityEngine
         {
             try
             {
-                if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) data = File.ReadAllBytes(new Uri(url).LocalPath);
-                else
+                using (HttpResponseMessage resp = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
                 {
-                    using (HttpResponseMessage resp = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
+                    if (!resp.IsSuccessStatusCode) err = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+                    long? length = resp.Content.Headers.ContentLength;
+                    var ms = new MemoryStream();
+                    using (Stream s = await resp.Content.ReadAsStreamAsync(cancel.Token))
                     {
-                        if (!resp.IsSuccessStatusCode) err = (int)resp.StatusCode + " " + resp.ReasonPhrase;
-                        long? length = resp.Content.Headers.ContentLength;
-                        var ms = new MemoryStream();
-                        using (Stream s = await resp.Content.ReadAsStreamAsync(cancel.Token))
+                        var buf = new byte[65536];
+                        int n;
+                        while ((n = await s.ReadAsync(buf, 0, buf.Length, cancel.Token)) > 0)
                         {
-                            var buf = new byte[65536];
-                            int n;
-                            while ((n = await s.ReadAsync(buf, 0, buf.Length, cancel.Token)) > 0)
-                            {
-                                ms.Write(buf, 0, n);
-                                if (length > 0) prog = Math.Min(0.99f, (float)ms.Length / length.Value);
-                            }
+                            ms.Write(buf, 0, n);
+                            if (length > 0) prog = Math.Min(0.99f, (float)ms.Length / length.Value);
                         }
-                        data = ms.ToArray();
                     }
+                    data = ms.ToArray();
                 }
             }
             catch (Exception e) { err = e.Message; }
@@ -124,13 +117,12 @@ namespace UnityEngine
             done = true;
         }
 
-        public string url { get; }
-        public override bool keepWaiting { get { return !done; } }
-        public bool isDone { get { return done; } }
+        // A coroutine runs it nested: it waits while the download runs.
+        public object Current { get { return null; } }
+        public bool MoveNext() { return !done; }
+        public void Reset() { }
         public float progress { get { return prog; } }
         public string error { get { return done ? err : null; } }
-        public byte[] bytes { get { return done ? data ?? new byte[0] : null; } }
-        public string text { get { return done && data != null ? TextAsset.Decode(data) : ""; } }
         public AssetBundle assetBundle { get { return bundle ??= done && data != null ? AssetBundle.CreateFromMemoryImmediate(data) : null; } }
         public void Dispose() { cancel.Cancel(); }
 

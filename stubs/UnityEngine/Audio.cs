@@ -11,7 +11,7 @@ namespace UnityEngine
 
     public class AudioSource : Behaviour
     {
-        // Playing is judged from Time.time: a Play lasts clip.length / |pitch| unless loop.
+        // Playing is judged from Time.time: a Play lasts clip.length unless loop.
         // Components get no Awake here, so playOnAwake counts the source as started when it was created,
         // until the first Play or Stop.
         [NonSerialized] float start = Time.time, oneShotEnd = float.NegativeInfinity;
@@ -21,14 +21,12 @@ namespace UnityEngine
         public bool playOnAwake { get; set; } = true;
         public bool loop { get; set; }
         public float volume { get; set; } = 1f;
-        public float pitch { get; set; } = 1f;
 
         public void Play() { start = Time.time; started = touched = true; }
         public void Stop() { started = false; touched = true; oneShotEnd = float.NegativeInfinity; }
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
-        public void PlayOneShot(AudioClip clip, float volumeScale)
+        public void PlayOneShot(AudioClip clip)
         {
-            if (clip != null) oneShotEnd = Mathf.Max(oneShotEnd, Time.time + clip.length / Mathf.Max(Mathf.Abs(pitch), 0.0001f));
+            if (clip != null) oneShotEnd = Mathf.Max(oneShotEnd, Time.time + clip.length);
         }
 
         public bool isPlaying
@@ -37,7 +35,7 @@ namespace UnityEngine
             {
                 if (Time.time < oneShotEnd) return true;
                 if (!(started || !touched && playOnAwake) || clip == null) return false;
-                return loop || Time.time < start + clip.length / Mathf.Max(Mathf.Abs(pitch), 0.0001f);
+                return loop || Time.time < start + clip.length;
             }
         }
     }

@@ -5,9 +5,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public class YieldInstruction { }
-
-    public sealed class Coroutine : YieldInstruction
+    public sealed class Coroutine
     {
         internal MonoBehaviour owner;
         internal IEnumerator root;
@@ -18,27 +16,18 @@ namespace UnityEngine
         internal bool done;
     }
 
-    public sealed class WaitForSeconds : YieldInstruction
+    public sealed class WaitForSeconds
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
 
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
+    public sealed class WaitForEndOfFrame { }
 
-    public class AsyncOperation : YieldInstruction
+    public class AsyncOperation
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-    }
-
-    // Waits while keepWaiting is true; as an IEnumerator it can also be run nested.
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
     }
 
     static partial class Engine
@@ -54,10 +43,10 @@ namespace UnityEngine
             return co;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine, Coroutine which)
+        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
         {
             foreach (Coroutine co in coroutines)
-                if (co.owner == (object)owner && (routine == null || co.root == routine) && (which == null || co == which)) co.done = true;
+                if (co.owner == (object)owner && (routine == null || co.root == routine)) co.done = true;
         }
 
         // Runs the coroutine until it yields something to wait for, or ends.

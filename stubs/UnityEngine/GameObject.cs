@@ -22,6 +22,7 @@ namespace UnityEngine
 
         public Transform transform { get { return tr; } }
         public GameObject gameObject { get { return this; } }
+        public Animation animation { get { return GetComponent<Animation>(); } }
         public int layer { get; set; }
         public string tag { get; set; } = "Untagged";
         public bool activeSelf { get; internal set; } = true;
@@ -29,8 +30,6 @@ namespace UnityEngine
         {
             get { return activeSelf && (tr.parentT == null || tr.parentT.gameObject.activeInHierarchy); }
         }
-        public Animation animation { get { return GetComponent<Animation>(); } }
-        public Renderer renderer { get { return GetComponent<Renderer>(); } }
 
         public void SetActive(bool value)
         {
@@ -52,8 +51,7 @@ namespace UnityEngine
         {
             if (type == typeof(Transform)) return tr;
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (Type req in new[] { r.m_Type0, r.m_Type1 })
-                    if (req != null && GetComponent(req) == null) AddComponent(req);
+                if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             var c = (Component)Create(type);
             c.go = this;
             components.Add(c);
@@ -68,10 +66,6 @@ namespace UnityEngine
             return null;
         }
         public T[] GetComponents<T>() where T : Component { return Collect<T>(false, false); }
-        public Component[] GetComponents(Type type)
-        {
-            return components.FindAll(c => type.IsInstanceOfType(c)).ToArray();
-        }
         public T GetComponentInChildren<T>() where T : Component
         {
             T[] all = Collect<T>(true, false);
@@ -115,33 +109,12 @@ namespace UnityEngine
             return null;
         }
 
-        public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
+        // Every caller passes DontRequireReceiver: a message that nothing receives is no error.
+        public void SendMessage(string methodName, SendMessageOptions options) { Engine.Send(this, methodName, null); }
+        public void SendMessage(string methodName, object value, SendMessageOptions options) { Engine.Send(this, methodName, value); }
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
         {
-            if (!Engine.Send(this, methodName, value) && options == SendMessageOptions.RequireReceiver)
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-
-        public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-        public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (Transform t in Collect<Transform>(true, false)) any |= Engine.Send(t.gameObject, methodName, parameter);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-        }
-
-        public void SendMessageUpwards(string methodName) { SendMessageUpwards(methodName, null, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, object value) { SendMessageUpwards(methodName, value, SendMessageOptions.RequireReceiver); }
-        public void SendMessageUpwards(string methodName, SendMessageOptions options) { SendMessageUpwards(methodName, null, options); }
-        public void SendMessageUpwards(string methodName, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            for (Transform t = tr; t != null; t = t.parentT) any |= Engine.Send(t.gameObject, methodName, value);
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessageUpwards " + methodName + " has no receiver!");
+            foreach (Transform t in Collect<Transform>(true, false)) Engine.Send(t.gameObject, methodName, null);
         }
     }
 }

@@ -72,7 +72,7 @@ namespace UnityEngine
         {
             if (Input.keys.Contains(key) == down) return;
             if (down) Input.keys.Add(key); else Input.keys.Remove(key);
-            (down ? Input.keyDownFrame : Input.keyUpFrame)[key] = Time.frameCount + 1;
+            if (down) Input.keyDownFrame[key] = Time.frameCount + 1;
         }
         public static void ClickButton(string caption) { GUI.clicks.Add(caption); }
         public static RuntimePlatform Platform { get; set; } = RuntimePlatform.WindowsPlayer;
@@ -132,20 +132,16 @@ namespace UnityEngine
             if (ms[which] != null) Invoke(b, ms[which], null);
         }
 
-        // Calls methodName on every MonoBehaviour of go; true when one had it.
-        internal static bool Send(GameObject go, string methodName, object value)
+        // Calls methodName on every MonoBehaviour of go.
+        internal static void Send(GameObject go, string methodName, object value)
         {
-            bool any = false;
             foreach (Component c in go.components.ToArray())
             {
                 if (!(c is MonoBehaviour b) || b.destroyed) continue;
                 var key = (b.GetType(), methodName);
                 if (!messages.TryGetValue(key, out MethodInfo m)) messages[key] = m = FindMethod(b.GetType(), methodName, true);
-                if (m == null) continue;
-                any = true;
-                Invoke(b, m, m.GetParameters().Length == 0 ? null : new[] { value });
+                if (m != null) Invoke(b, m, m.GetParameters().Length == 0 ? null : new[] { value });
             }
-            return any;
         }
 
         // A new tree enters the scene: register it and wake it when active.
@@ -194,7 +190,7 @@ namespace UnityEngine
             foreach (Component c in go.components.ToArray())
                 if (c is MonoBehaviour b && !b.destroyed)
                 {
-                    StopCoroutines(b, null, null);
+                    StopCoroutines(b, null);
                     if (b.onEnabled) { b.onEnabled = false; Call(b, ONDISABLE); }
                 }
             foreach (Transform t in go.transform.children.ToArray())
@@ -228,7 +224,7 @@ namespace UnityEngine
 
         static void Unhook(MonoBehaviour b)
         {
-            StopCoroutines(b, null, null);
+            StopCoroutines(b, null);
             if (b.onEnabled) { b.onEnabled = false; Call(b, ONDISABLE); }
             if (b.awoken) Call(b, ONDESTROY);
         }

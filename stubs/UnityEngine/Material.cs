@@ -29,22 +29,16 @@ namespace UnityEngine
         }
 
         public Shader shader { get; set; }
-        public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-        public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 
         T Get<T>(string key) { object v; return values.TryGetValue(key, out v) ? (T)v : default(T); }
         public void SetTexture(string propertyName, Texture texture) { values["tex:" + propertyName] = texture; }
         public Texture GetTexture(string propertyName) { return Get<Texture>("tex:" + propertyName); }
         public void SetTextureOffset(string propertyName, Vector2 offset) { values["off:" + propertyName] = offset; }
-        public Vector2 GetTextureOffset(string propertyName) { return Get<Vector2>("off:" + propertyName); }
         public void SetFloat(string propertyName, float value) { values["float:" + propertyName] = value; }
         public float GetFloat(string propertyName) { return Get<float>("float:" + propertyName); }
-        public void SetColor(string propertyName, Color value) { values["color:" + propertyName] = value; }
-        public Color GetColor(string propertyName) { return Get<Color>("color:" + propertyName); }
     }
 
     public class Skybox : Behaviour
     {
-        public Material material { get; set; }
     }
 }

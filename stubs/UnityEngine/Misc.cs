@@ -1,23 +1,16 @@
-// Stand-in for the Unity engine (UnityEngine): message options, script attributes and the Android bridge (inert but for the device locale).
+// Stand-in for the Unity engine (UnityEngine): message options, RequireComponent and the Android bridge (inert but for the device locale).
 using System;
 
 namespace UnityEngine
 {
-    public enum SendMessageOptions { RequireReceiver = 0, DontRequireReceiver = 1 }
+    public enum SendMessageOptions { DontRequireReceiver = 1 }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
     }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class SerializeField : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Field | AttributeTargets.Property)]
-    public sealed class HideInInspector : Attribute { }
 
     // On the desktop there is no Java: calls do nothing and return default values, except the device locale
     // (java.util.Locale.getDefault().toString(), e.g. "zh_CN"), taken from Host.Language.
@@ -25,12 +18,10 @@ namespace UnityEngine
     {
         readonly string cls;
         public AndroidJavaObject(string className, params object[] args) { cls = className; }
-        public void Call(string methodName, params object[] args) { }
         public T Call<T>(string methodName, params object[] args)
         {
             return cls == "java.util.Locale" && methodName == "toString" && typeof(T) == typeof(string) ? (T)(object)Locale() : default(T);
         }
-        public void CallStatic(string methodName, params object[] args) { }
         public T CallStatic<T>(string methodName, params object[] args)
         {
             return cls == "java.util.Locale" && methodName == "getDefault" && typeof(T) == typeof(AndroidJavaObject) ? (T)(object)new AndroidJavaObject(cls) : default(T);

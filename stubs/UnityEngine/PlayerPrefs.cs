@@ -10,7 +10,6 @@ namespace UnityEngine
     {
         sealed class Store
         {
-            public Dictionary<string, int> ints { get; set; } = new Dictionary<string, int>();
             public Dictionary<string, float> floats { get; set; } = new Dictionary<string, float>();
             public Dictionary<string, string> strings { get; set; } = new Dictionary<string, string>();
         }
@@ -31,21 +30,19 @@ namespace UnityEngine
 
         static void Set<T>(Dictionary<string, T> into, string key, T value)
         {
-            Data.ints.Remove(key); Data.floats.Remove(key); Data.strings.Remove(key);
+            Data.floats.Remove(key); Data.strings.Remove(key);
             into[key] = value;
             Save();
         }
-        public static void SetInt(string key, int value) { Set(Data.ints, key, value); }
         public static void SetFloat(string key, float value) { Set(Data.floats, key, value); }
         public static void SetString(string key, string value) { Set(Data.strings, key, value); }
-        public static int GetInt(string key, int defaultValue = 0) { return Data.ints.TryGetValue(key, out int v) ? v : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0f) { return Data.floats.TryGetValue(key, out float v) ? v : defaultValue; }
         public static string GetString(string key) { return GetString(key, ""); }
         public static string GetString(string key, string defaultValue) { return Data.strings.TryGetValue(key, out string v) ? v : defaultValue; }
-        public static bool HasKey(string key) { return Data.ints.ContainsKey(key) || Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
+        public static bool HasKey(string key) { return Data.floats.ContainsKey(key) || Data.strings.ContainsKey(key); }
         public static void DeleteKey(string key)
         {
-            if (Data.ints.Remove(key) | Data.floats.Remove(key) | Data.strings.Remove(key)) Save();
+            if (Data.floats.Remove(key) | Data.strings.Remove(key)) Save();
         }
         public static void Save()
         {

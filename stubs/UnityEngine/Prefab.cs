@@ -87,7 +87,7 @@ namespace UnityEngine
             return found;
         }
 
-        // Public fields, [SerializeField] fields and settable public properties.
+        // Public fields and settable public properties.
         static void SetMembers(object target, JsonElement fields, GameObject root)
         {
             foreach (JsonProperty p in fields.EnumerateObject())
@@ -95,8 +95,8 @@ namespace UnityEngine
                 bool set = false;
                 for (Type t = target.GetType(); t != null && !set; t = t.BaseType)
                 {
-                    FieldInfo f = t.GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-                    if (f != null && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)))
+                    FieldInfo f = t.GetField(p.Name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                    if (f != null)
                     {
                         f.SetValue(target, Convert(p.Value, f.FieldType, root));
                         set = true;

@@ -15,11 +15,6 @@ namespace UnityEngine
             get { return shared.Length > 0 ? shared[0] : null; }
             set { shared = new Material[] { value }; instanced = false; }
         }
-        public Material[] sharedMaterials
-        {
-            get { return (Material[])shared.Clone(); }
-            set { shared = value == null ? new Material[0] : (Material[])value.Clone(); instanced = false; }
-        }
         // As Unity: the first access copies the shared materials into this renderer's own instances.
         public Material[] materials
         {
@@ -35,12 +30,6 @@ namespace UnityEngine
                 }
                 return (Material[])shared.Clone();
             }
-            set { sharedMaterials = value; instanced = true; }
-        }
-        public Material material
-        {
-            get { Material[] m = materials; return m.Length > 0 ? m[0] : null; }
-            set { sharedMaterial = value; instanced = true; }
         }
     }
 

@@ -1,46 +1,25 @@
-// Stand-in for the Unity engine (UnityEngine): Texture, Texture2D and RenderTexture, plain state (no pixels).
+// Stand-in for the Unity engine (UnityEngine): Texture and RenderTexture, plain state (no pixels).
 namespace UnityEngine
 {
     public class Texture : Object
     {
-        public virtual int width { get; set; }
-        public virtual int height { get; set; }
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode { get; set; }
-    }
-
-    public class Texture2D : Texture
-    {
-        public Texture2D() { }
-        public Texture2D(int width, int height) { this.width = width; this.height = height; }
+        public int width { get; set; }
+        public int height { get; set; }
+        public FilterMode filterMode { get; set; }
     }
 
     public class RenderTexture : Texture
     {
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
-        {
-            this.width = width;
-            this.height = height;
-            this.depth = depth;
-            this.format = format;
-        }
-
-        public int depth { get; set; }
-        public RenderTextureFormat format { get; set; }
-        public int antiAliasing { get; set; } = 1;
         bool created;
 
         public bool Create() { created = true; return true; }
-        public void Release() { created = false; }
         public bool IsCreated() { return created; }
 
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer = 0,
-            RenderTextureFormat format = RenderTextureFormat.Default, RenderTextureReadWrite readWrite = RenderTextureReadWrite.Default,
-            int antiAliasing = 1)
+        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format,
+            RenderTextureReadWrite readWrite, int antiAliasing)
         {
-            return new RenderTexture(width, height, depthBuffer, format) { antiAliasing = antiAliasing };
+            return new RenderTexture { width = width, height = height };
         }
-        public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.Release(); }
+        public static void ReleaseTemporary(RenderTexture temp) { if (temp != null) temp.created = false; }
     }
 }

@@ -15,7 +15,6 @@ namespace UnityEngine
         public Vector3 localPosition { get { return lpos; } set { lpos = value; } }
         public Quaternion localRotation { get { return lrot; } set { lrot = value; } }
         public Vector3 localScale { get { return lscale; } set { lscale = value; } }
-        public Vector3 localEulerAngles { get { return lrot.eulerAngles; } set { lrot = Quaternion.Euler(value); } }
 
         public Vector3 position
         {
@@ -30,8 +29,6 @@ namespace UnityEngine
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }
         public Vector3 lossyScale { get { return parentT == null ? lscale : Vector3.Scale(parentT.lossyScale, lscale); } }
         public Vector3 forward { get { return rotation * Vector3.forward; } set { rotation = Quaternion.LookRotation(value); } }
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
 
         public Vector3 TransformPoint(Vector3 p)
         {
@@ -43,41 +40,36 @@ namespace UnityEngine
             if (parentT != null) p = parentT.InverseTransformPoint(p);
             return Unscale(Quaternion.Inverse(lrot) * (p - lpos), lscale);
         }
-        public Vector3 TransformDirection(Vector3 d) { return rotation * d; }
-        public Vector3 InverseTransformDirection(Vector3 d) { return Quaternion.Inverse(rotation) * d; }
 
         static float Div(float a, float b) { return b == 0f ? 0f : a / b; }
         static Vector3 Unscale(Vector3 v, Vector3 s) { return new Vector3(Div(v.x, s.x), Div(v.y, s.y), Div(v.z, s.z)); }
 
-        public Transform parent { get { return parentT; } set { SetParent(value, true); } }
-        public void SetParent(Transform p) { SetParent(p, true); }
-        public void SetParent(Transform p, bool worldPositionStays)
+        // As Unity, the world pose stays.
+        public Transform parent
         {
-            if (ReferenceEquals(p, parentT)) return;
-            if (p != null && p.IsChildOf(this)) { Debug.LogError("Cannot make a Transform a child of itself or of its own child."); return; }
-            Vector3 wp = position, ws = lossyScale;
-            Quaternion wr = rotation;
-            bool before = go.activeInHierarchy;
-            parentT?.children.Remove(this);
-            parentT = p;
-            p?.children.Add(this);
-            if (worldPositionStays)
+            get { return parentT; }
+            set
             {
+                Transform p = value;
+                if (ReferenceEquals(p, parentT)) return;
+                for (Transform t = p; t != null; t = t.parentT)
+                    if (ReferenceEquals(t, this)) { Debug.LogError("Cannot make a Transform a child of itself or of its own child."); return; }
+                Vector3 wp = position, ws = lossyScale;
+                Quaternion wr = rotation;
+                bool before = go.activeInHierarchy;
+                parentT?.children.Remove(this);
+                parentT = p;
+                p?.children.Add(this);
                 position = wp;
                 rotation = wr;
                 lscale = p == null ? ws : Unscale(ws, p.lossyScale);
+                go.ActiveChanged(before);
             }
-            go.ActiveChanged(before);
         }
 
         public int childCount { get { return children.Count; } }
         public Transform GetChild(int index) { return children[index]; }
         public Transform root { get { Transform t = this; while (t.parentT != null) t = t.parentT; return t; } }
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentT) if (ReferenceEquals(t, p)) return true;
-            return false;
-        }
         public IEnumerator GetEnumerator() { return children.ToArray().GetEnumerator(); }
 
         // A name, or a path "a/b" of names of children below this one.
@@ -94,23 +86,13 @@ namespace UnityEngine
         }
         public Transform FindChild(string name) { return Find(name); }
 
-        public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-        public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        public void LookAt(Transform target) { LookAt(target.position); }
+        public void LookAt(Vector3 worldPosition)
         {
             Vector3 dir = worldPosition - position;
-            if (dir.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(dir, worldUp);
+            if (dir.sqrMagnitude > 1e-12f) rotation = Quaternion.LookRotation(dir);
         }
-        public void Translate(Vector3 translation) { Translate(translation, Space.Self); }
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position = position + (relativeTo == Space.Self ? TransformDirection(translation) : translation);
-        }
-        public void Rotate(Vector3 eulerAngles) { Rotate(eulerAngles, Space.Self); }
-        public void Rotate(Vector3 eulerAngles, Space relativeTo)
-        {
-            if (relativeTo == Space.Self) lrot = lrot * Quaternion.Euler(eulerAngles);
-            else rotation = Quaternion.Euler(eulerAngles) * rotation;
-        }
+        public void Translate(Vector3 translation) { position = position + rotation * translation; }
+        public void Rotate(Vector3 eulerAngles) { lrot = lrot * Quaternion.Euler(eulerAngles); }
     }
 }

@@ -11,7 +11,6 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
 
         public static Vector2 zero { get { return new Vector2(0f, 0f); } }
-        public static Vector2 one { get { return new Vector2(1f, 1f); } }
 
         public void Set(float newX, float newY) { x = newX; y = newY; }
         public float magnitude { get { return Mathf.Sqrt(x * x + y * y); } }
@@ -24,18 +23,11 @@ namespace UnityEngine
                 return m > kEpsilon ? this / m : zero;
             }
         }
-        public void Normalize() { this = normalized; }
 
         public static float Dot(Vector2 a, Vector2 b) { return a.x * b.x + a.y * b.y; }
         public static float Angle(Vector2 from, Vector2 to)
         {
             return Mathf.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
-        }
-        public static float Distance(Vector2 a, Vector2 b) { return (a - b).magnitude; }
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Vector2(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t);
         }
 
         public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }

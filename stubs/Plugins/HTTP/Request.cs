@@ -9,22 +9,10 @@ using System.Threading.Tasks;
 
 namespace HTTP
 {
-	/// <summary>Header names are case-insensitive; Add replaces an earlier value.</summary>
-	public class Headers : Dictionary<string, string>
-	{
-		public Headers() : base(StringComparer.OrdinalIgnoreCase) {}
-
-		public new void Add(string name, string value)
-		{
-			this[name] = value;
-		}
-	}
-
 	public class Response
 	{
 		public int status;
 		public byte[] Bytes = new byte[0];
-		public Headers headers = new Headers();
 
 		public string Text
 		{
@@ -34,7 +22,7 @@ namespace HTTP
 
 	/// <summary>
 	/// Set bytes (and headers["Content-Type"]) for a body, then yield Send() in a coroutine; when
-	/// isDone, either exception or response is set. Cookies go to and come from Request.cookies.
+	/// it is done, either exception or response is set. Cookies go to and come from Request.cookies.
 	/// </summary>
 	public class Request
 	{
@@ -44,7 +32,7 @@ namespace HTTP
 		public string method;
 		public Uri uri;
 		public byte[] bytes;
-		public Headers headers = new Headers();
+		public Dictionary<string, string> headers = new Dictionary<string, string>();
 		public Response response;
 		public Exception exception;
 		volatile bool done;
@@ -53,16 +41,6 @@ namespace HTTP
 		{
 			this.method = method;
 			this.uri = new Uri(uri);
-		}
-
-		public Request(string method, string uri, byte[] bytes) : this(method, uri)
-		{
-			this.bytes = bytes;
-		}
-
-		public bool isDone
-		{
-			get { return done; }
 		}
 
 		/// <summary>Starts the request; the returned enumerator yields null each frame until it is done.</summary>
@@ -104,10 +82,6 @@ namespace HTTP
 						foreach (string c in setCookies)
 							jar.SetCookies(uri, c);
 					}
-					foreach (var h in res.Headers)
-						r.headers[h.Key] = string.Join(", ", h.Value);
-					foreach (var h in res.Content.Headers)
-						r.headers[h.Key] = string.Join(", ", h.Value);
 					response = r;
 				}
 			}

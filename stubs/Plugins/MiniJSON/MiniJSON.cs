@@ -179,7 +179,7 @@ namespace MiniJSON
 			if (value == null) {
 				sb.Append("null");
 			}
-			else if (value is string || value is char) {
+			else if (value is string) {
 				WriteString(sb, value.ToString());
 			}
 			else if (value is bool) {
@@ -209,17 +209,8 @@ namespace MiniJSON
 				}
 				sb.Append(']');
 			}
-			else if (value is Enum) {
-				sb.Append(Convert.ToInt64(value, CultureInfo.InvariantCulture));
-			}
-			else if (value is float) {
-				sb.Append(((float)value).ToString("R", CultureInfo.InvariantCulture));
-			}
-			else if (value is double || value is decimal) {
-				sb.Append(Convert.ToDouble(value, CultureInfo.InvariantCulture).ToString("R", CultureInfo.InvariantCulture));
-			}
-			else if (value is int || value is uint || value is long || value is ulong || value is short || value is ushort || value is byte || value is sbyte) {
-				sb.Append(Convert.ToString(value, CultureInfo.InvariantCulture));
+			else if (value is IFormattable) {
+				sb.Append(((IFormattable)value).ToString(null, CultureInfo.InvariantCulture));
 			}
 			else {
 				WriteString(sb, value.ToString());

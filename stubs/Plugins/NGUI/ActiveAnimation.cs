@@ -5,19 +5,15 @@ using UnityEngine;
 
 public class ActiveAnimation : MonoBehaviour
 {
-	public static ActiveAnimation current;
-
 	public List<EventDelegate> onFinished = new List<EventDelegate>();
 	public GameObject eventReceiver;
 	public string callWhenFinished;
 
 	Animation mAnim;
 	string mClip;
-	Direction mLastDirection = Direction.Toggle;
-	Direction mDisableDirection = Direction.Toggle;
+	Direction mLastDirection;
+	Direction mDisableDirection;
 	bool mNotify;
-
-	public bool isPlaying { get { return mAnim != null && (string.IsNullOrEmpty(mClip) ? mAnim.isPlaying : mAnim.IsPlaying(mClip)); } }
 
 	// Returns null when there is no animation, or when its object is inactive and may not be enabled.
 	public static ActiveAnimation Play(Animation anim, string clipName, Direction playDirection,
@@ -39,7 +35,6 @@ public class ActiveAnimation : MonoBehaviour
 
 	void Play(string clipName, Direction dir)
 	{
-		if (dir == Direction.Toggle) dir = mLastDirection != Direction.Forward ? Direction.Forward : Direction.Reverse;
 		mClip = clipName;
 		enabled = true;
 		if (string.IsNullOrEmpty(clipName)) { if (!mAnim.isPlaying) mAnim.Play(); }
@@ -61,23 +56,19 @@ public class ActiveAnimation : MonoBehaviour
 		if (mAnim == null) return;
 		foreach (AnimationState state in mAnim)
 		{
-			if (mLastDirection == Direction.Forward) state.time = state.length;
-			else if (mLastDirection == Direction.Reverse) state.time = 0f;
+			state.time = mLastDirection == Direction.Forward ? state.length : 0f;
 		}
 	}
 
 	void Update()
 	{
-		if (mAnim == null || isPlaying) return;
+		if (mAnim == null || (string.IsNullOrEmpty(mClip) ? mAnim.isPlaying : mAnim.IsPlaying(mClip))) return;
 		enabled = false;
 		if (!mNotify) return;
 		mNotify = false;
-		ActiveAnimation old = current;
-		current = this;
 		EventDelegate.Execute(onFinished);
 		if (eventReceiver != null && !string.IsNullOrEmpty(callWhenFinished))
 			eventReceiver.SendMessage(callWhenFinished, SendMessageOptions.DontRequireReceiver);
-		current = old;
-		if (mDisableDirection != Direction.Toggle && mLastDirection == mDisableDirection) NGUITools.SetActive(gameObject, false);
+		if (mLastDirection == mDisableDirection) NGUITools.SetActive(gameObject, false);
 	}
 }

@@ -48,37 +48,19 @@ public static class Localization
 		PlayerPrefs.SetString("Language", mLanguage);
 	}
 
-	public static bool LoadCSV(TextAsset asset, bool merge = false)
+	public static bool LoadCSV(TextAsset asset)
 	{
 		if (asset == null) return false;
 		List<List<string>> rows = ReadCSV(asset.text);
 		if (rows.Count == 0 || rows[0].Count < 2) return false;
-		string[] header = rows[0].GetRange(1, rows[0].Count - 1).ToArray();
-		int[] column = new int[header.Length];
-		if (!merge || mLanguages.Length == 0)
-		{
-			mDictionary.Clear();
-			mLanguages = header;
-			for (int i = 0; i < column.Length; i++) column[i] = i;
-		}
-		else
-		{
-			var langs = new List<string>(mLanguages);
-			for (int i = 0; i < header.Length; i++)
-			{
-				column[i] = langs.IndexOf(header[i]);
-				if (column[i] < 0) { column[i] = langs.Count; langs.Add(header[i]); }
-			}
-			mLanguages = langs.ToArray();
-		}
+		mDictionary.Clear();
+		mLanguages = rows[0].GetRange(1, rows[0].Count - 1).ToArray();
 		for (int r = 1; r < rows.Count; r++)
 		{
 			List<string> row = rows[r];
 			if (row.Count < 2 || string.IsNullOrEmpty(row[0])) continue;
-			string[] old;
 			string[] vals = new string[mLanguages.Length];
-			if (merge && mDictionary.TryGetValue(row[0], out old)) Array.Copy(old, vals, Math.Min(old.Length, vals.Length));
-			for (int i = 0; i < header.Length && i + 1 < row.Count; i++) vals[column[i]] = row[i + 1];
+			for (int i = 0; i < vals.Length && i + 1 < row.Count; i++) vals[i] = row[i + 1];
 			mDictionary[row[0]] = vals;
 		}
 		if (string.IsNullOrEmpty(mLanguage)) mLanguage = PlayerPrefs.GetString("Language", mLanguages[0]);

@@ -151,8 +151,6 @@ public static class NGUITools
 		}
 	}
 
-	public static void MarkParentAsChanged(GameObject go)
-	{
-		foreach (UIWidget w in go.GetComponentsInChildren<UIWidget>()) w.MarkAsChanged();
-	}
+	// Nothing is drawn, so there is nothing to redraw.
+	public static void MarkParentAsChanged(GameObject go) { }
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UICamera : MonoBehaviour
 {
-	public enum ControlScheme { Mouse, Touch, Controller }
+	public enum ControlScheme { Mouse, Controller }
 
 	public class MouseOrTouch
 	{
@@ -27,15 +27,10 @@ public class UICamera : MonoBehaviour
 	public static MouseOrTouch currentTouch;
 	public static Camera currentCamera;
 	public static Vector3 lastWorldPosition;
-	public static Vector2 lastTouchPosition;
 	public static GameObject hoveredObject;
 
-	public int eventReceiverMask = -1;
-	public bool useMouse = true;
-	public bool useTouch = true;
-	public float mouseDragThreshold = 4f, mouseClickThreshold = 10f, touchDragThreshold = 40f, touchClickThreshold = 40f;
-	public float rangeDistance = -1f;
-	public string scrollAxisName = "Mouse ScrollWheel";
+	// Drag and click thresholds in pixels.
+	const float mouseDragThreshold = 4f, mouseClickThreshold = 10f, touchDragThreshold = 40f, touchClickThreshold = 40f;
 
 	static GameObject mSelected, mHover;
 	static readonly MouseOrTouch[] mMouse = { new MouseOrTouch(), new MouseOrTouch(), new MouseOrTouch() };
@@ -82,9 +77,9 @@ public class UICamera : MonoBehaviour
 	{
 		list.RemoveAll(c => c == null);
 		if (list.Count == 0 || list[0] != this) return;
-		if (useTouch) ProcessTouches();
-		if (useMouse && Input.touchCount == 0) ProcessMouse();
-		float scroll = Input.GetAxis(scrollAxisName);
+		ProcessTouches();
+		if (Input.touchCount == 0) ProcessMouse();
+		float scroll = Input.GetAxis("Mouse ScrollWheel");
 		if (scroll != 0f)
 		{
 			if (onScroll != null) onScroll(hoveredObject, scroll);
@@ -101,9 +96,8 @@ public class UICamera : MonoBehaviour
 			if (cam == null) continue;
 			Vector3 vp = cam.ScreenToViewportPoint(pos);
 			if (vp.x < 0f || vp.x > 1f || vp.y < 0f || vp.y > 1f) continue;
-			float dist = uc.rangeDistance > 0f ? uc.rangeDistance : cam.farClipPlane - cam.nearClipPlane;
 			RaycastHit hit;
-			if (Physics.Raycast(cam.ScreenPointToRay(pos), out hit, dist, cam.cullingMask & uc.eventReceiverMask))
+			if (Physics.Raycast(cam.ScreenPointToRay(pos), out hit, cam.farClipPlane - cam.nearClipPlane, cam.cullingMask))
 			{
 				currentCamera = cam;
 				lastWorldPosition = hit.point;
@@ -119,7 +113,6 @@ public class UICamera : MonoBehaviour
 	void ProcessMouse()
 	{
 		Vector2 pos = Input.mousePosition;
-		lastTouchPosition = pos;
 		MouseOrTouch m0 = mMouse[0];
 		Vector2 delta = pos - m0.pos;
 		bool isPressed = false, justPressed = false;
@@ -127,7 +120,7 @@ public class UICamera : MonoBehaviour
 		{
 			mMouse[i].pos = pos;
 			mMouse[i].delta = delta;
-			if (Input.GetMouseButtonDown(i)) { justPressed = isPressed = true; currentScheme = ControlScheme.Mouse; }
+			if (Input.GetMouseButtonDown(i)) justPressed = isPressed = true;
 			else if (Input.GetMouseButton(i)) isPressed = true;
 		}
 		Raycast(pos);
@@ -164,7 +157,6 @@ public class UICamera : MonoBehaviour
 				if (unpressed) continue;
 				mTouches[id] = t = new MouseOrTouch();
 			}
-			currentScheme = ControlScheme.Touch;
 			currentTouchID = id;
 			currentTouch = t;
 			bool pressed = t.touchBegan;
@@ -174,7 +166,6 @@ public class UICamera : MonoBehaviour
 			Raycast(t.pos);
 			t.last = t.current;
 			t.current = hoveredObject;
-			lastTouchPosition = t.pos;
 			if (pressed) t.pressedCam = currentCamera;
 			else if (t.pressed != null) currentCamera = t.pressedCam;
 			ProcessTouch(pressed, unpressed, touchDragThreshold, touchClickThreshold);

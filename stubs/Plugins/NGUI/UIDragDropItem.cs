@@ -39,20 +39,8 @@ public class UIDragDropItem : MonoBehaviour
 		OnDragDropMove(delta);
 	}
 
-	// Lifts the item out of its grid or table: its collider is disabled so that the drop sees what lies beneath.
-	protected virtual void OnDragDropStart()
-	{
-		mTouchID = UICamera.currentTouchID;
-		mParent = mTrans.parent;
-		mRoot = NGUITools.FindInParents<UIRoot>(mParent);
-		mGrid = NGUITools.FindInParents<UIGrid>(mParent);
-		mTable = NGUITools.FindInParents<UITable>(mParent);
-		if (mCollider != null) mCollider.enabled = false;
-		NGUITools.MarkParentAsChanged(gameObject);
-		if (mGrid != null) mGrid.repositionNow = true;
-		if (mTable != null) mTable.repositionNow = true;
-		NGUITools.BringForward(gameObject);
-	}
+	// The game's item (ShipDragDropItem) overrides the start and the release.
+	protected virtual void OnDragDropStart() { }
 
 	// Screen pixels map one to one onto the item's local space.
 	protected virtual void OnDragDropMove(Vector3 delta)
@@ -60,12 +48,5 @@ public class UIDragDropItem : MonoBehaviour
 		mTrans.localPosition += delta;
 	}
 
-	// Puts the item back where its grid or table lays it out.
-	protected virtual void OnDragDropRelease(GameObject surface)
-	{
-		mTouchID = int.MinValue;
-		if (mCollider != null) mCollider.enabled = true;
-		if (mGrid != null) mGrid.repositionNow = true;
-		if (mTable != null) mTable.repositionNow = true;
-	}
+	protected virtual void OnDragDropRelease(GameObject surface) { }
 }

@@ -45,14 +45,10 @@ public class UIPanel : UIRect
 		return a.GetInstanceID() < b.GetInstanceID() ? -1 : 1;
 	}
 
-	// The panel on the object or its parents; when missing and asked to, one is added to the top object.
+	// The panel on the object or its parents (a missing one is never added here).
 	public static UIPanel Find(Transform trans, bool createIfMissing, int layer)
 	{
-		UIPanel panel = NGUITools.FindInParents<UIPanel>(trans);
-		if (panel != null || !createIfMissing || trans == null) return panel;
-		GameObject root = trans.root.gameObject;
-		if (layer >= 0) root.layer = layer;
-		return root.AddComponent<UIPanel>();
+		return NGUITools.FindInParents<UIPanel>(trans);
 	}
 }
 
@@ -100,9 +96,7 @@ public class SpringPanel : MonoBehaviour
 // Springs the scroll view so that the child nearest the panel's centre sits at the centre, then calls onFinished.
 public class UICenterOnChild : MonoBehaviour
 {
-	public float springStrength = 8f;
 	public SpringPanel.OnFinished onFinished;
-	public GameObject centeredObject;
 
 	void Start() { Recenter(); }
 
@@ -121,10 +115,9 @@ public class UICenterOnChild : MonoBehaviour
 			if (d < min) { min = d; closest = t; }
 		}
 		if (closest == null) return;
-		centeredObject = closest.gameObject;
 		Transform pt = sv.panel.transform;
 		Vector3 offset = pt.InverseTransformPoint(closest.position) - pt.InverseTransformPoint(center);
 		offset.z = 0f;
-		SpringPanel.Begin(pt.gameObject, pt.localPosition - offset, springStrength).onFinished = onFinished;
+		SpringPanel.Begin(pt.gameObject, pt.localPosition - offset, 8f).onFinished = onFinished;
 	}
 }

@@ -1,53 +1,15 @@
-// Stand-in for NGUI 3.7 (UIButton(Color), UIProgressBar, UISlider, UIInput, UIPopupList, UIGrid, UITable): controls keep values.
+// Stand-in for NGUI 3.7 (UIButton, UIProgressBar, UISlider, UIInput, UIPopupList, UIGrid, UITable): controls keep values.
 using System.Collections.Generic;
 using UnityEngine;
 
-public abstract class UIWidgetContainer : MonoBehaviour { }
-
-// Tints the target widget: default colour, hover, pressed or disabled.
-public class UIButtonColor : UIWidgetContainer
+// Enabled while its collider is (or, without one, while the component is). Nothing is drawn, so the
+// colours are only kept.
+public class UIButton : MonoBehaviour
 {
-	public enum State { Normal, Hover, Pressed, Disabled }
-
-	public GameObject tweenTarget;
-	public Color hover = new Color(225f / 255f, 200f / 255f, 150f / 255f, 1f);
+	public Color defaultColor = Color.white;
 	public Color pressed = new Color(183f / 255f, 163f / 255f, 123f / 255f, 1f);
-	public Color disabledColor = Color.grey;
 
-	protected Color mDefaultColor;
-	protected bool mInitDone;
-	protected UIWidget mWidget;
-	protected State mState = State.Normal;
-
-	public Color defaultColor { get { Init(); return mDefaultColor; } set { Init(); mDefaultColor = value; SetState(mState); } }
-	public State state { get { return mState; } set { SetState(value); } }
-	public virtual bool isEnabled { get { return enabled; } set { enabled = value; } }
-
-	protected void Init()
-	{
-		if (mInitDone) return;
-		mInitDone = true;
-		if (tweenTarget == null) tweenTarget = gameObject;
-		mWidget = tweenTarget.GetComponent<UIWidget>();
-		mDefaultColor = mWidget != null ? mWidget.color : Color.white;
-	}
-
-	public void SetState(State s)
-	{
-		Init();
-		mState = s;
-		if (mWidget != null)
-			mWidget.color = s == State.Hover ? hover : s == State.Pressed ? pressed : s == State.Disabled ? disabledColor : mDefaultColor;
-	}
-
-	protected virtual void OnHover(bool isOver) { if (isEnabled) SetState(isOver ? State.Hover : State.Normal); }
-	protected virtual void OnPress(bool isPressed) { if (isEnabled) SetState(isPressed ? State.Pressed : State.Normal); }
-}
-
-// Enabled while its collider is (or, without one, while the component is).
-public class UIButton : UIButtonColor
-{
-	public override bool isEnabled
+	public bool isEnabled
 	{
 		get
 		{
@@ -60,12 +22,11 @@ public class UIButton : UIButtonColor
 			Collider c = GetComponent<Collider>();
 			if (c != null) c.enabled = value;
 			else enabled = value;
-			SetState(value ? State.Normal : State.Disabled);
 		}
 	}
 }
 
-public class UIProgressBar : UIWidgetContainer
+public class UIProgressBar : MonoBehaviour
 {
 	public static UIProgressBar current;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
@@ -92,21 +53,17 @@ public class UISlider : UIProgressBar { }
 
 public class UIInput : MonoBehaviour
 {
-	public UILabel label;
 	protected string mValue = "";
-	public string value { get { return mValue; } set { mValue = value ?? ""; if (label != null) label.text = mValue; } }
+	public string value { get { return mValue; } set { mValue = value ?? ""; } }
 }
 
-public class UIPopupList : UIWidgetContainer
+public class UIPopupList : MonoBehaviour
 {
 	public static UIPopupList current;
-	public List<string> items = new List<string>();
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	public GameObject eventReceiver;
-	public string functionName = "OnSelectionChange";
 	protected string mSelectedItem;
 
-	// Selecting runs onChange (or, without callbacks, messages eventReceiver) with `current` set to this list.
+	// Selecting runs onChange with `current` set to this list.
 	public string value
 	{
 		get { return mSelectedItem; }
@@ -116,24 +73,20 @@ public class UIPopupList : UIWidgetContainer
 			if (value == null || current == this) return;
 			UIPopupList old = current;
 			current = this;
-			if (onChange.Count > 0) EventDelegate.Execute(onChange);
-			else if (eventReceiver != null && !string.IsNullOrEmpty(functionName))
-				eventReceiver.SendMessage(functionName, value, SendMessageOptions.DontRequireReceiver);
+			EventDelegate.Execute(onChange);
 			current = old;
 		}
 	}
 }
 
-// Lays the children out in cells, row by row (Horizontal) or column by column (Vertical), maxPerLine to a line.
-public class UIGrid : UIWidgetContainer
+// Lays the children out in cells, in one row.
+public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement { Horizontal, Vertical }
+	public enum Arrangement { Horizontal }
 
 	public Arrangement arrangement = Arrangement.Horizontal;
-	public int maxPerLine = 0;
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
-	public bool sorted = false;
 	public bool hideInactive = true;
 	protected bool mReposition;
 
@@ -147,29 +100,21 @@ public class UIGrid : UIWidgetContainer
 		var list = new List<Transform>();
 		foreach (Transform t in transform)
 			if (!hideInactive || t.gameObject.activeInHierarchy) list.Add(t);
-		if (sorted) list.Sort((a, b) => string.CompareOrdinal(a.name, b.name));
 		return list;
 	}
 
 	public virtual void Reposition()
 	{
 		mReposition = false;
-		int x = 0, y = 0;
+		int x = 0;
 		foreach (Transform t in GetChildList())
-		{
-			float z = t.localPosition.z;
-			t.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, z) : new Vector3(cellWidth * y, -cellHeight * x, z);
-			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
-		}
+			t.localPosition = new Vector3(cellWidth * x++, 0f, t.localPosition.z);
 	}
 }
 
-// Stacks the children top to bottom by their widgets' heights.
-public class UITable : UIWidgetContainer
+// Stacks the active children top to bottom by their widgets' heights.
+public class UITable : MonoBehaviour
 {
-	public Vector2 padding = Vector2.zero;
-	public bool hideInactive = true;
 	protected bool mReposition;
 
 	public bool repositionNow { set { if (value) { mReposition = true; enabled = true; } } }
@@ -183,10 +128,10 @@ public class UITable : UIWidgetContainer
 		float y = 0f;
 		foreach (Transform t in transform)
 		{
-			if (hideInactive && !t.gameObject.activeInHierarchy) continue;
+			if (!t.gameObject.activeInHierarchy) continue;
 			UIWidget w = t.GetComponent<UIWidget>();
-			t.localPosition = new Vector3(padding.x, y - padding.y, t.localPosition.z);
-			y -= (w != null ? w.height : 0f) + padding.y * 2f;
+			t.localPosition = new Vector3(0f, y, t.localPosition.z);
+			y -= w != null ? w.height : 0f;
 		}
 	}
 }

@@ -4,17 +4,14 @@ using UnityEngine;
 public class SU_CameraFollow : MonoBehaviour
 {
     public Transform target;
-    public float distance = 10f;
-    public float height = 5f;
-    // How fast the camera closes in on its place; 0 or less snaps.
-    public float damping = 3f;
 
+    // 10 behind and 5 above the target, closing in at a damping of 3 a second.
     void LateUpdate()
     {
         if (target == null)
             return;
-        Vector3 wanted = target.position - target.forward * distance + Vector3.up * height;
-        transform.position = damping > 0f ? Vector3.Lerp(transform.position, wanted, Mathf.Min(1f, damping * Time.deltaTime)) : wanted;
+        Vector3 wanted = target.position - target.forward * 10f + Vector3.up * 5f;
+        transform.position = Vector3.Lerp(transform.position, wanted, Mathf.Min(1f, 3f * Time.deltaTime));
         transform.LookAt(target);
     }
 }

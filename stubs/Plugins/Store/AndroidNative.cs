@@ -65,11 +65,10 @@ public class BillingResult
     public const int OK = 0;
     public const int ITEM_NOT_OWNED = 8;
 
-    public BillingResult(int response, string message, GooglePurchaseTemplate purchase = null)
+    public BillingResult(int response, string message)
     {
         this.response = response;
         this.message = message;
-        this.purchase = purchase;
     }
 
     public int response { get; private set; }

@@ -4,24 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnionAssets.FLE;
 
-public class ISN_Singleton<T> : EventDispatcher where T : MonoBehaviour
-{
-    private static T mInstance;
-
-    public static T instance
-    {
-        get
-        {
-            if (mInstance == null)
-            {
-                GameObject go = new GameObject(typeof(T).Name);
-                DontDestroyOnLoad(go);
-                mInstance = go.AddComponent<T>();
-            }
-            return mInstance;
-        }
-    }
-}
+public class ISN_Singleton<T> : SA_Singleton<T> where T : MonoBehaviour { }
 
 public enum InAppPurchaseState { Purchased, Restored, Deferred, Failed }
 

@@ -5,23 +5,14 @@ using UnityEngine;
 namespace UnionAssets.FLE
 {
     public delegate void DataEventHandlerFunction(CEvent e);
-    public delegate void EventHandlerFunction();
 
     public class CEvent
     {
-        public CEvent(string name, object data) { this.name = name; this.data = data; }
-        public string name { get; private set; }
+        public CEvent(object data) { this.data = data; }
         public object data { get; private set; }
     }
 
-    public interface IDispatcher
-    {
-        void addEventListener(string eventName, DataEventHandlerFunction handler);
-        void removeEventListener(string eventName, DataEventHandlerFunction handler);
-        void dispatch(string eventName, object data);
-    }
-
-    public class EventDispatcherBase : IDispatcher
+    public class EventDispatcherBase
     {
         private Dictionary<string, List<DataEventHandlerFunction>> mListeners = new Dictionary<string, List<DataEventHandlerFunction>>();
 
@@ -47,13 +38,13 @@ namespace UnionAssets.FLE
             List<DataEventHandlerFunction> list;
             if (!mListeners.TryGetValue(eventName, out list))
                 return;
-            CEvent e = new CEvent(eventName, data);
+            CEvent e = new CEvent(data);
             foreach (DataEventHandlerFunction handler in list.ToArray())
                 handler(e);
         }
     }
 
-    public class EventDispatcher : MonoBehaviour, IDispatcher
+    public class EventDispatcher : MonoBehaviour
     {
         private EventDispatcherBase mBase = new EventDispatcherBase();
 
