@@ -67,9 +67,7 @@ public class BaseAPICall {
 
 	// Calls back (null, act, pendingKey, body) on a 200 reply, else (error text, act, pendingKey, null).
 	private IEnumerator Send(HTTP.Request req, string act, string pendingKey, Action<string, string, string, string> callback) {
-		if (!string.IsNullOrEmpty(ClientVersion)) {
-			req.headers.Add("Client-Version", ClientVersion);
-		}
+		req.headers.Add("Client-Version", ClientVersion);
 		yield return req.Send();
 
 		string err = null;
@@ -97,7 +95,7 @@ public class BaseAPICall {
 	/// </summary>
 	public IEnumerator WebSocketConnect(string uri, string channel, Func<string> queryBuilder, MonoBehaviour owner) {
 		WebSocketDisconnect();
-		string httpUri = AddQuery(MakeURI(uri, channel, null), queryBuilder != null ? queryBuilder() : null);
+		string httpUri = AddQuery(MakeURI(uri, channel, null), queryBuilder());
 		Uri wsUri = new Uri("ws" + httpUri.Substring(4));
 		ClientWebSocket socket = new ClientWebSocket();
 		mSocket = socket;

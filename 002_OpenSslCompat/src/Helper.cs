@@ -24,13 +24,12 @@ public class Helper
 	/// </summary>
 	public static string GetRemainTimeStr(long seconds, int maxNum)
 	{
-		if (seconds < 0) seconds = 0;
 		long[] values = { seconds / 86400, seconds / 3600 % 24, seconds / 60 % 60, seconds % 60 };
 		string[] units = { "d", "h", "m", "s" };
 		int i = 0;
 		while (i < 3 && values[i] == 0) i++;
 		string text = string.Empty;
-		for (int n = 0; i < 4 && n < Math.Max(maxNum, 1); i++, n++) {
+		for (int n = 0; i < 4 && n < maxNum; i++, n++) {
 			text += (text.Length > 0 ? " " : string.Empty) + values[i] + units[i];
 		}
 		return text;

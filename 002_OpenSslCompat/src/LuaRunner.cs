@@ -11,8 +11,8 @@ using UniLua;
 /// </summary>
 public class LuaRunner : MonoBehaviour
 {
-	public const string EVENT_HANDLER = "OnEvent";
-	public const string ARROW_LIB_NAME = "Arrow.cs";
+	const string EVENT_HANDLER = "OnEvent";
+	const string ARROW_LIB_NAME = "Arrow.cs";
 
 	public string LuaScriptFile = null;
 

@@ -8,22 +8,6 @@ using UniLua;
 /// </summary>
 public class PushToLua
 {
-	public static void Push(ILuaState lua, string value)
-	{
-		if (value == null) lua.PushNil();
-		else lua.PushString(value);
-	}
-
-	public static void Push(ILuaState lua, float value)
-	{
-		lua.PushNumber(value);
-	}
-
-	public static void Push(ILuaState lua, double value)
-	{
-		lua.PushNumber(value);
-	}
-
 	public static void Push(ILuaState lua, object value)
 	{
 		if (value == null) {

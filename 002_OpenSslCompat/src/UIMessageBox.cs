@@ -61,7 +61,7 @@ public class UIMessageBox
 			// Hidden at once, so a box the callback shows is the only one GameObject.Find sees.
 			box.SetActive(false);
 			Object.Destroy(box);
-			if (callback != null) callback(response, isCancel, value);
+			callback(response, isCancel, value);
 		};
 	}
 }

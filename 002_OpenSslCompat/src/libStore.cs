@@ -23,7 +23,8 @@ public class libStore
 		return 1;
 	}
 
-	public static void LoadStore()
+	// void LoadStore()
+	public static int LoadStore(ILuaState lua)
 	{
 		// A rebuilt store replaces the China store of an earlier load.
 		mChinaStore = null;
@@ -36,6 +37,7 @@ public class libStore
 		} else {
 			LoadOtherStore();
 		}
+		return 0;
 	}
 
 	// Also the fallback when Google billing cannot be set up.
@@ -49,12 +51,6 @@ public class libStore
 	{
 		LuaRunner.Assert(lua, lua.GetTop() >= 2, "void AddProduct(string itunesID, string googleID) Request 2 param.");
 		ChinaStore.addProduct(lua.ToString(1), lua.ToString(2));
-		return 0;
-	}
-
-	public static int LoadStore(ILuaState lua)
-	{
-		LoadStore();
 		return 0;
 	}
 

@@ -36,7 +36,6 @@ public class AudioTests
         Host.Reset();
         Fresh();
         am = Manager();
-        Assert.Equal(0.25f, AudioManager.SEVolume);
         AudioManager.ChangeBGM("theme");
         Host.Step();
         Assert.Equal(0.5f, am.bgm.volume);

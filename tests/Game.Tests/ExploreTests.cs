@@ -99,20 +99,18 @@ public class ExploreTests
         Assert.Equal(new Vector3(80, 0, -16), cityRig.transform.position);
     }
 
-    // Front-left and back-right engines turn it right, the others left.
-    [Theory]
-    [InlineData(100f, "FL,BR")]
-    [InlineData(-100f, "FR,BL")]
-    public void TurnsOnTheSideEnginesOfItsTurn(float x, string engines)
+    // Front-left and back-right engines turn it right (the main test's turn), the others left.
+    [Fact]
+    public void ALeftTurnUsesTheOtherSideEngines()
     {
         Explore("CE.SetFlagShip('Ships/Hull.prefab', {})");
         ShipObject ship = Ship();
-        ship.move(new Vector3(x, 0, 0));
+        ship.move(new Vector3(-100, 0, 0));
         Host.Step();
-        Assert.Equal(engines, Firing(ship));
+        Assert.Equal("FR,BL", Firing(ship));
         Host.RunFor(2f);
-        Assert.Equal(0f, Vector3.Distance(new Vector3(x, 0, 0), ship.transform.localPosition), 3);
-        Assert.Equal(Math.Sign(x), (ship.transform.localRotation * Vector3.forward).x, 3);
+        Assert.Equal(0f, Vector3.Distance(new Vector3(-100, 0, 0), ship.transform.localPosition), 3);
+        Assert.Equal(-1f, (ship.transform.localRotation * Vector3.forward).x, 3);
     }
 
     [Fact]

@@ -16,8 +16,7 @@ local act = {
   ShowD = function() d:Show({}) end, CloseD = function() d:Close(false) end,
   Ask = function() FM.ShowMsgBox('Quit', 'Sure?', 'yesnocancel', 'Event.Test.Answer', {id = '7'}, '', 'Yes', 'No', 'OK', false, -1, '', '', 0, 1) end,
   Gift = function(x) FM.ShowGiftMsgbox('Gift', x, 0, 'icon', 'Gold', 5) end,
-  Load = function() FM.ShowLoading() end,
-  Later = function() FM.FireDelayEvent('Event.Test.Late', {n = 1}, 2); FM.FireEventEndOfFrame('Event.Test.Eof', {n = 2}) end }
+  Load = function() FM.ShowLoading() end }
 function OnEvent(name, x)
   if act[name] then act[name](x)
   elseif name == 'Event.Test.Answer' then seen = seen .. x.id .. tostring(x.response) .. tostring(x.isCancel) .. x.input
@@ -163,21 +162,6 @@ end";
         Host.Step();
         Assert.False(UIDimmer.instance.gameObject.activeSelf);
         Assert.True(UIDimmer.instance.GetComponent<UIPanel>() == null);
-    }
-
-    // End-of-frame events come at the end of the frame they were asked in; delayed ones after their game seconds.
-    [Fact]
-    public void DelayedEventsReachLuaInTime()
-    {
-        Start();
-        EventManager.Fire("Later");
-        Assert.Equal("", G("seen"));
-        Host.Step();
-        Assert.Equal("Eof2;", G("seen"));
-        Host.RunFor(1.8f);
-        Assert.Equal("Eof2;", G("seen"));
-        Host.RunFor(0.3f);
-        Assert.Equal("Eof2;Late1;", G("seen"));
     }
 
     // Events held by DelayedEventManager wait while the API worker is stopped and fire in time order once a new

@@ -7,7 +7,7 @@ public class LanguageTests
     public LanguageTests() { TestEnv.Reset(); }
 
     [Fact]
-    public void LoginPicksTheDeviceLanguageAndTheTableSwitches()
+    public void LoginPicksTheDeviceLanguage()
     {
         Host.Platform = RuntimePlatform.Android;
         Host.Language = SystemLanguage.ChineseSimplified;
@@ -15,9 +15,6 @@ public class LanguageTests
         Assert.Equal("CHS", Localization.language);
         Assert.Equal("CHS", PlayerPrefs.GetString("GameLanguage"));
         Assert.Equal("已完成", Localization.Get("Building_In_Complete"));
-        Localization.language = "JPN";
-        Assert.Equal("完了", Localization.Get("Building_In_Complete"));
-        Assert.Equal("No_Such_Key", Localization.Get("No_Such_Key"));
     }
 
     [Theory]

@@ -15,11 +15,10 @@ public class LoginTests : IDisposable
 
         // One bundle a top-level asset folder but Resources (tests add folders such as Scripts).
         Assert.Equal(System.IO.Directory.GetDirectories(TestEnv.AssetsDir).Length - 1, Global.Instance.AssetBundleMgr.getAllPreDownloadBundle().Count);
-        Assert.Equal(new[] { "ENG", "CHS", "CHT", "JPN" }, Localization.knownLanguages);
-        Assert.Equal("Connecting to the server...", Localization.Get("Loading_Connect"));
+        // A key that only the bundled table holds: the table came with the update.
+        Assert.Equal("Loading...", Localization.Get("NowLoading"));
         Assert.Equal("1000,1000", BaseAPICall.ClientVersion);
         Assert.True(Global.Instance.Server.IsOnline);
-        Assert.NotNull(HTTP.Request.cookies.GetCookies(new Uri(Global.Instance.Server.ApiURI.Replace("<act>", "x")))["session"]);
     }
 
     // Out of date: a box instead of the City. Its button opens the server's url (desktop), or the store

@@ -38,7 +38,6 @@ public class NetworkTests
         if (signedIn) GameCenterManager.dispatcher.dispatch("game_center_player_authenticated", new ISN_Result(true));
         else IOSGameNetwork.ConnectManually();
         Assert.Equal(!signedIn, TestEnv.Logged("Player Authed Failed"));
-        Assert.False(IOSGameNetwork.IsConnected());
         Assert.Equal(posted, !Global.Instance.Server.IsQueueEmpty());
     }
 

@@ -93,10 +93,10 @@ public static class TestEnv
     }
 
     // Starts the game as the player does and runs it until the scene loads (the City scene after a login).
-    public static void Start(string untilScene = "City")
+    public static void Start()
     {
         Application.LoadLevel("Login");
-        Assert.True(Host.RunUntil(() => Host.LoadedScene == untilScene, 20f), "scene " + untilScene + " not loaded; log:\n" + string.Join("\n", Logs));
+        Assert.True(Host.RunUntil(() => Host.LoadedScene == "City", 20f), "City not loaded; log:\n" + string.Join("\n", Logs));
     }
 
     public static bool Logged(string part)

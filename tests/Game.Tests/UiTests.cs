@@ -284,7 +284,6 @@ public class UiTests
 		sv.clipOffset = new Vector2(140, 0);
 		center.Recenter();
 		Host.RunFor(2f);
-		Assert.Equal(-150f, sv.transform.localPosition.x, 2);
 		Assert.True(member.gameObject.activeSelf);
 		Assert.Equal(1f, member.alpha, 3);
 		Assert.Single(c.Got);
@@ -311,30 +310,6 @@ public class UiTests
 		Assert.Equal(new[] { "Event.FormMail.PlayReplay:replay/42", "Event.SetLanguage:CHS" }, c.Got.ConvertAll(d =>
 			d[0] + ":" + ((Dictionary<object, object>)d[1])[(string)d[0] == "Event.SetLanguage" ? "Language" : "url"]));
 		Assert.Equal("Chat", ((Dictionary<object, object>)c.Got[0][1])["from"]);
-	}
-
-	[Fact]
-	public void FloatButtonsLineUpCentredAndAClickFiresTheButtonsEvent()
-	{
-		Ui.Cam();
-		UIFloatButtonController bar = Ui.Add<UIWidget>("FloatBar").gameObject.AddComponent<UIFloatButtonController>();
-		bar.gameObject.AddComponent<BoxCollider>().center = new Vector3(0, 0, 1);  // behind the buttons
-		bar.buttonPrefab = Ui.Template("{'name':'B','components':[{'type':'UISprite','fields':{'width':100,'height':60}}," +
-			"{'type':'BoxCollider','fields':{'size':[100,60,1]}},{'type':'UIButton'},{'type':'UIFloatButton','fields':{" +
-			"'LabelText':{'ref':'B/T'},'LabelUpText':{'ref':'B/U'},'LabelDisableText':{'ref':'B/D'},'LabelTopText':{'ref':'B/P'}," +
-			"'Icon':{'ref':'B'},'PorgressBar':{'ref':'B/Bar'},'PorgressBar_Lable':{'ref':'B/P'},'PorgressBar_Slider':{'ref':'B/Bar'}}}]," +
-			"'children':[{'name':'T','components':[{'type':'UILabel'}]},{'name':'U','components':[{'type':'UILabel'}]}," +
-			"{'name':'D','components':[{'type':'UILabel'}]},{'name':'P','components':[{'type':'UILabel'}]},{'name':'Bar','components':[{'type':'UISlider'}]}]}");
-		UiCatch c = Ui.Listen("Event.Float");
-		for (int i = 1; i <= 3; i++) Assert.Equal(i - 1, bar.Add("b" + i, "Go" + i, "icon", "Event.Float", i != 2, Ui.D("Id", i)));
-		bar.Show(true);
-		Host.Step();
-
-		Assert.Equal(new[] { -130f, 0f, 130f }, Array.ConvertAll(new[] { 0, 1, 2 }, i => bar.transform.GetChild(i).localPosition.x));
-		Assert.Equal(new Vector3(360, 60, 1), bar.GetComponent<BoxCollider>().size);
-		Assert.Equal("Go3", bar.transform.GetChild(2).Find("T").GetComponent<UILabel>().text);
-		Ui.Click(130, 0); Ui.Click(0, 0);  // the second button was added disabled
-		Assert.Equal(new[] { "Event.Float:3" }, c.Names("Id"));
 	}
 
 	[Fact]

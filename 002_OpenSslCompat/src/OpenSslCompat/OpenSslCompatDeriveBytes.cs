@@ -14,12 +14,12 @@ public class OpenSslCompatDeriveBytes {
 	private byte[] mBlock = new byte[0];
 	private int mPos = 0;
 
-	// hashName is a name like "MD5", "SHA1" or "SHA-256".
+	// hashName is a HashAlgorithmName such as "MD5"; iterations is n, the hashes per block.
 	public OpenSslCompatDeriveBytes(byte[] password, byte[] salt, string hashName, int iterations) {
 		mPassword = password;
-		mSalt = salt ?? new byte[0];
-		mHash = new HashAlgorithmName(hashName.ToUpperInvariant().Replace("-", string.Empty));
-		mIterations = Math.Max(1, iterations);
+		mSalt = salt;
+		mHash = new HashAlgorithmName(hashName);
+		mIterations = iterations;
 	}
 
 	public byte[] GetBytes(int cb) {
