@@ -18,12 +18,7 @@ function OnEvent(name, a) got = got .. name .. '=' .. tostring(a) .. '/' .. tost
     LuaRunner StartLua()
     {
         TestEnv.Start();
-        GameObject go = new GameObject("Lua");
-        go.SetActive(false);
-        go.AddComponent<InsertGlobalLua>().luaFile = script;
-        go.SetActive(true);
-        Host.Step();
-        return Global.Instance.GetComponent<LuaRunner>();
+        return TestEnv.RunScript(script);
     }
 
     static void Do(LuaRunner lua, string code) { Assert.Equal(ThreadStatus.LUA_OK, lua.Lua.L_DoString(code)); }

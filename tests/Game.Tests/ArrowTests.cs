@@ -34,7 +34,7 @@ end");
         arrow.Label = label = Child(Child(go, "Box"), "Label").AddComponent<UILabel>();
         arrow.uiCamera = cam;
         go.SetActive(true);
-        LuaTests.Run(file);
+        TestEnv.RunScript(file);
     }
 
     static GameObject Child(GameObject parent, string name)

@@ -65,14 +65,10 @@ public class CityTests
         fx.effect_research = new GameObject("Research");
         fx.effect_research.AddComponent<ParticleSystem>().playOnAwake = false;
 
-        var ins = new GameObject("InsertGlobalLua");
-        ins.SetActive(false);
-        ins.AddComponent<InsertGlobalLua>().luaFile = "Scripts/city.lua";
-        ins.SetActive(true);
         TimeStamp.SetOffset(1000);
-        Host.Step();
+        LuaRunner runner = TestEnv.RunScript("Scripts/city.lua");
         Assert.False(TestEnv.Logged("LuaRunner"), string.Join("\n", TestEnv.Logs));
-        return Global.Instance.GetComponent<LuaRunner>();
+        return runner;
     }
 
     // A scaffolding whose "Top" child is h above it.

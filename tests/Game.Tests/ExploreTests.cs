@@ -46,12 +46,7 @@ public class ExploreTests
         new GameObject("Planet").AddComponent<SU_Planet>().planetRotation = new Vector3(0, 30, 0);
 
         Host.Step();
-        var ins = new GameObject("InsertGlobalLua");
-        ins.SetActive(false);
-        ins.AddComponent<InsertGlobalLua>().luaFile = "Scripts/explore.lua";
-        ins.SetActive(true);
-        Host.Step();
-        return Global.Instance.GetComponent<LuaRunner>();
+        return TestEnv.RunScript("Scripts/explore.lua");
     }
 
     static void Do(LuaRunner r, string code) { Assert.Equal(UniLua.ThreadStatus.LUA_OK, r.Lua.L_DoString(code)); }

@@ -53,15 +53,13 @@ end";
         NGUITools.AddChild(root).AddComponent<FormManager>();
         hud = NGUITools.AddChild(root);
         hud.AddComponent<UIPanel>().depth = 10;
-        GameObject d = Hidden(root, "Dimmer"), l = Hidden(root, "Loading"), g = Hidden(root, "Lua");
+        GameObject d = Hidden(root, "Dimmer"), l = Hidden(root, "Loading");
         UIDimmer dimmer = d.AddComponent<UIDimmer>();
         dimmer.DimmerSprite = d.AddComponent<UISprite>();
         dimmer.ExcludePanels = new UIPanel[0];
         l.AddComponent<UILoading>().DimmerSprite = l.AddComponent<UISprite>();
-        g.AddComponent<InsertGlobalLua>().luaFile = script;
-        d.SetActive(true); l.SetActive(true); g.SetActive(true);
-        Host.Step();
-        lua = Global.Instance.GetComponent<LuaRunner>();
+        d.SetActive(true); l.SetActive(true);
+        lua = TestEnv.RunScript(script);
     }
 
     string G(string name)

@@ -8,17 +8,6 @@ public class LuaTests
 {
     public LuaTests() { TestEnv.Reset(); }
 
-    // As a scene does: an object with InsertGlobalLua puts the runner on Global; it runs the script on its Start.
-    internal static ILuaState Run(string file)
-    {
-        var go = new GameObject("LuaStarter");
-        go.SetActive(false);
-        go.AddComponent<InsertGlobalLua>().luaFile = file;
-        go.SetActive(true);
-        Host.Step();
-        return Global.Instance.GetComponent<LuaRunner>().Lua;
-    }
-
     internal static object G(ILuaState lua, string name)
     {
         lua.GetGlobal(name);
@@ -51,7 +40,7 @@ end");
         TestEnv.Start();
         new GameObject("FormManager").AddComponent<FormManager>();
         new GameObject("Lid").transform.parent = new GameObject("Box").transform;
-        var lua = Run(main);
+        var lua = TestEnv.RunScript(main).Lua;
         Assert.Equal("table,table,table,table,table,table,table,table", G(lua, "libs"));
         Assert.Equal(7.0, G(lua, "k"));
         Assert.Equal("Lid", G(lua, "box"));
@@ -86,7 +75,7 @@ ok3, e3 = pcall(fm.FireEventEndOfFrame, 'E', { [true] = 1 })
 function OnEvent(name) error('bad handler') end
 error('bad script')");
         TestEnv.Start();
-        var lua = Run(main);
+        var lua = TestEnv.RunScript(main).Lua;
         Assert.Equal(false, G(lua, "ok1"));
         Assert.Contains("Request 1 param", (string)G(lua, "e1"));
         Assert.Contains("table expected", (string)G(lua, "e2"));

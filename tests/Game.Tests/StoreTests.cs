@@ -25,12 +25,7 @@ end";
         TestEnv.Start();
         Host.Platform = platform;
         Global.Instance.UseChinaMarket = china;
-        GameObject go = new GameObject("Lua");
-        go.SetActive(false);
-        go.AddComponent<InsertGlobalLua>().luaFile = script;
-        go.SetActive(true);
-        Host.Step();
-        lua = Global.Instance.GetComponent<LuaRunner>();
+        lua = TestEnv.RunScript(script);
         EventManager.Fire("Load");
     }
 

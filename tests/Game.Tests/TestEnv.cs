@@ -99,6 +99,18 @@ public static class TestEnv
         Assert.True(Host.RunUntil(() => Host.LoadedScene == "City", 20f), "City not loaded; log:\n" + string.Join("\n", Logs));
     }
 
+    // As a scene does: an object with InsertGlobalLua puts a LuaRunner on Global, which runs the script on its
+    // Start. The object is activated only once luaFile is set, as a scene's objects are.
+    public static LuaRunner RunScript(string file)
+    {
+        var go = new GameObject("InsertGlobalLua");
+        go.SetActive(false);
+        go.AddComponent<InsertGlobalLua>().luaFile = file;
+        go.SetActive(true);
+        Host.Step();
+        return Global.Instance.GetComponent<LuaRunner>();
+    }
+
     public static bool Logged(string part)
     {
         return Logs.Exists(l => l.Contains(part));

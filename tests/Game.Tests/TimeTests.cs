@@ -12,7 +12,7 @@ public class TimeTests
         string file = TestEnv.Script("time", @"local h = require 'LuaGUIHelper.cs'
 function OnEvent(name) _G[name] = h.GetServerStamp() end");
         TestEnv.Start();
-        var lua = LuaTests.Run(file);
+        var lua = TestEnv.RunScript(file).Lua;
         TimeStamp.SetOffset(1000000);
         EventManager.Fire("Event.Test.Read");
         Assert.Equal(1000000, (double)LuaTests.G(lua, "Event.Test.Read"), 0);
@@ -36,7 +36,7 @@ gmt, unix = h.UNIXtoGMTTime(1420070400), h.GMTTimetoUNIX('Thu, 01 Jan 2015 00:00
 ok, err = pcall(h.GMTTimetoUNIX, 'yesterday')
 lng, esc = h.GetLng('Quit'), h.EscapLng('{Building_In_Complete}: {0}')");
         TestEnv.Start();
-        var lua = LuaTests.Run(file);
+        var lua = TestEnv.RunScript(file).Lua;
         Assert.Equal("1h 2m", LuaTests.G(lua, "r1"));
         Assert.Equal("1d 1h 1m", LuaTests.G(lua, "r2"));
         Assert.Equal("59s", LuaTests.G(lua, "r3"));
