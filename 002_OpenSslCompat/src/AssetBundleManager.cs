@@ -2,8 +2,8 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using System.Net.Http;
 using System.Text;
+using System.Threading;
 using UnityEngine;
 
 /// <summary>
@@ -18,8 +18,6 @@ public class AssetBundleManager {
 		public bool preDownload;
 		public List<string> assets = new List<string>();
 	}
-
-	private static HttpClient mHttp = new HttpClient();
 
 	private string mRootUrl;
 	private List<BundleInfo> mList = new List<BundleInfo>();
@@ -109,17 +107,7 @@ public class AssetBundleManager {
 		} else if (!mBundles.ContainsKey(info.file)) {
 			Download = new WWW(mRootUrl + info.file);
 			yield return Download;
-			err = Download.error;
-			if (string.IsNullOrEmpty(err)) {
-				AssetBundle bundle = Download.assetBundle;
-				if (bundle == null) {
-					err = info.file + " is not a bundle";
-				} else {
-					mBundles[info.file] = bundle;
-					Debug.Log("Bundle downloaded: " + info.file);
-				}
-			}
-			Download.Dispose();
+			err = Keep(info, Download);
 			Download = null;
 		}
 		if (!string.IsNullOrEmpty(err)) {
@@ -153,15 +141,34 @@ public class AssetBundleManager {
 		return obj as T;
 	}
 
+	// Keeps the bundle a finished download brought, then disposes the download. The error, else null.
+	private string Keep(BundleInfo info, WWW download) {
+		string err = download.error;
+		if (string.IsNullOrEmpty(err)) {
+			AssetBundle bundle = download.assetBundle;
+			if (bundle == null) {
+				err = info.file + " is not a bundle";
+			} else {
+				mBundles[info.file] = bundle;
+				Debug.Log("Bundle downloaded: " + info.file);
+			}
+		}
+		download.Dispose();
+		return err;
+	}
+
 	// Like LoadBundle, at once: a bundle not held yet is downloaded blocking. Null when it fails.
 	public T LoadBundleBlocked<T>(string path) where T : UnityEngine.Object {
 		BundleInfo info = FindBundle(path);
 		if (info != null && !mBundles.ContainsKey(info.file)) {
-			try {
-				byte[] bytes = mHttp.GetByteArrayAsync(mRootUrl + info.file).GetAwaiter().GetResult();
-				mBundles[info.file] = AssetBundle.CreateFromMemoryImmediate(bytes);
-			} catch (Exception e) {
-				Debug.LogError("LoadBundleBlocked " + path + ": " + e.Message);
+			WWW download = new WWW(mRootUrl + info.file);
+			// A WWW runs on its own; MoveNext is false once it is done.
+			while (download.MoveNext()) {
+				Thread.Sleep(1);
+			}
+			string err = Keep(info, download);
+			if (!string.IsNullOrEmpty(err)) {
+				Debug.LogError("LoadBundleBlocked " + path + ": " + err);
 				return null;
 			}
 		}

@@ -108,19 +108,20 @@ public class BattleObject {
 	private IEnumerator Move(int id, Vector3 to, float elps) {
 		Transform t = instance.transform;
 		Vector3 from = t.position;
-		for (float k = 0f; k < 1f && t && id == mMoveId; ) {
-			k = Mathf.Min(1f, k + Time.deltaTime / elps);
-			t.position = Vector3.Lerp(from, to, k);
-			yield return null;
-		}
+		return Ease(t, elps, () => id == mMoveId, k => t.position = Vector3.Lerp(from, to, k));
 	}
 
 	private IEnumerator Turn(int id, Quaternion to, float elps) {
 		Transform t = instance.transform;
 		Quaternion from = t.rotation;
-		for (float k = 0f; k < 1f && t && id == mTurnId; ) {
+		return Ease(t, elps, () => id == mTurnId, k => t.rotation = Quaternion.Slerp(from, to, k));
+	}
+
+	// Calls step once a frame with k going from 0 to 1 over elps seconds, while t lives and current holds.
+	private static IEnumerator Ease(Transform t, float elps, Func<bool> current, Action<float> step) {
+		for (float k = 0f; k < 1f && t && current(); ) {
 			k = Mathf.Min(1f, k + Time.deltaTime / elps);
-			t.rotation = Quaternion.Slerp(from, to, k);
+			step(k);
 			yield return null;
 		}
 	}

@@ -34,7 +34,8 @@ public static class DelayedEventManager {
 	}
 
 	public static void Update() {
-		if (!mFiring) {
+		// Pumped every frame: nothing to sort while nothing is held.
+		if (!mFiring || mDelayed.Count == 0) {
 			return;
 		}
 		// The events due now, in time order; one held by a handler waits for a later frame, and

@@ -325,12 +325,11 @@ namespace UniLua
 		DynValue Index(DynValue t, DynValue key)
 		{
 			for (int loop = 0; loop < 100; loop++) {
-				if (t.Type != DataType.Table)
-					throw new ScriptRuntimeException("attempt to index a " + t.Type.ToString().ToLowerInvariant() + " value");
-				DynValue v = t.Table.RawGet(key);
+				Table table = TableAt(t);
+				DynValue v = table.RawGet(key);
 				if (v != null && !v.IsNil())
 					return v;
-				Table mt = t.Table.MetaTable;
+				Table mt = table.MetaTable;
 				DynValue h = mt == null ? null : mt.RawGet("__index");
 				if (h == null || h.IsNil())
 					return DynValue.Nil;

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         [NonSerialized] readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
-        T Get<T>(string name) { object v; return parameters.TryGetValue(name, out v) && v is T ? (T)v : default(T); }
         public void SetFloat(string name, float value) { parameters[name] = value; }
     }
 }

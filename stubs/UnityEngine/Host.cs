@@ -11,6 +11,7 @@ namespace UnityEngine
     public static class Host
     {
         static string prefsFolder, resourcesFolder;
+        static readonly object logLock = new object();
 
         public static void Reset()
         {
@@ -51,7 +52,7 @@ namespace UnityEngine
         internal static void Log(LogType type, object message)
         {
             string text = message == null ? "Null" : message.ToString();
-            lock (Engine.builders)
+            lock (logLock)
             {
                 Logged?.Invoke(type, text);
                 if (LogToConsole) Console.WriteLine(type == LogType.Log ? text : "[" + type + "] " + text);
@@ -71,8 +72,8 @@ namespace UnityEngine
         public static void SetKey(KeyCode key, bool down)
         {
             if (Input.keys.Contains(key) == down) return;
-            if (down) Input.keys.Add(key); else Input.keys.Remove(key);
-            if (down) Input.keyDownFrame[key] = Time.frameCount + 1;
+            if (!down) Input.keys.Remove(key);
+            else { Input.keys.Add(key); Input.keyDownFrame[key] = Time.frameCount + 1; }
         }
         public static void ClickButton(string caption) { GUI.clicks.Add(caption); }
         public static RuntimePlatform Platform { get; set; } = RuntimePlatform.WindowsPlayer;
@@ -188,11 +189,7 @@ namespace UnityEngine
         internal static void Deactivate(GameObject go)
         {
             foreach (Component c in go.components.ToArray())
-                if (c is MonoBehaviour b && !b.destroyed)
-                {
-                    StopCoroutines(b, null);
-                    if (b.onEnabled) { b.onEnabled = false; Call(b, ONDISABLE); }
-                }
+                if (c is MonoBehaviour b && !b.destroyed) Disable(b);
             foreach (Transform t in go.transform.children.ToArray())
                 if (t.gameObject.activeSelf && !t.destroyed) Deactivate(t.gameObject);
         }
@@ -222,10 +219,16 @@ namespace UnityEngine
             else obj.destroyed = true;
         }
 
-        static void Unhook(MonoBehaviour b)
+        // Its coroutines stop, and OnDisable runs if OnEnable is in effect.
+        static void Disable(MonoBehaviour b)
         {
             StopCoroutines(b, null);
             if (b.onEnabled) { b.onEnabled = false; Call(b, ONDISABLE); }
+        }
+
+        static void Unhook(MonoBehaviour b)
+        {
+            Disable(b);
             if (b.awoken) Call(b, ONDESTROY);
         }
 

@@ -26,6 +26,9 @@ namespace MiniJSON
 			}
 		}
 
+		// The one-letter escapes, read and written: '\\' + EscapeLetters[k] stands for EscapedChars[k].
+		const string EscapeLetters = "\"\\bfnrt", EscapedChars = "\"\\\b\f\n\r\t";
+
 		public static string Serialize(object obj)
 		{
 			var sb = new StringBuilder();
@@ -141,20 +144,15 @@ namespace MiniJSON
 					if (pos >= s.Length)
 						throw new FormatException();
 					c = s[pos++];
-					switch (c) {
-					case 'b': sb.Append('\b'); break;
-					case 'f': sb.Append('\f'); break;
-					case 'n': sb.Append('\n'); break;
-					case 'r': sb.Append('\r'); break;
-					case 't': sb.Append('\t'); break;
-					case 'u':
+					if (c == 'u') {
 						if (pos + 4 > s.Length)
 							throw new FormatException();
 						sb.Append((char)int.Parse(s.Substring(pos, 4), NumberStyles.HexNumber, CultureInfo.InvariantCulture));
 						pos += 4;
-						break;
-					default: sb.Append(c); break;
+						continue;
 					}
+					int k = EscapeLetters.IndexOf(c);
+					sb.Append(k >= 0 ? EscapedChars[k] : c);
 				}
 			}
 
@@ -221,21 +219,13 @@ namespace MiniJSON
 		{
 			sb.Append('"');
 			foreach (char c in str) {
-				switch (c) {
-				case '"': sb.Append("\\\""); break;
-				case '\\': sb.Append("\\\\"); break;
-				case '\b': sb.Append("\\b"); break;
-				case '\f': sb.Append("\\f"); break;
-				case '\n': sb.Append("\\n"); break;
-				case '\r': sb.Append("\\r"); break;
-				case '\t': sb.Append("\\t"); break;
-				default:
-					if (c < ' ' || c > '~')
-						sb.Append("\\u").Append(((int)c).ToString("x4"));
-					else
-						sb.Append(c);
-					break;
-				}
+				int k = EscapedChars.IndexOf(c);
+				if (k >= 0)
+					sb.Append('\\').Append(EscapeLetters[k]);
+				else if (c < ' ' || c > '~')
+					sb.Append("\\u").Append(((int)c).ToString("x4"));
+				else
+					sb.Append(c);
 			}
 			sb.Append('"');
 		}

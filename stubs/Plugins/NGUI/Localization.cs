@@ -87,6 +87,13 @@ public static class Localization
 		var field = new StringBuilder();
 		bool quoted = false, any = false;
 		text = (text ?? "").TrimStart('\uFEFF');
+		void EndField() { row.Add(field.ToString().Replace("\\n", "\n")); field.Length = 0; }
+		void EndRow()
+		{
+			EndField();
+			if (row.Count > 1 || row[0].Length > 0) rows.Add(row);
+			row = new List<string>();
+		}
 		for (int i = 0; i < text.Length; i++)
 		{
 			char c = text[i];
@@ -102,22 +109,16 @@ public static class Localization
 			}
 			any = true;
 			if (c == '"') quoted = true;
-			else if (c == ',') { row.Add(field.ToString().Replace("\\n", "\n")); field.Length = 0; }
+			else if (c == ',') EndField();
 			else if (c == '\n' || c == '\r')
 			{
 				if (c == '\r' && i + 1 < text.Length && text[i + 1] == '\n') i++;
-				row.Add(field.ToString().Replace("\\n", "\n")); field.Length = 0;
-				if (row.Count > 1 || row[0].Length > 0) rows.Add(row);
-				row = new List<string>();
+				EndRow();
 				any = false;
 			}
 			else field.Append(c);
 		}
-		if (any || field.Length > 0 || row.Count > 0)
-		{
-			row.Add(field.ToString().Replace("\\n", "\n"));
-			if (row.Count > 1 || row[0].Length > 0) rows.Add(row);
-		}
+		if (any || field.Length > 0 || row.Count > 0) EndRow();
 		return rows;
 	}
 }

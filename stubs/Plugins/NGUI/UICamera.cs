@@ -75,7 +75,6 @@ public class UICamera : MonoBehaviour
 
 	void Update()
 	{
-		list.RemoveAll(c => c == null);
 		if (list.Count == 0 || list[0] != this) return;
 		ProcessTouches();
 		if (Input.touchCount == 0) ProcessMouse();

@@ -1,4 +1,4 @@
-// Stand-in for NGUI 3.7 (UIButton, UIProgressBar, UISlider, UIInput, UIPopupList, UIGrid, UITable): controls keep values.
+// Stand-in for NGUI 3.7 (UIButton, UIProgressBar, UISlider, UIInput, UIPopupList, UIWidgetContainer, UIGrid, UITable): controls keep values.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -79,8 +79,21 @@ public class UIPopupList : MonoBehaviour
 	}
 }
 
+// NGUI's base of UIGrid and UITable: lays the children out at start, and again on the update after repositionNow.
+public abstract class UIWidgetContainer : MonoBehaviour
+{
+	protected bool mReposition;
+
+	public bool repositionNow { set { if (value) { mReposition = true; enabled = true; } } }
+
+	protected virtual void Start() { Reposition(); enabled = false; }
+	protected virtual void Update() { if (mReposition) Reposition(); enabled = false; }
+
+	public abstract void Reposition();
+}
+
 // Lays the children out in cells, in one row.
-public class UIGrid : MonoBehaviour
+public class UIGrid : UIWidgetContainer
 {
 	public enum Arrangement { Horizontal }
 
@@ -88,12 +101,6 @@ public class UIGrid : MonoBehaviour
 	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public bool hideInactive = true;
-	protected bool mReposition;
-
-	public bool repositionNow { set { if (value) { mReposition = true; enabled = true; } } }
-
-	protected virtual void Start() { Reposition(); enabled = false; }
-	protected virtual void Update() { if (mReposition) Reposition(); enabled = false; }
 
 	public List<Transform> GetChildList()
 	{
@@ -103,7 +110,7 @@ public class UIGrid : MonoBehaviour
 		return list;
 	}
 
-	public virtual void Reposition()
+	public override void Reposition()
 	{
 		mReposition = false;
 		int x = 0;
@@ -113,16 +120,9 @@ public class UIGrid : MonoBehaviour
 }
 
 // Stacks the active children top to bottom by their widgets' heights.
-public class UITable : MonoBehaviour
+public class UITable : UIWidgetContainer
 {
-	protected bool mReposition;
-
-	public bool repositionNow { set { if (value) { mReposition = true; enabled = true; } } }
-
-	protected virtual void Start() { Reposition(); enabled = false; }
-	protected virtual void Update() { if (mReposition) Reposition(); enabled = false; }
-
-	public virtual void Reposition()
+	public override void Reposition()
 	{
 		mReposition = false;
 		float y = 0f;
