@@ -1,9 +1,13 @@
-// Stand-in for the Unity engine (UnityEngine): message options, RequireComponent and the Android bridge (inert but for the device locale).
+// Stand-in for the Unity engine (UnityEngine): message options, SerializeField, RequireComponent and the Android bridge (inert but for the device locale).
 using System;
 
 namespace UnityEngine
 {
     public enum SendMessageOptions { DontRequireReceiver = 1 }
+
+    // Instantiate copies a non-public field of a script only when it carries this.
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute { }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class RequireComponent : Attribute

@@ -116,16 +116,30 @@ namespace UnityEngine
                 ? Activator.CreateInstance(t, true) : RuntimeHelpers.GetUninitializedObject(t);
         }
 
-        // Copies the fields declared from `t` down to the engine's base classes (whose fields are bookkeeping).
+        // Copies the fields declared from `t` down to the engine's base classes (whose fields are bookkeeping): the
+        // stand-in's own fields (its native state), and elsewhere what the engine serializes, public or [SerializeField]
+        // fields of serializable types. Every other field of the copy keeps the value its own construction gave it.
         static void CopyFields(object src, object dst, Type t, Dictionary<Object, Object> map, int depth = 0)
         {
             for (; t != null && t != typeof(Component) && t != typeof(Behaviour) && t != typeof(MonoBehaviour) && t != typeof(object); t = t.BaseType)
                 foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     if (f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
+                    if (t.Assembly != typeof(Object).Assembly && !((f.IsPublic || f.IsDefined(typeof(SerializeField), false)) && !f.IsInitOnly && Serializable(f.FieldType))) continue;
                     object v = CopyValue(f.GetValue(src), map, depth);
                     if (v != Skip) f.SetValue(dst, v);
                 }
+        }
+
+        // Primitives, enums, strings, engine objects, the stand-in's and [Serializable] non-generic types, and arrays and
+        // lists of these; not delegates, nor System's collections.
+        static bool Serializable(Type t)
+        {
+            if (t.IsArray) return t.GetArrayRank() == 1 && Serializable(t.GetElementType());
+            if (t.IsGenericType) return t.GetGenericTypeDefinition() == typeof(List<>) && Serializable(t.GetGenericArguments()[0]);
+            if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t)) return true;
+            bool system = t.Namespace != null && t.Namespace.StartsWith("System");
+            return !system && !typeof(Delegate).IsAssignableFrom(t) && (t.Assembly == typeof(Object).Assembly || t.IsDefined(typeof(SerializableAttribute), false));
         }
 
         static object CopyValue(object v, Dictionary<Object, Object> map, int depth)

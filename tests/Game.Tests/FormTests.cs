@@ -10,6 +10,7 @@ public class FormTests
 FM = require 'FormManager.cs'
 seen = ''
 a = FM.AddForm('Forms/Box.prefab'); b = FM.AddForm('Forms/Box.prefab'); d = FM.AddForm('Forms/DimBox.prefab')
+mb = b:GetMember('Title')
 local ok, err = pcall(FM.AddForm, 'Forms/None.prefab'); missing = tostring(err)
 local act = {
   ShowA = function() a:Show({}) end, ShowB = function() b:Show({}) end, CloseB = function(x) b:Close(x) end,
@@ -91,6 +92,8 @@ end";
         EventManager.Fire("ShowB");
         Assert.False(Form(0).activeSelf);
         Assert.True(Form(1).GetComponent<FormManagerMember>().isVisible);
+        lua.Lua.GetGlobal("mb");
+        Assert.Same(Form(1).transform.Find("Title").gameObject, lua.Lua.ToUserData(-1));
         EventManager.Fire("CloseB", stopChain);
         Host.Step();
         Assert.False(Form(1).activeSelf);

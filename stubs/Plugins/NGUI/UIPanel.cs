@@ -3,8 +3,8 @@ using UnityEngine;
 
 public class UIPanel : UIRect
 {
-	protected int mDepth = 0;
-	protected float mAlpha = 1f;
+	[SerializeField] protected int mDepth = 0;
+	[SerializeField] protected float mAlpha = 1f;
 	// Clip region: centre (x, y) and size (z, w) in the panel's space; a zero size clips to the screen.
 	public Vector4 baseClipRegion;
 	public Vector2 clipOffset;

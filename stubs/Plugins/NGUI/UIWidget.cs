@@ -16,10 +16,10 @@ public abstract class UIRect : MonoBehaviour
 
 public class UIWidget : UIRect
 {
-	protected Color mColor = Color.white;
-	protected int mWidth = 100;
-	protected int mHeight = 100;
-	protected int mDepth = 0;
+	[SerializeField] protected Color mColor = Color.white;
+	[SerializeField] protected int mWidth = 100;
+	[SerializeField] protected int mHeight = 100;
+	[SerializeField] protected int mDepth = 0;
 
 	public Color color { get { return mColor; } set { mColor = value; } }
 	public override float alpha { get { return mColor.a; } set { mColor.a = value; } }
@@ -44,7 +44,7 @@ public class UIWidget : UIRect
 
 public class UILabel : UIWidget
 {
-	protected string mText = "";
+	[SerializeField] protected string mText = "";
 
 	public string text { get { return mText; } set { mText = value ?? ""; } }
 
@@ -58,14 +58,14 @@ public class UILabel : UIWidget
 
 public class UISprite : UIWidget
 {
-	protected string mSpriteName;
+	[SerializeField] protected string mSpriteName;
 	public string spriteName { get { return mSpriteName; } set { mSpriteName = value; } }
 }
 
 public class UITexture : UIWidget
 {
-	protected Texture mTexture;
-	protected Rect mRect = new Rect(0f, 0f, 1f, 1f);
+	[SerializeField] protected Texture mTexture;
+	[SerializeField] protected Rect mRect = new Rect(0f, 0f, 1f, 1f);
 	public Texture mainTexture { get { return mTexture; } set { mTexture = value; } }
 	public Rect uvRect { get { return mRect; } set { mRect = value; } }
 }

@@ -30,7 +30,7 @@ public class UIProgressBar : MonoBehaviour
 {
 	public static UIProgressBar current;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	protected float mValue = 1f;
+	[SerializeField] protected float mValue = 1f;
 
 	// Kept within 0..1; a change runs onChange with `current` set to this bar.
 	public float value
@@ -53,7 +53,7 @@ public class UISlider : UIProgressBar { }
 
 public class UIInput : MonoBehaviour
 {
-	protected string mValue = "";
+	[SerializeField] protected string mValue = "";
 	public string value { get { return mValue; } set { mValue = value ?? ""; } }
 }
 
@@ -61,7 +61,7 @@ public class UIPopupList : MonoBehaviour
 {
 	public static UIPopupList current;
 	public List<EventDelegate> onChange = new List<EventDelegate>();
-	protected string mSelectedItem;
+	[SerializeField] protected string mSelectedItem;
 
 	// Selecting runs onChange with `current` set to this list.
 	public string value
