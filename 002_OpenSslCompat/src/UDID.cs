@@ -38,10 +38,15 @@ public static class UDID {
 	}
 
 	/// <summary>
-	/// The link step after login: links the account id to the platform's game network. The desktop
-	/// player's network has nothing to link and reports "Event.LinkUDID.OK".
+	/// The link step after login: links the account id to the platform's game network. On iOS that is
+	/// Game Center, whose sign-in links the account; the desktop player's network has nothing to link
+	/// and reports "Event.LinkUDID.OK".
 	/// </summary>
 	public static void ReadLink() {
-		CommonGameNetwork.LinkUDID();
+		if (Application.platform == RuntimePlatform.IPhonePlayer) {
+			IOSGameNetwork.Init();
+		} else {
+			CommonGameNetwork.LinkUDID();
+		}
 	}
 }

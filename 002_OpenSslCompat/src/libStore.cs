@@ -54,13 +54,18 @@ public class libStore
 		return 0;
 	}
 
-	// void Purchase(string googleID, int rmbyuan, int value): paid through the China-market SDK;
-	// other stores have no purchase here, so it fails at once.
+	// void Purchase(string googleID, int rmbyuan, int value): paid through the China-market SDK, else
+	// asked of Google billing or StoreKit, whose answer reaches the store's purchase handler; the
+	// fallback store has no purchase, so it fails at once.
 	public static int Purchase(ILuaState lua)
 	{
 		LuaRunner.Assert(lua, lua.GetTop() >= 3, "void Purchase(string googleID, int rmbyuan, int value) Request 3 param.");
 		if (mChinaStore != null) {
 			mChinaStore.purchase(lua.ToString(1), lua.ToInteger(2), lua.ToInteger(3));
+		} else if (Application.platform == RuntimePlatform.Android) {
+			SA_Singleton<AndroidInAppPurchaseManager>.instance.purchase(lua.ToString(1));
+		} else if (Application.platform == RuntimePlatform.IPhonePlayer) {
+			IOSInAppPurchaseManager.instance.buyProduct(lua.ToString(1));
 		} else {
 			Debug.Log("libStore: no purchase in this store: " + lua.ToString(1));
 			EventManager.Fire("Event.Buy.Responce", false);

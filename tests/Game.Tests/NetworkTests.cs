@@ -22,18 +22,19 @@ public class NetworkTests
         finally { EventManager.Unsubscribe("Event.LinkUDID.OK", h); }
     }
 
-    // Game Center signs nobody in on the stand-in: nothing is linked. A player who does sign in is linked to the
-    // server, unless a login key is already stored.
+    // On iOS the login's link step starts Game Center, which signs nobody in on the stand-in: nothing is linked. A
+    // player who does sign in is linked to the server, unless a login key is already stored.
     [Theory]
     [InlineData(false, null, false)]
     [InlineData(true, null, true)]
     [InlineData(true, "key", false)]
     public void GameCenterSignInLinksOnlyANewPlayer(bool signedIn, string loginKey, bool posted)
     {
+        Host.Platform = RuntimePlatform.IPhonePlayer;
         TestEnv.Start();
+        Assert.True(TestEnv.Logged("Player Authed Failed"));
         if (loginKey != null) PlayerPrefs.SetString("LoginKey", loginKey);
         Assert.True(Global.Instance.Server.IsQueueEmpty());
-        IOSGameNetwork.Init(); // signs in only once a process
         TestEnv.Logs.Clear();
         if (signedIn) GameCenterManager.dispatcher.dispatch("game_center_player_authenticated", new ISN_Result(true));
         else IOSGameNetwork.ConnectManually();

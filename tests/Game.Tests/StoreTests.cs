@@ -53,20 +53,18 @@ end";
         Assert.Equal(china, TestEnv.Logged("LJSDK: pay failed"));
     }
 
-    // A failed purchase answered by Google billing or StoreKit shows the native message and reaches Lua as a failure.
+    // A purchase goes to Google billing or StoreKit; their unpaid answer reaches the store's own handler, which shows
+    // the native message and tells Lua the purchase failed.
     [Theory]
-    [InlineData(RuntimePlatform.Android, "AndroidMessage: ")]
-    [InlineData(RuntimePlatform.IPhonePlayer, "IOSNativePopUpManager: ")]
-    public void PurchaseFailedByTheBillingReachesLua(RuntimePlatform platform, string popup)
+    [InlineData(RuntimePlatform.Android, "Purchased Responce: 1 Not paid: g.a", "AndroidMessage: ")]
+    [InlineData(RuntimePlatform.IPhonePlayer, "STORE KIT GOT BUY: g.a", "OnTransactionFailed Payment not made")]
+    public void PurchaseFailedByTheBillingReachesLua(RuntimePlatform platform, string handled, string failed)
     {
         Start(platform);
-        if (platform == RuntimePlatform.Android)
-            AndroidInAppPurchaseManager.instance.dispatch(AndroidInAppPurchaseManager.ON_PRODUCT_PURCHASED, new BillingResult(7, "already owned"));
-        else
-            IOSInAppPurchaseManager.instance.dispatch(IOSInAppPurchaseManager.TRANSACTION_COMPLETE, new IOSStoreKitResponse {
-                productIdentifier = "ios.a", state = InAppPurchaseState.Failed, error = new IOSStoreKitError { code = 2, description = "cancelled" } });
+        EventManager.Fire("Buy");
         Assert.Equal("items0;buyfalse;", Seen());
-        Assert.True(TestEnv.Logged(popup));
+        Assert.True(TestEnv.Logged(handled) && TestEnv.Logged(failed));
+        Assert.False(TestEnv.Logged("no purchase in this store"));
     }
 
     // An unconsumed Google purchase is sent for validation at set-up; the server's "not validated" leaves it

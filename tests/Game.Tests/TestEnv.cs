@@ -64,8 +64,8 @@ public static class TestEnv
         return "Scripts/" + name + ".lua";
     }
 
-    // A fresh engine: no objects, no input, empty PlayerPrefs, the server answering logins OK, and no
-    // subscriptions left by objects of earlier tests.
+    // A fresh engine: no objects, no input, empty PlayerPrefs, the server answering logins OK, Game Center not yet
+    // started, and no subscriptions left by objects of earlier tests.
     public static void Reset()
     {
         string root = ServerRoot;
@@ -78,6 +78,8 @@ public static class TestEnv
         GameServerHost.LoginReply = "OK";
         Localization.language = string.Empty;
         Global.NowBackButtons.Clear();
+        typeof(IOSGameNetwork).GetField("mIOSGameCenterIsInited", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        GameCenterManager.dispatcher = new UnionAssets.FLE.EventDispatcherBase();
         DelayedEventManager.ClearDelayed();
         var subscriptions = (System.Collections.IDictionary)typeof(EventManager)
             .GetField("mSubscriptions", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);

@@ -1,4 +1,4 @@
-// Stand-in for Stan's Assets Android Native billing: set-up succeeds with no products and nothing owned; consume fails.
+// Stand-in for Stan's Assets Android Native billing: set-up succeeds with no products and nothing owned; purchase and consume fail.
 using System.Collections.Generic;
 using UnityEngine;
 using UnionAssets.FLE;
@@ -47,6 +47,12 @@ public class AndroidInAppPurchaseManager : SA_Singleton<AndroidInAppPurchaseMana
         dispatch(ON_RETRIEVE_PRODUC_FINISHED, new BillingResult(BillingResult.OK, "Inventory refresh done."));
     }
 
+    // Nothing is paid: a purchase is answered as cancelled.
+    public void purchase(string SKU)
+    {
+        dispatch(ON_PRODUCT_PURCHASED, new BillingResult(BillingResult.USER_CANCELED, "Not paid: " + SKU));
+    }
+
     // Nothing is ever owned, so there is nothing to consume.
     public void consume(string SKU)
     {
@@ -63,6 +69,7 @@ public class AndroidInventory
 public class BillingResult
 {
     public const int OK = 0;
+    public const int USER_CANCELED = 1;
     public const int ITEM_NOT_OWNED = 8;
 
     public BillingResult(int response, string message)

@@ -1,4 +1,4 @@
-// Stand-in for Stan's Assets IOS Native: StoreKit loads with no products, Game Center never authenticates, local notifications are kept in a list.
+// Stand-in for Stan's Assets IOS Native: StoreKit loads with no products and fails a purchase, Game Center never authenticates, local notifications are kept in a list.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -15,6 +15,13 @@ public class IOSInAppPurchaseManager : ISN_Singleton<IOSInAppPurchaseManager>
     public bool IsInAppPurchasesEnabled { get { return false; } }
     public bool IsStoreLoaded { get; set; }
     public List<IOSProductTemplate> products = new List<IOSProductTemplate>();
+
+    // Nothing is paid: the transaction fails.
+    public void buyProduct(string productIdentifier)
+    {
+        dispatch(TRANSACTION_COMPLETE, new IOSStoreKitResponse { productIdentifier = productIdentifier, state = InAppPurchaseState.Failed,
+            error = new IOSStoreKitError { code = 2, description = "Payment not made" } });
+    }
 
     public void finishProduct(string productIdentifier)
     {
