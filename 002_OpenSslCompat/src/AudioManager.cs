@@ -25,6 +25,8 @@ public class AudioManager : MonoBehaviour {
     /// There are two sources: aus for overlapping one-shot effects and bgm for the looping track.
     /// </summary>
     void Awake() {
+        // A scene loaded again brings a second manager; the persistent one stays and the new one goes.
+        if (ins) { Destroy(gameObject); return; }
         aus = gameObject.AddComponent<AudioSource>();
         bgm = gameObject.AddComponent<AudioSource>();
 
@@ -110,6 +112,7 @@ public class AudioManager : MonoBehaviour {
         }
         else {
             bgm.Stop();
+            BGMCLIP = clip;
         }
     }
 

@@ -120,10 +120,13 @@ public class AudioObject : MonoBehaviour
         aclip = AudioManager.GetAudioClip(clip);
 
         // A duration of zero routes to the shared one-shot source. A zero-length clip gets 3
-        // seconds, but AudioManager does not use that value.
+        // seconds, which AudioManager does not use; this object is destroyed after it if requested.
         if (duration == 0) {
             duration = aclip.length == 0 ? 3 : aclip.length;
             AudioManager.CreateAndPlay(clip,position,rotation,duration,destroy_when_finish_play);
+            if (destroy_when_finish_play) {
+                Destroy(gameObject, duration);
+            }
         }
         else {
             // With an explicit duration, the clip plays on this object's own source at its

@@ -530,7 +530,7 @@ internal class BattleEngine
 	}
 
 	public static int setHP(ILuaState lua) {
-		LuaRunner.Assert(lua, lua.GetTop( ) >= 3, "t setHP() Request 2 param.");
+		LuaRunner.Assert(lua, lua.GetTop( ) >= 2, "t setHP() Request 2 param.");
 		lua.GetField(1, "BattleObject");
 		BattleObject bo = lua.ToUserData(-1) as BattleObject;
 		lua.Pop(1);
@@ -550,7 +550,7 @@ internal class BattleEngine
 	}
 
 	public static int setShield(ILuaState lua) {
-		LuaRunner.Assert(lua, lua.GetTop( ) >= 4, "t setShield() Request 3 param.");
+		LuaRunner.Assert(lua, lua.GetTop( ) >= 3, "t setShield() Request 3 param.");
 		lua.GetField(1, "BattleObject");
 		BattleObject bo = lua.ToUserData(-1) as BattleObject;
 		lua.Pop(1);

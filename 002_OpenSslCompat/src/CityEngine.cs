@@ -32,9 +32,7 @@ public class CityEngine {
     /// <param name="nowlevel"></param>
     /// <param name="parent"></param>
     public static void CreateOrUpdateBuilding(string luafile, Vector3 pos, string prefab, string name, double nowlevel, string parent = "Buildings") {
-        // The lookup is always under "Buildings/", so a building created under a different parent
-        // is not found on the next call and a new one is created each time.
-        GameObject building = GameObject.Find("Buildings/" + luafile);
+        GameObject building = GameObject.Find(parent + "/" + luafile);
         Building b = null;
         if (building == null) {
             building = new GameObject(luafile);
@@ -60,12 +58,21 @@ public class CityEngine {
     }
 
     /// <summary>
+    /// A building is found under "Buildings/", else under the parent CreateOrUpdateBuilding gave it.
+    /// </summary>
+    private static GameObject findBuilding(string luafile) {
+        GameObject building = GameObject.Find("Buildings/" + luafile);
+        if (building == null) mBuildings.TryGetValue(luafile, out building);
+        return building;
+    }
+
+    /// <summary>
     /// Throws rather than returning null, so callers never see a null Building. The Lua wrappers
     /// turn the exception into a Lua error, either through their own catch or through the Lua call
     /// that invoked them.
     /// </summary>
     private static Building getBuildingGameObject(string luafile) {
-        GameObject building = GameObject.Find("Buildings/" + luafile);
+        GameObject building = findBuilding(luafile);
         if (building == null) {
             throw new Exception("GameObject.Find(\"Buildings/" + luafile + "\") Can not found!!");
         }
@@ -81,7 +88,7 @@ public class CityEngine {
     /// component.
     /// </summary>
     private static DisplayHUDText getDisplayHUDTextGameObject(string luafile) {
-        GameObject building = GameObject.Find("Buildings/" + luafile);
+        GameObject building = findBuilding(luafile);
         if (building == null) {
             throw new Exception("Not found this building name is: " + luafile);
         }
@@ -590,7 +597,7 @@ public class CityEngine {
         int type = lua.ToInteger(2);
         // This throws directly instead of asserting through LuaRunner, so a missing building
         // surfaces as a C# exception in the Lua call.
-        GameObject building = GameObject.Find("Buildings/" + luafile);
+        GameObject building = findBuilding(luafile);
         if (building == null) {
             throw new Exception("Not found this building name is: " + luafile);
         }

@@ -71,9 +71,9 @@ public class Falsework : MonoBehaviour {
         if (falsework && falsewrok_top)
         {
             // Lowers the scaffolding so its top lines up with the building's Top point. The offset
-            // is clamped to the range -5..0. For example, a point at 3 with the top at 10 gives
-            // -7, which is clamped to -5. A point above the top gives 0.
-            float y = point.transform.position.y - falsewrok_top.position.y;
+            // is clamped to the range -5..0. For example, a point at 3 with the top 10 above the
+            // scaffolding's base gives -7, which is clamped to -5. A point above the top gives 0.
+            float y = point.transform.position.y - (falsewrok_top.position.y - falsework.transform.position.y);
             y = y > 0 ? 0 : y;
             y = y < -5 ? -5 : y;
             falsework.transform.position = new Vector3(building.position.x, y, building.position.z);

@@ -178,6 +178,7 @@ public class FormManager : MonoBehaviour
             inst.transform.localPosition = new Vector3(0, 0, 0);
             NGUITools.SetActive(inst, false);
             mInst.forms[name] = inst;
+            mInst.forms[formName] = inst;
             formObj = inst;
         }
 

@@ -387,7 +387,7 @@ public class GsAPI : MonoBehaviour
         string data = lua.L_CheckString(1);
         
         Global.Instance.Server.WebSocketSend(data);
-        return 1;
+        return 0;
     }
     public static int StartWebSocket(ILuaState lua) {
         Global.Instance.Server.StartWebSocket();

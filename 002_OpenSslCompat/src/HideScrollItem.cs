@@ -21,8 +21,8 @@ public class HideScrollItem : MonoBehaviour
         Vector3 viewheightwidth = panelcorners[2] - panelcorners[0];
         Vector2 viewpoint = new Vector2(viewcenter.x, viewcenter.y);
 
-		float halfworldwidth = Mathf.Abs(viewheightwidth.x);
-		float halfworldheight = Mathf.Abs(viewheightwidth.y);
+		float halfworldwidth = Mathf.Abs(viewheightwidth.x) * 0.5f;
+		float halfworldheight = Mathf.Abs(viewheightwidth.y) * 0.5f;
 		foreach(Transform child in children)
 		{
 			BoxCollider bc= child.GetComponent<BoxCollider>();

@@ -50,6 +50,7 @@ public class HighLighter : MonoBehaviour
 			{
 				if (mHighlighted_mat.ContainsKey(tRenderer))
 				{
+					Destroy(tRenderer.sharedMaterial);
 					tRenderer.sharedMaterial = mHighlighted_mat[tRenderer];
 				}
 			}

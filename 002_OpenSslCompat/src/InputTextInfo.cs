@@ -43,7 +43,7 @@ public class InputTextInfo : MonoBehaviour
     {
         for (int i = 0; i < mInput.Length; i++ )
         {
-            mInput[i].value = string.Empty;
+            if (mInput[i]) mInput[i].value = string.Empty;
         }
     }
 }

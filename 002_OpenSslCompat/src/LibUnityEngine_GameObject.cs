@@ -35,6 +35,7 @@ public static class LibUnityEngine_GameObject
 	public static int GameObject_Name(ILuaState lua) {
 		// Argument 1 must be a GameObject, for example one returned by Find.
 		GameObject obj = (GameObject)lua.ToUserData(1);
+		LuaRunner.Assert(lua, obj != null, "string GameObject_Name(GameObject obj) Request a GameObject.");
 		lua.PushString(obj.name);
 		return 1;
 	}

@@ -229,6 +229,7 @@ public class Login : MonoBehaviour {
         }
 
         if (!string.IsNullOrEmpty(errmsg) && !string.IsNullOrEmpty(backup_root_url)) {
+            root_url = backup_root_url;
             list_url = backup_root_url + file_name;
 
             r = new HTTP.Request("GET", list_url);

@@ -71,6 +71,8 @@ public class WatchLabel : MonoBehaviour
 
 	private void Init(string evtName, List<object> evtData, double sec = 0)
 	{
+		if (mEventName != null)
+			EventManager.Unsubscribe(mEventName+"_Pong", cbChangeText);
 		mEventName = evtName;
 		mEventData = evtData;
 		

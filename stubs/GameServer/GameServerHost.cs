@@ -14,6 +14,8 @@ public static class GameServerHost
     public static string LoginReply = "OK";
     // The update root an OK login names; null: this server's /update/ (tests point it elsewhere).
     public static string UpdateRoot;
+    // The backup update root an OK login names after it; null: none.
+    public static string UpdateRootBackup;
     // "http://127.0.0.1:<port>/" of the last started server.
     public static string BaseAddress { get; private set; }
     public static string AssetsFolder { get; private set; }
@@ -106,6 +108,7 @@ public static class GameServerHost
             default:
                 ctx.Response.Cookies.Append("session", Guid.NewGuid().ToString("N"), new CookieOptions { Path = "/" });
                 result = new object[] { "Event.Login.Result", "OK", UpdateRoot ?? host + "update/" };
+                if (UpdateRootBackup != null) result = result.Append(UpdateRootBackup).ToArray();
                 break;
         }
         return new object[] { result };

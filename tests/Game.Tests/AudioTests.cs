@@ -45,13 +45,21 @@ public class AudioTests
         AudioManager.CreateAndPlay("click");
         Assert.Equal(0.25f, am.aus.volume);
         Assert.True(am.aus.isPlaying);
+
+        // An object made to play one sound goes once the sound is over.
+        AudioObject.CreateAndPlay("click");
+        Assert.NotNull(GameObject.Find("click"));
+        Host.RunFor(5.1f);
+        Assert.Null(GameObject.Find("click"));
     }
 
-    // A new track fades the playing one out for about a second before it starts; an empty name stops the music.
+    // A new track fades the playing one out for about a second before it starts; an empty name stops the music,
+    // and the same track can then start again. The scene loaded again leaves the first manager playing.
     [Fact]
     public void ChangingMusicFadesOutThenSwitches()
     {
         AudioManager am = Manager();
+        Manager();
         AudioManager.ChangeBGM("theme");
         AudioManager.ChangeBGM("battle");
         Host.RunFor(0.5f);
@@ -63,6 +71,9 @@ public class AudioTests
         AudioManager.ChangeBGM("");
         Host.RunFor(1.2f);
         Assert.False(am.bgm.isPlaying);
+        AudioManager.ChangeBGM("battle");
+        Host.RunFor(1.2f);
+        Assert.True(am.bgm.isPlaying);
     }
 
     // A click on a button with an OnClick AudioObject plays its sound, unless the button is disabled.

@@ -61,7 +61,7 @@ public class BattleTests
 	{
 		var r = Run("battle", "a:attack('Mount', b)\n"
 			+ "cam = a:findBattleCamera() a:setBattleCameraLeft(cam) b:setBattleCameraRight(cam)\n"
-			+ "a:setForce(1) a:setHP(0.4, 1) a:setShield(0.2, true, 1) a:displayHud('-120', 'damage', 1)\n"
+			+ "a:setForce(1) a:setHP(0.4) a:setShield(0.2, true) a:displayHud('-120', 'damage', 1)\n"
 			+ "BE.SetLastBattleReport('r42') report = BE.GetLastBattleReport()");
 
 		Assert.Equal(new Vector3(1000, 0, 0), Pos("2"));

@@ -195,7 +195,7 @@ H['Event.ChangeValue'] = function(a) supplies = a.Value end");
     [Fact]
     public void ACallWithNewValuesUpdatesTheBuildingInPlace()
     {
-        City("Farm(3) Farm(4, 'Tower') Farm(5, '')");
+        LuaRunner r = City("Farm(3) Farm(4, 'Tower') Farm(5, '')");
         Host.Step();
         GameObject farm = GameObject.Find("Buildings/Farm");
         Assert.Equal(1, GameObject.Find("Buildings").transform.childCount);
@@ -204,6 +204,12 @@ H['Event.ChangeValue'] = function(a) supplies = a.Value end");
         GameObject follow = UnitWorldUIController.LastInstance.GetFollowUI("Farm", UnitWorldUIController.FollowPoint.Top);
         Assert.Same(farm.transform.Find("prefab"), follow.GetComponent<UIFollowTarget>().target);
         Assert.Equal("Farm Lv4", Label(follow));
+
+        // So is a building under another parent, which the calls that name it find there.
+        new GameObject("Port");
+        Lua(r, "for lv = 1, 2 do CE.CreateOrUpdateBuilding('Dock', {x=0,y=0,z=0}, 'House', 'Dock', lv, 'Port') end CE.ShowFalsework('Dock', 2)", false);
+        Assert.Equal(1, GameObject.Find("Port").transform.childCount);
+        Assert.True(fw.medium_falsework.activeSelf);
     }
 
     // What a script does for a building other than the one shown leaves the shown one alone.
@@ -224,14 +230,15 @@ CE.ShowFalsework('Farm', 1) CE.SelectBuilding('Farm', true)");
         Assert.Equal("Farm", Lua(r, "CE.GetSelectedBuilding()"));
     }
 
-    // The scaffolding's top is lowered to the building's top point (y 8), by at most 5 and never raised.
+    // The scaffolding's top is lowered to the building's top point (y 8), by at most 5 and never raised; shown
+    // again, it stays there.
     [Theory]
     [InlineData(1, -5f)]
     [InlineData(2, -2f)]
     [InlineData(3, 0f)]
     public void FalseworkIsLoweredToTheBuildingTop(int type, float y)
     {
-        City("Farm(1) CE.ShowFalsework('Farm', " + type + ")");
+        City("Farm(1) for i = 1, 2 do CE.ShowFalsework('Farm', " + type + ") end");
         GameObject s = type == 1 ? fw.small_falsework : type == 2 ? fw.medium_falsework : fw.big_falsework;
         Assert.Equal(new Vector3(10, y, 5), s.transform.position);
     }

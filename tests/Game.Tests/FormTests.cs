@@ -9,7 +9,8 @@ public class FormTests
     const string Code = @"
 FM = require 'FormManager.cs'
 seen = ''
-a = FM.AddForm('Forms/Box.prefab'); b = FM.AddForm('Forms/Box.prefab'); d = FM.AddForm('Forms/DimBox.prefab')
+a = FM.AddForm('Forms/Box.prefab'); b = FM.AddForm('Forms/Other.prefab'); d = FM.AddForm('Forms/DimBox.prefab')
+again = tostring(FM.AddForm('Forms/Box.prefab').name == a.name)
 mb = b:GetMember('Title')
 local ok, err = pcall(FM.AddForm, 'Forms/None.prefab'); missing = tostring(err)
 local act = {
@@ -45,6 +46,7 @@ end";
     void Start()
     {
         TestEnv.Asset("Forms/Box.prefab", Box("Box", false));
+        TestEnv.Asset("Forms/Other.prefab", Box("Other", false));
         TestEnv.Asset("Forms/DimBox.prefab", Box("DimBox", true));
         string script = TestEnv.Script("FormTest", Code);
         TestEnv.Start();
@@ -100,11 +102,13 @@ end";
         Assert.Equal(!stopChain, Form(0).GetComponent<FormManagerMember>().isVisible);
     }
 
+    // A form added again is the one made before.
     [Fact]
     public void AddingAFormThatNoBundleHoldsRaisesALuaError()
     {
         Start();
         Assert.Contains("load Form faild:Forms/None.prefab", G("missing"));
+        Assert.Equal("true", G("again"));
         Assert.Equal(3, FormManager.Ins().transform.childCount);
     }
 

@@ -6,7 +6,7 @@ using Xunit;
 public class LoginTests : IDisposable
 {
     public LoginTests() { TestEnv.Reset(); }
-    public void Dispose() { GameServerHost.UpdateRoot = null; }
+    public void Dispose() { GameServerHost.UpdateRoot = GameServerHost.UpdateRootBackup = null; }
 
     [Fact]
     public void LoginDownloadsTheUpdateAndLoadsTheCity()
@@ -78,6 +78,15 @@ public class LoginTests : IDisposable
         TestEnv.Start();
         Assert.True(Global.Instance.TestRelMode);
         Assert.Equal(Player.Settings["ApiURI_TestRel"], Global.Instance.Server.ApiURI);
+    }
+
+    // An update root that fails gives way to the backup root, for the list and the bundles.
+    [Fact]
+    public void AFailedUpdateRootFallsBackToTheBackup()
+    {
+        GameServerHost.UpdateRoot = TestEnv.ServerRoot + "nope/";
+        GameServerHost.UpdateRootBackup = TestEnv.ServerRoot + "update/";
+        TestEnv.Start();
     }
 
     [Theory]

@@ -241,7 +241,7 @@ public class UiTests
 		UIPanel panel = Ui.Add<UIPanel>("Panel");
 		panel.baseClipRegion = new Vector4(0, 0, 100, 100);
 		UIGrid grid = Ui.Add<UIGrid>("Grid", panel.gameObject);
-		grid.cellWidth = 100;
+		grid.cellWidth = 50;
 		grid.hideInactive = false;  // hidden items keep their places
 		grid.gameObject.AddComponent<HideScrollItem>();
 		var items = new GameObject[4];
@@ -253,7 +253,7 @@ public class UiTests
 		}
 		Host.Step();
 		Assert.Equal(new[] { true, true, false, false }, Array.ConvertAll(items, g => g.activeSelf));
-		panel.clipOffset = new Vector2(200, 0);
+		panel.clipOffset = new Vector2(100, 0);
 		Host.Step();
 		Assert.Equal(new[] { false, true, true, true }, Array.ConvertAll(items, g => g.activeSelf));
 	}
