@@ -12,6 +12,6 @@ public class BackButton : MonoBehaviour {
 	void OnDisable()
 	{
 		// The removal's result is ignored; removing an absent object is harmless.
-		if(Global.NowBackButtons.Remove(gameObject));
+		Global.NowBackButtons.Remove(gameObject);
 	}
 }

@@ -256,13 +256,13 @@ internal class BattleEngine
 		BattleObject target = lua.ToUserData(-1) as BattleObject;
 		lua.Pop(1);
 		
-		bool bNoNumber = true;
+		bool isNumber = true;
 		// The out flag is true only when argument 4 converts to a number. The speed is passed only
 		// then, and 0 otherwise.
-		float bulletSpeed = (float) lua.ToNumberX(4, out bNoNumber);
+		float bulletSpeed = (float) lua.ToNumberX(4, out isNumber);
 		
 		try {
-			if (bNoNumber) {
+			if (isNumber) {
 				bo.attack(slot_name, target.instance, bulletSpeed);
 			} else {
 				bo.attack(slot_name, target.instance, 0);
@@ -285,11 +285,11 @@ internal class BattleEngine
 		float x = (float) lua.ToNumber(3);
 		float y = (float) lua.ToNumber(4);
 		
-		bool bNoNumber = true;
-		float bulletSpeed = (float) lua.ToNumberX(5, out bNoNumber);
+		bool isNumber = true;
+		float bulletSpeed = (float) lua.ToNumberX(5, out isNumber);
 		
 		try {
-			if (bNoNumber) {
+			if (isNumber) {
 				bo.attack(slot_name, x, y, bulletSpeed);
 			} else {
 				bo.attack(slot_name, x, y, 0);
@@ -418,11 +418,11 @@ internal class BattleEngine
 		
 		string text = lua.ToString(2);
 		
-		bool bNoNumber = true;
-		float bulletSpeed = (float) lua.ToNumberX(3, out bNoNumber);
+		bool isNumber = true;
+		float bulletSpeed = (float) lua.ToNumberX(3, out isNumber);
 		
 		try {
-			if (bNoNumber) {
+			if (isNumber) {
 				bo.playEffect(text, bulletSpeed);
 			} else {
 				// A missing or non-number argument 3 becomes 1, not 0 as in attack.
@@ -445,11 +445,11 @@ internal class BattleEngine
 		
 		string text = lua.ToString(2);
 		
-		bool bNoNumber = true;
-		float bulletSpeed = (float) lua.ToNumberX(3, out bNoNumber);
+		bool isNumber = true;
+		float bulletSpeed = (float) lua.ToNumberX(3, out isNumber);
 		
 		try {
-			if (bNoNumber) {
+			if (isNumber) {
 				bo.playEffectOnPosition(text, bulletSpeed);
 			} else {
 				bo.playEffectOnPosition(text, 1);

@@ -41,7 +41,7 @@ public class BattleObject {
 	/// The unit faces the direction its +z axis is turned to.
 	/// </summary>
 	private static Quaternion Facing(Vector3 dir) {
-		return Quaternion.FromToRotation(new Vector3(0f, 0f, 1f), dir);
+		return Quaternion.FromToRotation(Vector3.forward, dir);
 	}
 
 	public void initBody(string path) {

@@ -51,7 +51,7 @@ public class Building : MonoBehaviour {
 		this.luaFile = luafile;
 
 		GameObject nameObject = UnitWorldUIController.LastInstance.AddFollowUI(luaFile, gameObject, NAMELAB_PREFAB, UnitWorldUIController.FollowPoint.Top);
-		Vector3 nameOffset = new Vector3 (0, 0, 0);
+		Vector3 nameOffset = Vector3.zero;
 		nameObject.transform.localPosition = nameOffset;
 		// AdjustDepth adds the offset, so the name widget's depth ends at 1.
 		NGUITools.AdjustDepth (nameObject, 1 - nameObject.GetComponent<UIWidget> ().depth);
@@ -113,24 +113,24 @@ public class Building : MonoBehaviour {
 		// child lingers until the frame ends.
 		obj.name = "prefab";
 		obj.transform.parent = gameObject.transform;
-		obj.transform.localPosition = new Vector3(0,0,0);
+		obj.transform.localPosition = Vector3.zero;
 
 
 		// 获取prefab的boxcollider
-		BoxCollider pc = obj.GetComponent<BoxCollider> ();
+		BoxCollider prefabCollider = obj.GetComponent<BoxCollider> ();
 
-		BoxCollider building = gameObject.GetComponent<BoxCollider> ();
-		if (building == false) {
-			building = gameObject.AddComponent<BoxCollider>();
+		BoxCollider buildingCollider = gameObject.GetComponent<BoxCollider> ();
+		if (buildingCollider == false) {
+			buildingCollider = gameObject.AddComponent<BoxCollider>();
 		}
 
 		// 赋值给自己的父建筑
-		building.size = pc.size;
-		building.center = pc.center;
+		buildingCollider.size = prefabCollider.size;
+		buildingCollider.center = prefabCollider.center;
 		
 		// 将prefab的大小设置为0
-		pc.size = Vector3.zero;
-		pc.enabled = false;
+		prefabCollider.size = Vector3.zero;
+		prefabCollider.enabled = false;
 
 		// update hudText
 		DisplayHUDText oldHUDText = gameObject.GetComponent <DisplayHUDText> ();
@@ -148,8 +148,7 @@ public class Building : MonoBehaviour {
 	/// empties the list. Buttons appear only on the next ShowFloatButtons.
 	/// </summary>
 	public int AddButton(string btn_type, string text, string uptext, string iconSpriteName, string clickEvent, Dictionary<object, object> evtData, bool status, double fillVal, double maxFillVal, string disableText, bool useGray, string toptext){
-		ButtonData buttonData;
-		buttonData = new ButtonData ();
+		ButtonData buttonData = new ButtonData ();
 		
 		buttonData.buildingName = luaFile;
 		buttonData.type = btn_type;
@@ -219,9 +218,7 @@ public class Building : MonoBehaviour {
 
 		if (progressBar) {
 			
-			string timestr = Localization.Get ("Building_In_Complete");
-
-			label.text = timestr;
+			label.text = Localization.Get ("Building_In_Complete");
 			
 			UISlider slider = progressBar.GetComponent<UISlider> ();
 			
@@ -346,10 +343,9 @@ public class Building : MonoBehaviour {
 			controller.SetProgressBar (index, min, max);
 			
 			// update
-			ButtonData item = new ButtonData ();
 			// ButtonData is a struct, so the edited copy must be written back; RemoveAt followed
 			// by Insert keeps its position.
-			item = mButtons [index];
+			ButtonData item = mButtons [index];
 			item.fillVal = min;
 			item.maxFillVal = max;
 			item.status = enabled;

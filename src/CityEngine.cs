@@ -71,7 +71,7 @@ public class CityEngine {
     /// turn the exception into a Lua error, either through their own catch or through the Lua call
     /// that invoked them.
     /// </summary>
-    private static Building getBuildingGameObject(string luafile) {
+    private static Building getBuilding(string luafile) {
         GameObject building = findBuilding(luafile);
         if (building == null) {
             throw new Exception("GameObject.Find(\"Buildings/" + luafile + "\") Can not found!!");
@@ -87,13 +87,12 @@ public class CityEngine {
     /// Returns null, without throwing, when the building exists but has no DisplayHUDText
     /// component.
     /// </summary>
-    private static DisplayHUDText getDisplayHUDTextGameObject(string luafile) {
+    private static DisplayHUDText getDisplayHUDText(string luafile) {
         GameObject building = findBuilding(luafile);
         if (building == null) {
             throw new Exception("Not found this building name is: " + luafile);
         }
-        DisplayHUDText dt = building.GetComponent<DisplayHUDText>();
-        return dt;
+        return building.GetComponent<DisplayHUDText>();
     }
 
     /// <summary>
@@ -102,17 +101,17 @@ public class CityEngine {
     /// <param name="luafile"></param>
     /// <param name="evtData"></param>
     public static int AddButton(string btn_type, string luafile, string text, string uptext, string icon, string eventName, Dictionary<object, object> evtData, bool status, double fillVal = 0, double maxFillVal = 0, string disableText = null, bool useGray = false, string toptext = "") {
-        Building b = getBuildingGameObject(luafile);
+        Building b = getBuilding(luafile);
         return b.AddButton(btn_type, text, uptext, icon, eventName, evtData, status, fillVal, maxFillVal, disableText, useGray, toptext);
     }
 
     public static void SelectBuilding(string luafile, bool noFloatAnimation) {
-        Building b = getBuildingGameObject(luafile);
+        Building b = getBuilding(luafile);
         b.Select(noFloatAnimation);
     }
 
     public static void ShowFloatButtons(string luafile, bool noFloatAnimation) {
-        Building b = getBuildingGameObject(luafile);
+        Building b = getBuilding(luafile);
         b.ShowFloatButtons(noFloatAnimation);
     }
 
@@ -143,8 +142,8 @@ public class CityEngine {
 	/// </summary>
 	/// <param name="luafile">Luafile.</param>
 	public static void ClearButton(string luafile) {
-		Building b = getBuildingGameObject(luafile);
-		// getBuildingGameObject already throws when the building is missing, so this check never
+		Building b = getBuilding(luafile);
+		// getBuilding already throws when the building is missing, so this check never
 		// fires.
 		if (b == null) throw new Exception("This building not exist.");
 		b.ClearButton();
@@ -391,8 +390,8 @@ public class CityEngine {
         int maxSec = (int)lua.ToNumber(3);
         string prefab = lua.ToString(4);
         Dictionary<object, object> evtData = LuaRunner.GetTable(lua, 5);
-        Building bgo = getBuildingGameObject(luafile);
-        bgo.AddProgressBar(sec, maxSec, prefab, evtData);
+        Building building = getBuilding(luafile);
+        building.AddProgressBar(sec, maxSec, prefab, evtData);
 
         return 0;
     }
@@ -400,8 +399,8 @@ public class CityEngine {
     public static int HideProgressBar(ILuaState lua) {
         LuaRunner.Assert(lua, lua.GetTop() >= 1, "void HideProgressBar(string luafile) Request 1 param.");
         string luafile = lua.ToString(1);
-        Building bgo = getBuildingGameObject(luafile);
-        bgo.HideProgressBar();
+        Building building = getBuilding(luafile);
+        building.HideProgressBar();
         return 0;
     }
 
@@ -413,8 +412,8 @@ public class CityEngine {
         bool enabled = lua.ToBoolean(3);
         double curVal = lua.ToNumber(4);
         double maxVal = lua.ToNumber(5);
-        Building bgo = getBuildingGameObject(luafile);
-        bgo.SetButtonProgressBar(luafile, btnIndex, enabled, curVal, maxVal);
+        Building building = getBuilding(luafile);
+        building.SetButtonProgressBar(luafile, btnIndex, enabled, curVal, maxVal);
         return 0;
     }
 
@@ -423,16 +422,16 @@ public class CityEngine {
 		string luafile = lua.ToString(1);
 		string prefab = lua.ToString(2);
 		string text = lua.ToString(3);
-		Building bgo = getBuildingGameObject(luafile);
-		bgo.AddTooltip(prefab, text);
+		Building building = getBuilding(luafile);
+		building.AddTooltip(prefab, text);
 		return 0;
 	}
 
 	public static int HideTooltip(ILuaState lua) {
 		LuaRunner.Assert(lua, lua.GetTop() >= 1, "void HideTooltip(string luafile) Request 1 param.");
 		string luafile = lua.ToString(1);
-		Building bgo = getBuildingGameObject(luafile);
-		bgo.HideTooltip();
+		Building building = getBuilding(luafile);
+		building.HideTooltip();
 		return 0;
 	}
 
@@ -449,8 +448,8 @@ public class CityEngine {
         bool isRed = lua.ToBoolean(2);
         string prefab = lua.ToString(3);
         string icon = lua.ToString(4);
-        Building bgo = getBuildingGameObject(luafile);
-        bgo.AddCollectIcon(prefab, icon, isRed);
+        Building building = getBuilding(luafile);
+        building.AddCollectIcon(prefab, icon, isRed);
 
         return 0;
     }
@@ -458,8 +457,8 @@ public class CityEngine {
     public static int HideCollectIcon(ILuaState lua) {
         LuaRunner.Assert(lua, lua.GetTop() >= 1, "void HideCollectIcon(string luafile) Request 1 param.");
         string luafile = lua.ToString(1);
-        Building bgo = getBuildingGameObject(luafile);
-        bgo.HideCollectIcon();
+        Building building = getBuilding(luafile);
+        building.HideCollectIcon();
         return 0;
     }
 
@@ -480,7 +479,7 @@ public class CityEngine {
         double a = lua.ToNumber(6) / 255f;
         // dt is null when the building has no DisplayHUDText component, and the AddText call below
         // then throws.
-        DisplayHUDText dt = getDisplayHUDTextGameObject(luafile);
+        DisplayHUDText dt = getDisplayHUDText(luafile);
         Color c = new Color((float)r, (float)g, (float)b, (float)a);
         dt.AddText(text, c, 0.10f);
 
@@ -563,8 +562,8 @@ public class CityEngine {
 		string luafile = lua.ToString(1);
 		int type = lua.ToInteger(2);
 		
-		Building bgo = getBuildingGameObject(luafile);
-		bgo.PlayNormal(type, bgo.gameObject.transform);
+		Building building = getBuilding(luafile);
+		building.PlayNormal(type, building.gameObject.transform);
 		
 		return 0;
 	}
@@ -574,8 +573,8 @@ public class CityEngine {
 		string luafile = lua.ToString(1);
 		int type = lua.ToInteger(2);
 		
-		Building bgo = getBuildingGameObject(luafile);
-		bgo.PlayProduce(type, bgo.gameObject.transform);
+		Building building = getBuilding(luafile);
+		building.PlayProduce(type, building.gameObject.transform);
 		
 		return 0;
 	}
@@ -585,8 +584,8 @@ public class CityEngine {
 		string luafile = lua.ToString(1);
 		int type = lua.ToInteger(2);
 		
-		Building bgo = getBuildingGameObject(luafile);
-		bgo.PlayUpgrade(type, bgo.gameObject.transform);
+		Building building = getBuilding(luafile);
+		building.PlayUpgrade(type, building.gameObject.transform);
 		
 		return 0;
 	}

@@ -36,7 +36,7 @@ public class ExpAnimed : MonoBehaviour
     private bool bAudio_LevelUp;
     private bool bAudio_AddExp;
 
-    private UILabel level_object;
+    private UILabel levelLabel;
 
     /// <summary>
     /// Starts at once when active. Otherwise the start waits for OnEnable, because an inactive
@@ -49,7 +49,7 @@ public class ExpAnimed : MonoBehaviour
         bAudio_AddExp = bAddExpAudio;
 
         if(levelObj)
-            level_object = levelObj.GetComponent<UILabel>();
+            levelLabel = levelObj.GetComponent<UILabel>();
 
         levelUp.gameObject.SetActive(false);
         expNumber.gameObject.SetActive(false);
@@ -84,10 +84,10 @@ public class ExpAnimed : MonoBehaviour
         for (int i = 1; i <= data.Count; i++)
         {
            
-            Dictionary<object, object> Value = data[i.ToString()] as Dictionary<object, object>;
-            double start = (double)Value["1"];
-            double end = (double)Value["2"];
-            double nowlevel = (double)Value["3"];
+            Dictionary<object, object> segment = data[i.ToString()] as Dictionary<object, object>;
+            double start = (double)segment["1"];
+            double end = (double)segment["2"];
+            double nowlevel = (double)segment["3"];
 
             mStartVal = (float)start;
             mEndVal = (float)end;
@@ -111,8 +111,8 @@ public class ExpAnimed : MonoBehaviour
             StartCoroutine(PlayAnimed());
           
 
-            if(level_object)
-                level_object.text = "" + mLevel;
+            if(levelLabel)
+                levelLabel.text = "" + mLevel;
 
             // Waits for the bar's fill to finish, plus a margin, before this segment's reset or
             // effects.

@@ -335,16 +335,16 @@ public class FormManager : MonoBehaviour
 		string eventName = lua.ToString(4);
         var eventData = LuaRunner.GetTable(lua, 5);
 
-		int style = 0;
+		int style = UIMessageBox.ButtonStyle.OK;
 		switch(yesno_yesnocancel_okcancel){
 		case "ok": 
-			style = 0; break;
+			style = UIMessageBox.ButtonStyle.OK; break;
 		case "yesno": 
-			style = 1; break;
+			style = UIMessageBox.ButtonStyle.YesNo; break;
 		case "yesnocancel": 
-			style = 2; break;
+			style = UIMessageBox.ButtonStyle.YesNoCancel; break;
 		case "okcancel": 
-			style = 3; break;
+			style = UIMessageBox.ButtonStyle.OkCancel; break;
 		}
         string subtitle = string.Empty;
         string yes = "Yes";

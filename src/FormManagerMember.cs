@@ -57,13 +57,13 @@ public class FormManagerMember : MonoBehaviour
 
         if (isStopChain)
         {
-            GameObject mgo = gameObject;
-            while (mgo.GetComponent<FormManagerMember>().LastShow)
+            GameObject form = gameObject;
+            while (form.GetComponent<FormManagerMember>().LastShow)
             {
-                GameObject tmpmgo = mgo.GetComponent<FormManagerMember>().LastShow;
-                mgo.GetComponent<FormManagerMember>().LastShow = null;
-                mgo.GetComponent<FormManagerMember>().LastData = null;
-                mgo = tmpmgo;
+                GameObject previous = form.GetComponent<FormManagerMember>().LastShow;
+                form.GetComponent<FormManagerMember>().LastShow = null;
+                form.GetComponent<FormManagerMember>().LastData = null;
+                form = previous;
             }
         }
 

@@ -16,7 +16,7 @@ public class GetFromLua {
 		if (index >= 0) {
 			LuaRunner.Assert(L, L.Type(index) == LuaType.LUA_TTABLE, "GetFromLua.GetAsMap(" + index + ") not is a table.");
 		}
-		Dictionary<object, object> dt = new Dictionary<System.Object, System.Object>();
+		Dictionary<object, object> map = new Dictionary<object, object>();
 		L.PushNil();
 		while (L.Next(index)) {
 			object key = string.Empty;
@@ -42,10 +42,10 @@ public class GetFromLua {
 				LuaRunner.Assert(L, false, "ActAsPost() param #2 table value only support string or number or bool or table type.");
 			}
 			// Number keys are stored as double, so Lua key 1 becomes 1.0, not int 1.
-			dt.Add(key, val);
+			map.Add(key, val);
 			L.Pop(1);		
 		}
 		
-		return dt;
+		return map;
 	}
 }

@@ -34,7 +34,7 @@ public class GiftMsgbox {
         if (mMsgQueue.Count == 0) return ;
         ItemMsg msg = mMsgQueue.First.Value;
         
-        UIMessageBox.Show(msg.title, msg.body, 0, ShowNextCallback, string.Empty, "Yes", "No", "OK", false, msg.atlas, msg.item_sprite, 
+        UIMessageBox.Show(msg.title, msg.body, UIMessageBox.ButtonStyle.OK, ShowNextCallback, string.Empty, "Yes", "No", "OK", false, msg.atlas, msg.item_sprite, 
             msg.item_name, msg.item_number /*innerLoopLimit*/, -1);
     }
 }

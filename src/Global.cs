@@ -75,7 +75,7 @@ public class Global : MonoBehaviour {
 	/// </summary>
 	public void ShowReloginMessageBox(string title, string text, string button) {
 		EventManager.Fire("Event.OnShowReloginMessageBox");
-		UIMessageBox.Show(title, text, 0, ReloginCallback, string.Empty, string.Empty, string.Empty, button);
+		UIMessageBox.Show(title, text, UIMessageBox.ButtonStyle.OK, ReloginCallback, string.Empty, string.Empty, string.Empty, button);
 	}
 
 	static void ReloginCallback(bool response, bool isCancel, string input) {

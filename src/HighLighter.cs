@@ -32,7 +32,7 @@ public class HighLighter : MonoBehaviour
 		EventManager.Unsubscribe("Event.City.CancelHighlight", cbCancelHighLight);
 		// Restores the originals so no blink material stays on a building after this component
 		// goes away.
-		cbCancelHighLight(default(EventManager.ResponseData));
+		cbCancelHighLight(null);
 	}
 
 	void Callback(bool response, bool isCancel)

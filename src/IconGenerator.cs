@@ -10,8 +10,8 @@ public class IconGenerator : MonoBehaviour {
   public int targetTextureHeight = 256;
   public int targetTextureDepth = 8;
   public int targetTextureAntiAliasing = 1;
-  public Vector3 buildingLocalRotation = new Vector3(0, 0, 0);
-  Vector3 startPosition = new Vector3(0, 0, 0);
+  public Vector3 buildingLocalRotation = Vector3.zero;
+  Vector3 startPosition = Vector3.zero;
   float gap = 2000f;
   int layer = 9;
 
@@ -81,13 +81,13 @@ public class IconGenerator : MonoBehaviour {
 
   /// <summary>
   /// When the key already exists, the new model is destroyed and the cached texture is reused with
-  /// its count increased. The key is the index with "True" or "False" appended, so the same model
+  /// its count increased. The key is the model name with "True" or "False" appended, so the same model
   /// animated and static gives two separate textures.
   /// </summary>
-  public void setTexture(ref UITexture ui, string index, ref GameObject go, string type, bool is_animate = false) {
+  public void setTexture(ref UITexture ui, string modelName, ref GameObject go, string type, bool is_animate = false) {
     if(type != "building")
       ui.uvRect = new Rect(0,0.125f,1,0.75f);
-    string key = index + is_animate.ToString();
+    string key = modelName + is_animate.ToString();
     if (textures.ContainsKey(key)) {
       Destroy(go);
       ui.mainTexture = textures[key];
@@ -122,20 +122,19 @@ public class IconGenerator : MonoBehaviour {
   /// each other's models. startPosition only ever grows.
   /// </summary>
   void generateTexture(ref UITexture ui, string key, ref GameObject go, string type = "ship") {
-    var m = new GameObject();
-    m.name = go.name;
-    m.transform.parent = this.transform;
-    m.transform.localPosition = startPosition;
+    var stage = new GameObject();
+    stage.name = go.name;
+    stage.transform.parent = this.transform;
+    stage.transform.localPosition = startPosition;
     startPosition.x += gap;
 
-    var c = m.AddComponent<Camera>();
-    c.clearFlags = CameraClearFlags.SolidColor;
-    c.backgroundColor = new Color(0,0,0,0);
+    var stageCamera = stage.AddComponent<Camera>();
+    stageCamera.clearFlags = CameraClearFlags.SolidColor;
+    stageCamera.backgroundColor = new Color(0,0,0,0);
     // The camera renders only the icon layer, which every model is moved onto below.
-    c.cullingMask = 1 << layer;
+    stageCamera.cullingMask = 1 << layer;
 
-    RenderTexture rt = null;
-    rt = RenderTexture.GetTemporary(
+    RenderTexture rt = RenderTexture.GetTemporary(
     targetTextureWidth,
     targetTextureHeight,
     targetTextureDepth,
@@ -144,13 +143,13 @@ public class IconGenerator : MonoBehaviour {
     targetTextureAntiAliasing);
     rt.filterMode = FilterMode.Point;
     
-    c.targetTexture = rt;
-    c.targetTexture.Create();
+    stageCamera.targetTexture = rt;
+    stageCamera.targetTexture.Create();
     ui.mainTexture = rt;
 
-    go.transform.parent = m.transform;
+    go.transform.parent = stage.transform;
     if(type == "building") {
-      c.fieldOfView = 25.0f;
+      stageCamera.fieldOfView = 25.0f;
       if(go.name.StartsWith("Space_")){
       go.transform.localPosition = new Vector3(0, -12, 500);
       }else if(go.name.StartsWith("CityHall_")){
@@ -160,7 +159,7 @@ public class IconGenerator : MonoBehaviour {
       }else{
       go.transform.localPosition = new Vector3(0, -10, 90);
       }
-      go.transform.localScale = new Vector3(1, 1, 1);
+      go.transform.localScale = Vector3.one;
       go.transform.localRotation = Quaternion.Euler(buildingLocalRotation);
       //build
       Transform clipBoard = go.transform.Find("ClipBoard");
@@ -168,15 +167,15 @@ public class IconGenerator : MonoBehaviour {
         clipBoard.gameObject.SetActive(true);
       }
     } else {
-      c.fieldOfView = 52.0f;
+      stageCamera.fieldOfView = 52.0f;
       go.transform.localPosition = new Vector3(0, 15, 355);
-      go.transform.localScale = new Vector3(1, 1, 1);
+      go.transform.localScale = Vector3.one;
       go.transform.localRotation = new Quaternion(-0.3f, 0.7f, -0.3f, 0.7f);
     }
     SetLayerRecursively(go, layer);
 
     textures[key] = rt;
-    stages[key] = c;
+    stages[key] = stageCamera;
     counts[key] = 1;
     is_render[key] = true;
   }

@@ -54,7 +54,7 @@ public class Login : MonoBehaviour {
         if (Global.Instance.UseChinaMarket) {
             var sdkobj = new GameObject();
             sdkobj.name = "LJSDKMain";
-            var sdk = sdkobj.AddComponent<LJSDK>();
+            sdkobj.AddComponent<LJSDK>();
             StartCoroutine(ChinaLogin());
             EventManager.Subscribe("Event.ChinaLogin.Result", cbChinaLoginComplate);
         } else if (!Global.Instance.DebugMode) {
@@ -80,7 +80,7 @@ public class Login : MonoBehaviour {
 
     private static string mApkDownloadURL;
 
-    private static void XyzWebCallback(bool response, bool isCancel, string input) {
+    private static void OpenDownloadPageCallback(bool response, bool isCancel, string input) {
 
         if (string.IsNullOrEmpty(mApkDownloadURL)) {
             Application.OpenURL("http://www.starship-game.example");
@@ -121,7 +121,7 @@ public class Login : MonoBehaviour {
     /// </summary>
     private static void UpdateCallback(bool response, bool isCancel, string input) {
         Application.OpenURL("market://details?id=" + CurrentBundleVersion.bundleIdentifier);
-        UIMessageBox.Show(Localization.Get("Info"), string.Format(Localization.Get("VersionOutOfDateStore"), string.Empty) , 0, UpdateCallback, string.Empty, "Yes", "No", "OK", false);
+        UIMessageBox.Show(Localization.Get("Info"), string.Format(Localization.Get("VersionOutOfDateStore"), string.Empty) , UIMessageBox.ButtonStyle.OK, UpdateCallback, string.Empty, "Yes", "No", "OK", false);
     }
 
     /// <summary>
@@ -148,12 +148,12 @@ public class Login : MonoBehaviour {
 
         if (string.IsNullOrEmpty(installer_name)) {
             UIMessageBox.Show(Localization.Get("Info"), Localization.Get(
-    "VersionOutOfDateDownload") + tag, 0, XyzWebCallback, string.Empty, "Yes", "No", "Download", false);
+    "VersionOutOfDateDownload") + tag, UIMessageBox.ButtonStyle.OK, OpenDownloadPageCallback, string.Empty, "Yes", "No", "Download", false);
         }
         else {
 
             UIMessageBox.Show(Localization.Get("Info"), string.Format(
-                Localization.Get("VersionOutOfDateStore"),installer_name) + tag, 0, UpdateCallback, string.Empty, "Yes", "No", "OK", false);
+                Localization.Get("VersionOutOfDateStore"),installer_name) + tag, UIMessageBox.ButtonStyle.OK, UpdateCallback, string.Empty, "Yes", "No", "OK", false);
 
         }
     }
@@ -183,7 +183,7 @@ public class Login : MonoBehaviour {
         }
         else if (act == "keynotmatch") {
             UIMessageBox.Show(Localization.Get("Info"), Localization.Get("LoginKeyNotMatch"),
-                                0,
+                                UIMessageBox.ButtonStyle.OK,
                                 KeyNotMatchCallback, string.Empty, string.Empty,
                                 string.Empty, "Again");
 
@@ -264,7 +264,7 @@ public class Login : MonoBehaviour {
                 yield break;
             }
 
-            labVersion.text = "Game ver:" + (Global.Instance.AssetBundleMgr.MaxVersion / 1000f).ToString("0.0\\.0\\.0") + " Kernel ver:" + ((float)CurrentBundleVersion.version / 1000f).ToString("0.0\\.0\\.0");
+            labVersion.text = "Game ver:" + (Global.Instance.AssetBundleMgr.MaxVersion / 1000f).ToString("0.0\\.0\\.0") + " Kernel ver:" + (CurrentBundleVersion.version / 1000f).ToString("0.0\\.0\\.0");
             BaseAPICall.ClientVersion = CurrentBundleVersion.version.ToString() + "," + Global.Instance.AssetBundleMgr.MaxVersion.ToString();
 
             Global.Instance.Server.IsOnline = true;

@@ -39,9 +39,9 @@ public class ObjectUserData : MonoBehaviour
 		{
 			data = go.AddComponent<ObjectUserData>();
 		}
-		var ret = data.UserData;
+		var userData = data.UserData;
 		object value;
-		if (ret.TryGetValue(key, out value)){
+		if (userData.TryGetValue(key, out value)){
 			// Non-string values come back as null, just like a missing key.
 			return value as string;
 		}

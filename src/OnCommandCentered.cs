@@ -3,9 +3,6 @@ using System.Collections.Generic;
 
 public class OnCommandCentered : MonoBehaviour {
 
-  public OnCommandCentered() : base() {
-  }
-
 	void Start () {
     EventManager.Subscribe("Event.OnCommanderCentered", OnCommandCenter, false);
     EventManager.Subscribe("Event.ClickScrollCommander", OnClickCommander, false);

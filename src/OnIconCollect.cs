@@ -9,10 +9,6 @@ public class OnIconCollect : MonoBehaviour {
 
   private string resourceType;
 
-  public OnIconCollect() : base() {
-
-  }
-
 	void Start () {
 	}
 	
@@ -26,7 +22,7 @@ public class OnIconCollect : MonoBehaviour {
   public void Add(string iconName, Building b, UIRect rect) {
     resourceType = iconName;
     GetComponent<UISprite>().spriteName = iconName;
-    Vector3 pos = new Vector3(0,0,0);
+    Vector3 pos = Vector3.zero;
     pos.y = 80;
     transform.localPosition = pos;
 

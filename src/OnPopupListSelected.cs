@@ -4,9 +4,6 @@ using System.Collections.Generic;
 public class OnPopupListSelected : MonoBehaviour {
   public string eventName;
 
-  public OnPopupListSelected() : base() {
-  }
-
 	void Start () {
 	}
 

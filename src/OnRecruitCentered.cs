@@ -3,9 +3,6 @@ using System.Collections.Generic;
 
 public class OnRecruitCentered : MonoBehaviour {
 
-  public OnRecruitCentered() : base() {
-  }
-
 	void Start () {
     EventManager.Subscribe("Event.OnRecruitCentered", OnCommandCenter, false);
 	}

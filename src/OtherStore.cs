@@ -22,36 +22,36 @@ public class OtherStore
 
         List<Dictionary<string, object>> itemsInfo = new List<Dictionary<string, object>>();
 
-        Dictionary<string, object> data1 = new Dictionary<string, object>();
+        Dictionary<string, object> cardItem = new Dictionary<string, object>();
 
-        data1.Add("Name", string.Empty);
-        data1.Add("Price", string.Empty);
+        cardItem.Add("Name", string.Empty);
+        cardItem.Add("Price", string.Empty);
 
-        data1.Add("iTunesID", "pay.by.creditcard");
-        data1.Add("GoogleID", "pay.by.creditcard");
+        cardItem.Add("iTunesID", "pay.by.creditcard");
+        cardItem.Add("GoogleID", "pay.by.creditcard");
 
-        data1.Add("LocalPrice", Localization.Get("Store_PayByCard"));
+        cardItem.Add("LocalPrice", Localization.Get("Store_PayByCard"));
         // The store classes above never set the "CurrencyCode" key; they use "Currency" and
         // "CurrencySymbol" instead.
-        data1.Add("CurrencyCode", string.Empty);
-        data1.Add("Currency", string.Empty);
+        cardItem.Add("CurrencyCode", string.Empty);
+        cardItem.Add("Currency", string.Empty);
 
-        itemsInfo.Add(data1);
+        itemsInfo.Add(cardItem);
 
         if (Application.isEditor)
         {
-            Dictionary<string, object> data2 = new Dictionary<string, object>();
+            Dictionary<string, object> editorTestItem = new Dictionary<string, object>();
 
-            data2.Add("Name", "500 Nano Materials");
-            data2.Add("Price", "4.99");
+            editorTestItem.Add("Name", "500 Nano Materials");
+            editorTestItem.Add("Price", "4.99");
 
-            data2.Add("iTunesID", "com.alvilio.ssw.nano1");
-            data2.Add("GoogleID", "com.alvilio.ssw.nano1");
+            editorTestItem.Add("iTunesID", "com.alvilio.ssw.nano1");
+            editorTestItem.Add("GoogleID", "com.alvilio.ssw.nano1");
 
-            data2.Add("LocalPrice", "$4.99");
-            data2.Add("CurrencyCode", "$4.99");
-            data2.Add("Currency", "$");
-            itemsInfo.Add(data2);
+            editorTestItem.Add("LocalPrice", "$4.99");
+            editorTestItem.Add("CurrencyCode", "$4.99");
+            editorTestItem.Add("Currency", "$");
+            itemsInfo.Add(editorTestItem);
             
         }
         EventManager.Fire("Event.StoreItems", itemsInfo);

@@ -83,7 +83,7 @@ public class QueuedAPICall {
         return true;
     }
 
-    private void __HandleOnFinishOneCall(string err_num, string act, string pendingKey, string jsontext){
+    private void HandleOnFinishOneCall(string err_num, string act, string pendingKey, string jsontext){
         //PendingKey 找回原始 CallData
         if(!mPendingRequest.ContainsKey(pendingKey)){
             // Unknown keys are ignored. After the removal below, Retry with the same key returns
@@ -178,7 +178,7 @@ public class QueuedAPICall {
                     calldata.actName, 
                     calldata.query, 
                     pendingKey,
-                    this.__HandleOnFinishOneCall,
+                    this.HandleOnFinishOneCall,
                     calldata.version));
             }else{
                 // The loop waits for the POST coroutine to finish before its next pass.
@@ -187,7 +187,7 @@ public class QueuedAPICall {
                     calldata.actName, 
                     calldata.data, 
                     pendingKey,
-                    this.__HandleOnFinishOneCall,
+                    this.HandleOnFinishOneCall,
                     calldata.version));
             }
         }

@@ -1,7 +1,7 @@
 using UnityEngine;
 public class RenderUITarget : MonoBehaviour {
 
-  private IconGenerator ig;
+  private IconGenerator iconGenerator;
   private UITexture texture;
   public Rect UV = new Rect(0,0.125f,1,0.75f);
 	void Start ()
@@ -13,16 +13,16 @@ public class RenderUITarget : MonoBehaviour {
   /// other types are animated.
   /// </summary>
   public void addGameObject(ref GameObject go, string objname, string type) {
-    if (!ig) 
+    if (!iconGenerator) 
     {
-      ig = GameObject.Find("IconGenerator").GetComponent<IconGenerator>();
+      iconGenerator = GameObject.Find("IconGenerator").GetComponent<IconGenerator>();
     }
     
     texture = GetComponent<UITexture> ();
     if (texture)
     {
       texture.enabled = true;
-      ig.setTexture (ref texture, objname, ref go, type, type == "ship" ? false : true);
+      iconGenerator.setTexture (ref texture, objname, ref go, type, type != "ship");
       if(type != "building")
         texture.uvRect = UV;
     }
@@ -31,7 +31,7 @@ public class RenderUITarget : MonoBehaviour {
   /// Hides the texture at once, even though the generator frees it only on a later fixed step.
   /// </summary>
   public void releaseTexture(string name) {
-    ig.releaseTexture(name);
+    iconGenerator.releaseTexture(name);
     texture.enabled = false;
   }
 

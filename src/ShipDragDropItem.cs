@@ -46,25 +46,25 @@ public class ShipDragDropItem : UIDragDropItem
     /// A drop onto a slot only reports drag and drop indices; the item snaps back and handlers
     /// rearrange the ships.
     /// </summary>
-    protected override void OnDragDropRelease(GameObject Items)//直接拖动到地方,可能是其他目标单位
+    protected override void OnDragDropRelease(GameObject surface)//直接拖动到地方,可能是其他目标单位
     {
         mTouchID = int.MinValue;
         if (mCollider != null) mCollider.enabled = true;
 
-        ShipDragDropSurface item = Items ? NGUITools.FindInParents<ShipDragDropSurface>(Items) : null;
-        if (item != null)
+        ShipDragDropSurface dropSurface = surface ? NGUITools.FindInParents<ShipDragDropSurface>(surface) : null;
+        if (dropSurface != null)
         {
-            var dragintIndex = NGUITools.FindInParents<ShipDragDropSurface>(gameObject).index;
-            var dropIndex = item.index;
+            var dragIndex = NGUITools.FindInParents<ShipDragDropSurface>(gameObject).index;
+            var dropIndex = dropSurface.index;
 
-            mTrans.localPosition = new Vector3(0f, 0f, 0f);
+            mTrans.localPosition = Vector3.zero;
 
             var _dict = new Dictionary<object, object>();
-            _dict["DragIndex"] = dragintIndex;
+            _dict["DragIndex"] = dragIndex;
             _dict["DropIndex"] = dropIndex;
             EventManager.Fire("Event.DockForm.MoveShip", new object[] { _dict });           
             
         }
-        else mTrans.localPosition = new Vector3(0f, 0f, 0f);
+        else mTrans.localPosition = Vector3.zero;
     }
 }

@@ -59,7 +59,7 @@ public class ShipObject : MonoBehaviour {
 			yield break;
 		}
 
-		Vector3 facing = transform.localRotation * new Vector3(0f, 0f, 1f);
+		Vector3 facing = transform.localRotation * Vector3.forward;
 		if (Vector3.Angle(facing, dir) > 0.5f) {
 			// Front-left and back-right engines turn it right (seen from above), the others left.
 			if (Vector3.Cross(facing, dir).y >= 0f) {

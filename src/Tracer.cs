@@ -121,7 +121,7 @@ public class Tracer : MonoBehaviour {
 				if (explosionPrefab)
 				{
 					explosion = Instantiate(explosionPrefab, hitPos, Quaternion.identity) as GameObject;
-					explosion.transform.localScale = new Vector3(1f, 1f, 1f);
+					explosion.transform.localScale = Vector3.one;
 
 					ParticleSystem[] pss = explosion.GetComponentsInChildren<ParticleSystem>();
 					for (int i=0 ; i<pss.Length ; i++)
@@ -156,12 +156,12 @@ public class Tracer : MonoBehaviour {
 
     // game Objectの回転用Corutine関数
     // 回転目標角度固定
-    public IEnumerator Rotation(Transform thisTransform, Vector3 degrees, float value, MoveType moveType)
+    public IEnumerator Rotation(Transform thisTransform, Vector3 direction, float value, MoveType moveType)
     {
 
         Vector3 old_forward = this.transform.forward;
         Quaternion startRotation = thisTransform.rotation;
-        Quaternion endRotation = Quaternion.LookRotation(degrees);
+        Quaternion endRotation = Quaternion.LookRotation(direction);
         float rate = 0.0f;
         // 1秒で移動する割合
         if (moveType == MoveType.Time) //時間
@@ -171,7 +171,7 @@ public class Tracer : MonoBehaviour {
         else //速度
         {
             // 回転する角度
-            float angle = Vector3.Angle(old_forward, degrees);
+            float angle = Vector3.Angle(old_forward, direction);
 
             // (1.0f / angle) * speed
             rate = value / angle;

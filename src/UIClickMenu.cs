@@ -28,8 +28,7 @@ public class UIClickMenu : MonoBehaviour
         // Scale relative to a 640-pixel-high layout; at 1280 pixels high both components are 2.
         float rate = Screen.height / 640f;
 
-        Vector2 vec2 = new Vector2(rate, rate);
-        return vec2;
+        return new Vector2(rate, rate);
     }
 
     /// <summary>
@@ -110,11 +109,11 @@ public class UIClickMenu : MonoBehaviour
         float widthScreen = (Screen.width - fromBtnWidth * reScale.x) / 2 + fromBtnWidth * reScale.x * 0.75f;
 
 
-        Vector3 mouse = (Vector3)Input.mousePosition;
-        Vector3 tmp = UICamera.currentCamera.ScreenToWorldPoint(mouse);
-        tmp.x = UICamera.currentCamera.ScreenToWorldPoint(new Vector3(widthScreen, 0)).x;
+        Vector3 mouse = Input.mousePosition;
+        Vector3 menuPosition = UICamera.currentCamera.ScreenToWorldPoint(mouse);
+        menuPosition.x = UICamera.currentCamera.ScreenToWorldPoint(new Vector3(widthScreen, 0)).x;
 
-        gameObject.transform.position = tmp;
+        gameObject.transform.position = menuPosition;
 
         // Runs after the move so the entries are laid out at the new size.
         Grid.Reposition();

@@ -64,7 +64,7 @@ public class UIDimmer : MonoBehaviour
 	{
 		gameObject.SetActive(true);
 
-		UIPanel baseOn = UIPanel.Find(gameObject.transform.parent, false, gameObject.layer);
+		UIPanel parentPanel = UIPanel.Find(gameObject.transform.parent, false, gameObject.layer);
 
 		UIPanel maxPanel = null;
 		UIPanel[] uiPanels = NGUITools.FindActive<UIPanel>();
@@ -90,7 +90,7 @@ public class UIDimmer : MonoBehaviour
 
 		// This is the own-panel path, so the entry records the found panel's depth with Panel set
 		// to true.
-		if (maxPanel && baseOn && maxPanel.GetInstanceID() != baseOn.GetInstanceID() && maxPanel.depth >= baseOn.depth)
+		if (maxPanel && parentPanel && maxPanel.GetInstanceID() != parentPanel.GetInstanceID() && maxPanel.depth >= parentPanel.depth)
 		{
 			mPanel = NGUITools.AddMissingComponent<UIPanel>(gameObject);
 			gameObject.BroadcastMessage("CreatePanel", SendMessageOptions.DontRequireReceiver);

@@ -15,9 +15,9 @@ public class UILoading : MonoBehaviour
             throw new Exception("UILoading can only have one, this is singleton.");
         instance = this;
         DimmerSprite.enabled = true;
-		UIRoot dlgParentWidth = NGUITools.FindInParents<UIRoot>(gameObject);
+		UIRoot uiRoot = NGUITools.FindInParents<UIRoot>(gameObject);
         // Anchoring the dimmer to the UI root makes it cover the whole screen at any resolution.
-        DimmerSprite.SetAnchor(dlgParentWidth.gameObject);
+        DimmerSprite.SetAnchor(uiRoot.gameObject);
         gameObject.SetActive(false);
         // A relogin message box hides the overlay so it does not block the dialog.
         EventManager.Subscribe("Event.OnShowReloginMessageBox", HideLoading, false);

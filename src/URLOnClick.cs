@@ -14,11 +14,11 @@ public class URLOnClick : MonoBehaviour
         if (uiLabel != null)
         {
             // Only a click that lands on link text fires the event.
-            string urLlink = uiLabel.GetUrlAtPosition(UICamera.lastWorldPosition);
-            if (!string.IsNullOrEmpty(urLlink))
+            string url = uiLabel.GetUrlAtPosition(UICamera.lastWorldPosition);
+            if (!string.IsNullOrEmpty(url))
             {
                 Dictionary<object, object> para = new Dictionary<object, object>();
-                para.Add("url", urLlink);
+                para.Add("url", url);
                 para.Add("from", "Chat");
                 EventManager.Fire(eventName, para);
             }

@@ -60,17 +60,17 @@ public class UnitWorldUIController : MonoBehaviour
 	/// </summary>
 	public void UpdateFollowPoint(string followedObjectID, GameObject newFollowedObject)
 	{
-		GameObject go;
-		GameObject go2;
-		if (mFollowContainers[FollowPoint.Top].TryGetValue(followedObjectID, out go))
+		GameObject topFollower;
+		GameObject centerFollower;
+		if (mFollowContainers[FollowPoint.Top].TryGetValue(followedObjectID, out topFollower))
 		{
-			UIFollowTarget uift = go.GetComponent<UIFollowTarget>();
+			UIFollowTarget uift = topFollower.GetComponent<UIFollowTarget>();
 			uift.target = GetPoint(newFollowedObject, FollowPoint.Top);
 		}
 
-		if (mFollowContainers[FollowPoint.Center].TryGetValue(followedObjectID, out go2))
+		if (mFollowContainers[FollowPoint.Center].TryGetValue(followedObjectID, out centerFollower))
 		{
-			UIFollowTarget uift = go2.GetComponent<UIFollowTarget>();
+			UIFollowTarget uift = centerFollower.GetComponent<UIFollowTarget>();
 			uift.target = GetPoint(newFollowedObject, FollowPoint.Center);
 		}
 	}
@@ -85,8 +85,7 @@ public class UnitWorldUIController : MonoBehaviour
 	{
 		GameObject goUI;
 
-        string key = followedObjectID;
-		if (!mFollowContainers[type].ContainsKey(key))
+		if (!mFollowContainers[type].ContainsKey(followedObjectID))
 		{
 			goUI = NGUITools.AddChild(gameObject);
 
@@ -98,11 +97,11 @@ public class UnitWorldUIController : MonoBehaviour
 			uift.uiCamera = uiCamera;
 			uift.disableIfInvisible = true;
 
-			mFollowContainers[type][key] = goUI;
+			mFollowContainers[type][followedObjectID] = goUI;
 		}
 		else
 		{
-			goUI = mFollowContainers[type][key];
+			goUI = mFollowContainers[type][followedObjectID];
 		}
 
 		if (Global.Instance == null || Global.Instance.AssetBundleMgr == null)
@@ -129,15 +128,11 @@ public class UnitWorldUIController : MonoBehaviour
 	/// </summary>
 	public GameObject GetFollowUI(string followedObjectID, FollowPoint type)
 	{
-		GameObject temp = null;
-
-        string key = followedObjectID;
-		if (mFollowContainers[type].ContainsKey(key))
+		if (mFollowContainers[type].ContainsKey(followedObjectID))
 		{
-			temp = mFollowContainers[type][key];
-			return temp;
+			return mFollowContainers[type][followedObjectID];
 		}
 
-		return temp;
+		return null;
 	}
 }

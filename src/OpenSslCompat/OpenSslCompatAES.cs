@@ -18,7 +18,7 @@ public class OpenSslCompatAES : OpenSslCompatDeriveBytes{
         Array.Copy (aes128, 16, mIV, 0, 16);
     }
     
-    public byte[] Encrypt(object date) {
+    public byte[] Encrypt(object text) {
         byte[] raw;
         // With CBC and PKCS7 defaults, 5 bytes of text give 16 bytes out and 16 bytes give 32.
         using (RijndaelManaged rmCrypto = new RijndaelManaged()) {
@@ -26,7 +26,7 @@ public class OpenSslCompatAES : OpenSslCompatDeriveBytes{
             using (MemoryStream msEncrypt = new MemoryStream()) {
                 using (CryptoStream csEncrypt = new CryptoStream(msEncrypt, encryptor, CryptoStreamMode.Write)) {
                     using (StreamWriter swEncrypt = new StreamWriter(csEncrypt)) {
-                        swEncrypt.Write(date);
+                        swEncrypt.Write(text);
                     }
                     // Read only after the writer is disposed, since that closes the CryptoStream
                     // and writes the final padded block.
@@ -38,9 +38,9 @@ public class OpenSslCompatAES : OpenSslCompatDeriveBytes{
     }
     public string Decrypt(byte[] data) {
         using (RijndaelManaged rmCrypto = new RijndaelManaged()) {
-            ICryptoTransform encryptor = rmCrypto.CreateDecryptor(mKey, mIV);
+            ICryptoTransform decryptor = rmCrypto.CreateDecryptor(mKey, mIV);
             using (MemoryStream msDecrypt = new MemoryStream(data)) {
-                using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, encryptor, CryptoStreamMode.Read)) {
+                using (CryptoStream csDecrypt = new CryptoStream(msDecrypt, decryptor, CryptoStreamMode.Read)) {
                     using (StreamReader srDecrypt = new StreamReader(csDecrypt)) {
                         return srDecrypt.ReadToEnd();
                     }
