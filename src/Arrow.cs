@@ -54,12 +54,12 @@ public class Arrow : MonoBehaviour {
         if (arrowSprite != null)
         {
             //初期サイズ取得
-            goSize = base.GetComponent<UIWidget>().localSize;
+            goSize = GetComponent<UIWidget>().localSize;
         }
         else
         {
             Debug.LogError("Expected to have 'target' set to a valid transform", this);
-            base.enabled = false;
+            enabled = false;
         }
     }
 
@@ -117,7 +117,7 @@ public class Arrow : MonoBehaviour {
     void SetBuildingArrow()
     {
         //Arrowsprite のポジションを取得
-        Vector2 arrow_pos = arrowSprite.localSize;
+        Vector2 arrow_local_size = arrowSprite.localSize;
         Vector3 world_tpos = target.transform.position;
         Camera cam;
         // UI widgets are projected with the UI camera, anything else with the main camera.
@@ -129,40 +129,37 @@ public class Arrow : MonoBehaviour {
         {
             cam = Camera.main;
         }
-        Vector3 target_pos = cam.WorldToScreenPoint(world_tpos);
 
-        float widget_w = base.GetComponent<UIWidget>().localSize.x;
-        float widget_h = base.GetComponent<UIWidget>().localSize.y;
-        float arrow_size = arrow_pos.x > arrow_pos.y ? arrow_pos.x : arrow_pos.y;
-        int screen_h = Screen.height;
-        int screen_w = Screen.width;
-        Vector3 vt3 = cam.WorldToViewportPoint(world_tpos);
+        float widget_w = GetComponent<UIWidget>().localSize.x;
+        float widget_h = GetComponent<UIWidget>().localSize.y;
+        float arrow_size = arrow_local_size.x > arrow_local_size.y ? arrow_local_size.x : arrow_local_size.y;
+        Vector3 viewport_pos = cam.WorldToViewportPoint(world_tpos);
         // 0 means the target is on screen; 1 to 4 choose the edge and arrow direction used by
         // SetArrow.
         int dirct = 0;
         // 画面外に出た場合
-        if ((dirct = BuildOutOfScreen(vt3)) != 0)
+        if ((dirct = BuildOutOfScreen(viewport_pos)) != 0)
         {
             // Recentring on the viewport middle makes the angle measured from screen centre, with
             // 0 pointing up.
-            vt3.x -= 0.5f;
-            vt3.y -= 0.5f;
-            vt3.z = 0f;
-            float angle = Mathf.Atan2(vt3.x, vt3.y);
+            viewport_pos.x -= 0.5f;
+            viewport_pos.y -= 0.5f;
+            viewport_pos.z = 0f;
+            float angle = Mathf.Atan2(viewport_pos.x, viewport_pos.y);
             arrowSprite.transform.localRotation = Quaternion.Euler(0, 0, -angle * Mathf.Rad2Deg);
 
             // Projects the direction onto a circle of radius 0.5 around the centre, e.g. an angle
             // of 0 gives viewport (0.5, 1).
-            vt3.x = 0.5f * Mathf.Sin(angle) + 0.5f;
-            vt3.y = 0.5f * Mathf.Cos(angle) + 0.5f;
-            vt3.z = 0f;
+            viewport_pos.x = 0.5f * Mathf.Sin(angle) + 0.5f;
+            viewport_pos.y = 0.5f * Mathf.Cos(angle) + 0.5f;
+            viewport_pos.z = 0f;
 
-            Vector3 rvt3 = uiCamera.ViewportToScreenPoint(vt3);
+            Vector3 edge_screen_pos = uiCamera.ViewportToScreenPoint(viewport_pos);
             SetArrow(dirct, arrow_size, widget_h, widget_w);
 
             // The height scale uses rate.y here but rate.x in the on-screen branch; both are the
             // same value from GetRate.
-            transform.position = uiCamera.ScreenToWorldPoint(SetToScreenPos(rvt3, widget_w * rate.x, widget_h * rate.y, arrow_size * rate.x, dirct));
+            transform.position = uiCamera.ScreenToWorldPoint(SetToScreenPos(edge_screen_pos, widget_w * rate.x, widget_h * rate.y, arrow_size * rate.x, dirct));
         }
         // 画面内
 
@@ -215,18 +212,16 @@ public class Arrow : MonoBehaviour {
 
     void SetUIArrow()
     {
-        Vector2 arrow_pos = arrowSprite.localSize;
+        Vector2 arrow_local_size = arrowSprite.localSize;
         Vector3 world_tpos = target.transform.position;
         Vector3 target_pos = uiCamera.WorldToScreenPoint(world_tpos);
 
-        float arrow_size = arrow_pos.x > arrow_pos.y ? arrow_pos.x : arrow_pos.y;
-        int screen_h = Screen.height;
-        int screen_w = Screen.width;
+        float arrow_size = arrow_local_size.x > arrow_local_size.y ? arrow_local_size.x : arrow_local_size.y;
 
-        float widget_w = base.GetComponent<UIWidget>().localSize.x;
-        float widget_h = base.GetComponent<UIWidget>().localSize.y;
+        float widget_w = GetComponent<UIWidget>().localSize.x;
+        float widget_h = GetComponent<UIWidget>().localSize.y;
 
-        Vector3 vt3;
+        Vector3 screen_pos;
 
         // The target must carry a UIWidget, or this throws.
         Vector2 target_size = target.GetComponent<UIWidget>().localSize;
@@ -236,30 +231,30 @@ public class Arrow : MonoBehaviour {
         Vector3 rigth_pos = right(target_pos, arrow_size, widget_w, target_size);
 
         // uiのしたに表示
-        if (CheckOutScreen((Vector2)top_pos, widget_h, widget_w))
+        if (FitsOnScreen(top_pos, widget_h, widget_w))
         {
             SetArrow(1, arrow_size, widget_h, widget_w);
-            vt3 = top_pos;
+            screen_pos = top_pos;
         }
         // ui の上に表示
-        else if (CheckOutScreen((Vector2)buttom_pos, widget_h, widget_w))
+        else if (FitsOnScreen(buttom_pos, widget_h, widget_w))
         {
             SetArrow(2, arrow_size, widget_h, widget_w);
-            vt3 = buttom_pos;
+            screen_pos = buttom_pos;
         }
-        else if (CheckOutScreen((Vector2)left_pos, widget_h, widget_w))
+        else if (FitsOnScreen(left_pos, widget_h, widget_w))
         {
             SetArrow(3, arrow_size, widget_h, widget_w);
-            vt3 = left_pos;
+            screen_pos = left_pos;
         }
         else
         {
             SetArrow(4, arrow_size, widget_h, widget_w);
-            vt3 = rigth_pos;
+            screen_pos = rigth_pos;
 
         }
         // Converts with the camera of the target's layer, found in SetTarget.
-        transform.position = gameCamera.ScreenToWorldPoint(vt3);
+        transform.position = gameCamera.ScreenToWorldPoint(screen_pos);
     }
     /// <summary>
     /// 建物用、画面外に出たときに矢印を表示
@@ -300,49 +295,49 @@ public class Arrow : MonoBehaviour {
     /// <summary>
     /// 画面内に収める
     /// </summary>
-    Vector3 SetToScreenPos(Vector3 sVt3, float transf_w, float transf_h, float arrow_w, int dirct)
+    Vector3 SetToScreenPos(Vector3 screen_pos, float transf_w, float transf_h, float arrow_w, int dirct)
     {
         float chH;
         float chW;
         int h = Screen.height;
         int w = Screen.width;
-        bool bFlag = false;
+        bool shifted_sideways = false;
 
         //左右　return小さい方
         if (dirct == 3 || dirct == 4)
         {
             // Sideways: the label goes on the screen-centre side of the target, offset by half its
             // width plus the arrow.
-            if (sVt3.x < w / 2)
-                chW = sVt3.x + transf_w / 2 + arrow_w;
+            if (screen_pos.x < w / 2)
+                chW = screen_pos.x + transf_w / 2 + arrow_w;
             else
-                chW = sVt3.x - transf_w / 2 - arrow_w;
+                chW = screen_pos.x - transf_w / 2 - arrow_w;
         }
         // 上下 return 小さい方
         else if (dirct == 0)
         {
             //横に入りきれない時
-            if (sVt3.x < w / 2 && sVt3.x < transf_w)
+            if (screen_pos.x < w / 2 && screen_pos.x < transf_w)
             {
-                chW = sVt3.x + transf_w;
-                bFlag = true;
+                chW = screen_pos.x + transf_w;
+                shifted_sideways = true;
             }
-            else if (sVt3.x > w / 2 && w - sVt3.x < transf_w)
+            else if (screen_pos.x > w / 2 && w - screen_pos.x < transf_w)
             {
-                chW = sVt3.x - transf_w;
-                bFlag = true;
+                chW = screen_pos.x - transf_w;
+                shifted_sideways = true;
             }
             else
-                chW = sVt3.x;
+                chW = screen_pos.x;
         }
         else
         {
-            if (sVt3.x < w / 2 && sVt3.x < transf_w)
+            if (screen_pos.x < w / 2 && screen_pos.x < transf_w)
                 chW = transf_w / 2;
-            else if (sVt3.x > w / 2 && w - sVt3.x < transf_w)
+            else if (screen_pos.x > w / 2 && w - screen_pos.x < transf_w)
                 chW = w - transf_w / 2;
             else
-                chW = sVt3.x;
+                chW = screen_pos.x;
         }
 
         // arrow 上下
@@ -350,38 +345,38 @@ public class Arrow : MonoBehaviour {
         {
             // Positions past the top or bottom edge are pinned just inside it with room for the
             // arrow.
-            if (sVt3.y > h)
+            if (screen_pos.y > h)
                 chH = h - transf_h / 2 - arrow_w;
-			else if (sVt3.y < 0)
+			else if (screen_pos.y < 0)
                 chH = transf_h / 2 + arrow_w;
-            else if (sVt3.y < h / 2)
+            else if (screen_pos.y < h / 2)
             {
-                if (sVt3.y < transf_h / 2 + arrow_w)
+                if (screen_pos.y < transf_h / 2 + arrow_w)
                     chH = transf_h / 2 + arrow_w;
                 else
-                    chH = sVt3.y + transf_h / 2 + arrow_w;
+                    chH = screen_pos.y + transf_h / 2 + arrow_w;
             }
             else
             {
-                if (h - sVt3.y < transf_h / 2 + arrow_w)
+                if (h - screen_pos.y < transf_h / 2 + arrow_w)
                     chH = h - transf_h / 2 - arrow_w;
                 else
-                    chH = sVt3.y - transf_h / 2 - arrow_w;
+                    chH = screen_pos.y - transf_h / 2 - arrow_w;
             }
         }
         else if (dirct == 0)
         {
-            if (bFlag)
-                chH = sVt3.y;
-            else if (sVt3.y < h / 2)
-                chH = sVt3.y + transf_h / 2 + arrow_w;
+            if (shifted_sideways)
+                chH = screen_pos.y;
+            else if (screen_pos.y < h / 2)
+                chH = screen_pos.y + transf_h / 2 + arrow_w;
             else
-                chH = sVt3.y - transf_h / 2 - arrow_w;
+                chH = screen_pos.y - transf_h / 2 - arrow_w;
         }
         else
-            chH = sVt3.y;
+            chH = screen_pos.y;
 
-        return new Vector3(chW, chH, sVt3.z);
+        return new Vector3(chW, chH, screen_pos.z);
     }
 
     /// <summary>
@@ -453,7 +448,7 @@ public class Arrow : MonoBehaviour {
     /// <summary>
     /// 画面外に出たかの判定
     /// </summary>
-    bool CheckOutScreen(Vector2 vt2, float h, float w)
+    bool FitsOnScreen(Vector2 screen_pos, float h, float w)
     {
         int screen_h = Screen.height;
         int screen_w = Screen.width;
@@ -461,8 +456,8 @@ public class Arrow : MonoBehaviour {
         h *= rate.y;
         w *= rate.x;
 
-        // True means the box fits entirely on screen, despite the method's name.
-        if (screen_h < vt2.y + h / 2 || vt2.y - h / 2 < 0 || screen_w < vt2.x + w / 2 || vt2.x - w/2 < 0)
+        // True means the box fits entirely on screen.
+        if (screen_h < screen_pos.y + h / 2 || screen_pos.y - h / 2 < 0 || screen_w < screen_pos.x + w / 2 || screen_pos.x - w/2 < 0)
         {
             return false;
         }
@@ -475,7 +470,6 @@ public class Arrow : MonoBehaviour {
     Vector2 GetRate(float sw, float sh)
     {
         //基準比かける現在解像度
-        UIRoot root = NGUITools.FindInParents< UIRoot >( gameObject );
         // Scale relative to a 640-pixel-high design; the same factor is used for both axes, so
         // width follows height.
         float rate = Screen.height/640f;

@@ -161,8 +161,8 @@ public class BattleCamera : MonoBehaviour
 
     Vector3 closestPointToPlane(Vector3 point, Rect Plane, out bool isInside)
     {
-        Vector3 closetPoint = new Vector3 (0, 0, 0);
-        Vector3 moveVector = new Vector3 (0, 0, 0);
+        Vector3 closetPoint = Vector3.zero;
+        Vector3 moveVector = Vector3.zero;
         bool xInRange = true;
         bool yInRange = true;
         isInside = false;
@@ -318,36 +318,36 @@ public class BattleCamera : MonoBehaviour
         // Pitch -75 gives 2*tan(37.5°) ≈ 1.53 times maxfar. Pitch -90 or 0 gives 0 here, because
         // of % 90.
         float newfar1 = maxfar * Mathf.Tan(1f / 360 * Mathf.Abs (Pitch % 90) * Mathf.PI) * 2;
-        Vector3 aa = new Vector3 (maxwid, newfar1, minwid);
+        Vector3 farVector = new Vector3 (maxwid, newfar1, minwid);
 
-        Far = aa.magnitude;
+        Far = farVector.magnitude;
 
         // ---------------------------------------------------------------------------------
 
         // 使用三角函数，调整 FOV 来调整画面的流畅度和画面贴边的质量
-        float ttt = mCamera.aspect / 2f;
-        float tt = 1 / 2f;
+        float halfAspect = mCamera.aspect / 2f;
+        float halfHeight = 1 / 2f;
 
         float radian2 = Mathf.Abs (Yaw % 360) * Mathf.PI / 180;
 
-        float wwwww = ttt * Mathf.Cos (radian2);
-        float hhhhh = tt * Mathf.Sin (radian2);
-        float tempp = new Vector3 (wwwww, 0, hhhhh).magnitude * 2;
-        // This is 3*tempp - 2. At yaw 0 with aspect 1.78, tempp goes 1.78 → 3.33 and is then
-        // capped to 1.78. At yaw 90 it is 1.
-        tempp = tempp + (tempp - 1) * 2;
+        float yawWidth = halfAspect * Mathf.Cos (radian2);
+        float yawHeight = halfHeight * Mathf.Sin (radian2);
+        float fovDivisor = new Vector3 (yawWidth, 0, yawHeight).magnitude * 2;
+        // This is 3*fovDivisor - 2. At yaw 0 with aspect 1.78, fovDivisor goes 1.78 → 3.33 and is
+        // then capped to 1.78. At yaw 90 it is 1.
+        fovDivisor = fovDivisor + (fovDivisor - 1) * 2;
 
-        if (tempp > mCamera.aspect)
-            tempp = mCamera.aspect;
+        if (fovDivisor > mCamera.aspect)
+            fovDivisor = mCamera.aspect;
 
         // 计算出两个坐标的射线和相机方向的射线的夹角，并平分
-        float fId = (Vector3.Angle(vecLeft - mCamera.transform.position, vecRight - mCamera.transform.position) ) / tempp;
-            // The angle between the rays to both ends, divided by tempp, never drops below 25
+        float fov = (Vector3.Angle(vecLeft - mCamera.transform.position, vecRight - mCamera.transform.position) ) / fovDivisor;
+            // The angle between the rays to both ends, divided by fovDivisor, never drops below 25
             // degrees.
-            if(fId < 25){
-                fId = 25;
+            if(fov < 25){
+                fov = 25;
             }
-            mCamera.fieldOfView = fId;
+            mCamera.fieldOfView = fov;
 
         // ---------------------------------------------------------------------------------
 

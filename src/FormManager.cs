@@ -38,7 +38,6 @@ public class FormManager : MonoBehaviour
         mInst = this;
         nameCount = 1;
 		EventManager.Subscribe("Event.UI.FormClose"		    , OnFormClosed, false);
-		GameObject go = GameObject.Find("AudioManager");
 	}
 
     void OnDestroy()
@@ -68,15 +67,15 @@ public class FormManager : MonoBehaviour
             {
                 if (p.Value)
                 {
-                    UIWidget uw = null;
+                    UIWidget widget = null;
                     GameObject parentobj = p.Value;
                     do
                     {
-                        uw = parentobj.GetComponent<UIWidget>();
+                        widget = parentobj.GetComponent<UIWidget>();
                         parentobj = parentobj.transform.parent.gameObject;
                     }
-                    while (!uw);
-                    NGUITools.AdjustDepth(p.Key, uw.depth + 1);
+                    while (!widget);
+                    NGUITools.AdjustDepth(p.Key, widget.depth + 1);
                 }//Form
                 else
                 {
@@ -159,23 +158,23 @@ public class FormManager : MonoBehaviour
             return formObj;
         }
 
-        GameObject n;
+        GameObject prefab;
         if (mInst.formPrefabs.ContainsKey(formName))
         {
-            n = mInst.formPrefabs[formName];
+            prefab = mInst.formPrefabs[formName];
         }
         else
         {
-            n = Global.Instance.AssetBundleMgr.LoadBundleBlocked<GameObject>(formName);
-            if (n == null) { throw new Exception("FormManager.AddForm: load Form faild:" + formName); }
-            mInst.formPrefabs.Add(formName, n);
+            prefab = Global.Instance.AssetBundleMgr.LoadBundleBlocked<GameObject>(formName);
+            if (prefab == null) { throw new Exception("FormManager.AddForm: load Form faild:" + formName); }
+            mInst.formPrefabs.Add(formName, prefab);
         }
 
         if (!mInst.forms.TryGetValue(formName, out formObj))
         {
-            GameObject inst = NGUITools.AddChild(mInst.gameObject, n);
+            GameObject inst = NGUITools.AddChild(mInst.gameObject, prefab);
             inst.name = name;
-            inst.transform.localPosition = new Vector3(0, 0, 0);
+            inst.transform.localPosition = Vector3.zero;
             NGUITools.SetActive(inst, false);
             mInst.forms[name] = inst;
             mInst.forms[formName] = inst;
@@ -260,7 +259,7 @@ public class FormManager : MonoBehaviour
         return formObj;
     }
 
-	public static GameObject Show(String formName, Dictionary<string, string> data, bool isClosePrev = false) {
+	public static GameObject Show(String formName, Dictionary<string, string> data, bool isChainWindow = false) {
 		if(mInst == null)
 			throw new Exception("FormManager.Show: there is no FormManager object in scene.");
 
@@ -270,7 +269,7 @@ public class FormManager : MonoBehaviour
 			throw new Exception("FormManager.Show not found:"+ formName + ". You need add prefab to FormPrefabs attribute.");
 		}
 
-        Show(formObj, data, isClosePrev);
+        Show(formObj, data, isChainWindow);
 
 		return formObj;
 	}

@@ -166,11 +166,11 @@ public class GameCamera:MonoBehaviour
 		{
 			return;
 		}
-		int isChanged = DetectNGUIInputForCamera.TouchChangeed(UICamera.currentTouchID);
+		int touchState = DetectNGUIInputForCamera.TouchChangeed(UICamera.currentTouchID);
 
 		// A value of 1 is taken as single-touch input; anything else is handled as pinch and
 		// twist.
-		if (isChanged == 1)
+		if (touchState == 1)
 		{
 			if (Input.GetKey(KeyCode.LeftShift))
 			{

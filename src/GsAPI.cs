@@ -13,7 +13,7 @@ public class GsAPI : MonoBehaviour
     private BaseAPICall mBaseApi;
     private QueuedAPICall mQueuedApi;
     public bool IsOnline = false;
-    private float mPingCount = 0;
+    private float mPingTimer = 0;
 
 
     public string ApiURI {
@@ -132,8 +132,7 @@ public class GsAPI : MonoBehaviour
     public string GetNoSessionActAsQuery(){
         string actId, token;
         this.GetNoSessionAct(out actId, out token);
-        string query = "id=" + WWW.EscapeURL(actId) + "&token=" + WWW.EscapeURL(token);
-        return query;
+        return "id=" + WWW.EscapeURL(actId) + "&token=" + WWW.EscapeURL(token);
     }
     /// <summary>
     /// Both outputs stay null when there are no cookies or no "session" cookie for the API URI.
@@ -226,10 +225,10 @@ public class GsAPI : MonoBehaviour
             TimeStamp.Update();
             // The counter is not reset while offline. With 7 s accrued before going offline, the
             // first ping comes 3 s after coming back online.
-            mPingCount += Time.deltaTime;
+            mPingTimer += Time.deltaTime;
             // Pings every 10 seconds of frame time while online.
-            if(mPingCount >= 10f){
-                mPingCount = 0;
+            if(mPingTimer >= 10f){
+                mPingTimer = 0;
                 mBaseApi.WebSocketSendPing("check");
             }
         }

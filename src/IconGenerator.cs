@@ -130,7 +130,7 @@ public class IconGenerator : MonoBehaviour {
 
     var stageCamera = stage.AddComponent<Camera>();
     stageCamera.clearFlags = CameraClearFlags.SolidColor;
-    stageCamera.backgroundColor = new Color(0,0,0,0);
+    stageCamera.backgroundColor = Color.clear;
     // The camera renders only the icon layer, which every model is moved onto below.
     stageCamera.cullingMask = 1 << layer;
 

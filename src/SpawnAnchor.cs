@@ -168,9 +168,7 @@ public class SpawnAnchor : MonoBehaviour
     IEnumerator WaitAndPlay(GameObject go, float waitTime)
 	{
         yield return new WaitForSeconds(waitTime);
-		var effect = go;
-
-		ParticleSystem[] pss = effect.GetComponentsInChildren<ParticleSystem>();
+		ParticleSystem[] pss = go.GetComponentsInChildren<ParticleSystem>();
 		for (int i=0 ; i<pss.Length ; i++)
 		{
 			pss[i].Play();

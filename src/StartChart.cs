@@ -3,8 +3,8 @@ using System;
 using System.Collections.Generic;
 
 /// <summary>
-/// Draws the star map; os maps star ids to star objects. Star prefabs must have the sprite at child
-/// 0, the label at child 1, the flag at child 3 and the flash at child 4.
+/// Draws the star map; stars maps star ids to star objects. Star prefabs must have the sprite at
+/// child 0, the label at child 1, the flag at child 3 and the flash at child 4.
 /// </summary>
 public class StartChart : MonoBehaviour {
   public GameObject s;
@@ -17,7 +17,7 @@ public class StartChart : MonoBehaviour {
   public float offset;
   static Action<GameObject> oo;
 
-  Dictionary<string, GameObject> os = new Dictionary<string, GameObject>();
+  Dictionary<string, GameObject> stars = new Dictionary<string, GameObject>();
 
 	void Start () {
 	}
@@ -29,8 +29,8 @@ public class StartChart : MonoBehaviour {
   /// Maps logic coordinates to local positions centred on the widget; for example, with scale 4,
   /// size 400 and offset 0, logic 50 gives 50*4-200+0=0.
   /// </summary>
-  float LogicToPosition(float i, float s) {
-    return i * scale - s / 2 + offset;
+  float LogicToPosition(float logic, float size) {
+    return logic * scale - size / 2 + offset;
   }
   float LogicWidthToPosition(float w) {
     return LogicToPosition(w, width);
@@ -53,16 +53,16 @@ public class StartChart : MonoBehaviour {
     text.GetComponent<UILabel>().text = name;
 
     // Redrawing an existing id replaces the old star object.
-    if(os.ContainsKey(id)) {
-      Destroy(os[id]);
+    if(stars.ContainsKey(id)) {
+      Destroy(stars[id]);
     }
-    os[id] = go;
+    stars[id] = go;
     go.AddComponent<UIDragScrollView>();
     return go;
   }
 
   public void DrawStarColor(string id, float r, float g, float b, float a) {
-    GameObject star = os[id].transform.GetChild(0).gameObject;
+    GameObject star = stars[id].transform.GetChild(0).gameObject;
     UISprite sp = star.GetComponent<UISprite>(); 
     // Channels are given in 0–255; for example, r 255 becomes 1.
     Color c = new Color(r/255, g/255, b/255, a/255);
@@ -71,30 +71,28 @@ public class StartChart : MonoBehaviour {
 
   public void SetFlashing(bool enable, string id = null) {
     if(id == null) {
-      foreach(var pair in os) {
+      foreach(var pair in stars) {
         if(pair.Value != null) {
           GameObject flash = pair.Value.transform.GetChild(4).gameObject;
           flash.SetActive(enable);
         }
       }
-    } else if(os.ContainsKey(id)) {
-      GameObject flash = os[id].transform.GetChild(4).gameObject;
+    } else if(stars.ContainsKey(id)) {
+      GameObject flash = stars[id].transform.GetChild(4).gameObject;
       flash.SetActive(enable);
     }
   }
 
   public void SetStarFlag(string id, bool enable, bool changeColor=false) {
-    GameObject flag = os[id].transform.GetChild(3).gameObject;
+    GameObject flag = stars[id].transform.GetChild(3).gameObject;
     flag.SetActive(enable);
     flag.GetComponent<TweenPosition>().PlayForward();
     flag.GetComponent<TweenRotation>().PlayForward();
     UISprite sp = flag.GetComponent<UISprite>();
     if(changeColor) {
-      Color c = new Color(0, 1, 0, 1);
-      sp.color = c;
+      sp.color = Color.green;
     } else {
-      Color c = new Color(1, 1, 1, 1);
-      sp.color = c;
+      sp.color = Color.white;
     }
   }
 
@@ -106,11 +104,11 @@ public class StartChart : MonoBehaviour {
     y2 = LogicHeightToPosition(y2);
     GameObject go = (GameObject)Instantiate(l);
     go.transform.parent = this.transform;
-    UIWidget us = go.GetComponent<UIWidget>();
+    UIWidget widget = go.GetComponent<UIWidget>();
     // Width is the on-screen length truncated to an int; the line is rotated from +x toward the
     // end point and centred at the midpoint.
-    int t = (int)(Mathf.Sqrt(((x1-x2)*(x1-x2)+(y1-y2)*(y1-y2))));
-    us.width = t;
+    int length = (int)(Mathf.Sqrt(((x1-x2)*(x1-x2)+(y1-y2)*(y1-y2))));
+    widget.width = length;
     Vector3 pos1 = new Vector3(x1,y1,0);
     Vector3 pos2 = new Vector3(x2,y2,0);
     go.transform.localRotation = Quaternion.FromToRotation(Vector3.right, pos2-pos1);
@@ -126,9 +124,9 @@ public class StartChart : MonoBehaviour {
     y2 = LogicHeightToPosition(y2);
     GameObject go = (GameObject)Instantiate(a);
     go.transform.parent = this.transform;
-    UIWidget us = go.GetComponent<UIWidget>();
-    int t = (int)(Mathf.Sqrt(((x1-x2)*(x1-x2)+(y1-y2)*(y1-y2))));
-    us.width = t;
+    UIWidget widget = go.GetComponent<UIWidget>();
+    int length = (int)(Mathf.Sqrt(((x1-x2)*(x1-x2)+(y1-y2)*(y1-y2))));
+    widget.width = length;
     Vector3 pos1 = new Vector3(x1,y1,0);
     Vector3 pos2 = new Vector3(x2,y2,0);
     go.transform.localRotation = Quaternion.FromToRotation(Vector3.right, pos2-pos1);
@@ -157,7 +155,7 @@ public class StartChart : MonoBehaviour {
       NGUITools.Destroy(child);
     });
 
-    os.Clear();
+    stars.Clear();
   }
 
   /// <summary>

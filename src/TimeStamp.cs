@@ -57,8 +57,7 @@ public class TimeStamp {
   public static double getServerTimeStamp() {
     System.DateTime origTime = new System.DateTime(1970, 1, 1, 0, 0, 0, System.DateTimeKind.Utc);
     System.TimeSpan result = System.DateTime.UtcNow - origTime;
-    double time = result.TotalSeconds - mLastPong + mLastPongServerTimer;
-    return time;
+    return result.TotalSeconds - mLastPong + mLastPongServerTimer;
   }
 
 	/// <summary>

@@ -2,7 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 
 public class test : MonoBehaviour {
-	private BattleObject instance = null;
+	private BattleObject battleObject = null;
 	public GameObject ins;
 	public GameObject target;
 	public GameObject[] item_list = new GameObject[2]{null, null};
@@ -12,15 +12,15 @@ public class test : MonoBehaviour {
 	
 	// Use this for initialization
 	void Start () {
-		instance = new BattleObject("-1");
-		instance.initBody(ins.name);
-		instance.setPosition(0,0,0,0);
+		battleObject = new BattleObject("-1");
+		battleObject.initBody(ins.name);
+		battleObject.setPosition(0,0,0,0);
 		// The scene needs an object named Main Camera.
-		GameObject.Find("Main Camera").transform.LookAt(instance.instance.transform);
+		GameObject.Find("Main Camera").transform.LookAt(battleObject.instance.transform);
 		// Every item_list entry must be set. Part i is mounted under the name "Weapon" + i, which
 		// is the name the buttons fire.
 		for (int i=0; i<item_list.Length; ++i){
-			instance.addPart(item_list[i].name, "Weapon" + i.ToString());
+			battleObject.addPart(item_list[i].name, "Weapon" + i.ToString());
 			aims[i] = new Vector2(1,0);
 		}
 	}
@@ -38,7 +38,7 @@ public class test : MonoBehaviour {
 		float x = v.x*Mathf.Cos(radians) - v.y*Mathf.Sin(radians);
 		float y = v.x*Mathf.Sin(radians) + v.y*Mathf.Cos(radians);
 
-  		return new Vector2(x,y);;
+  		return new Vector2(x,y);
 	}
 	
 	void OnGUI(){
@@ -48,7 +48,7 @@ public class test : MonoBehaviour {
 			if (aims.ContainsKey(n)){
 				Vector2 v = aims[n];
 				aims[n] = rotate(v, 15f);
-				instance.attack("Weapon" + n.ToString(), target, 0);
+				battleObject.attack("Weapon" + n.ToString(), target, 0);
 			}
 
 		}
@@ -57,7 +57,7 @@ public class test : MonoBehaviour {
 			if (aims.ContainsKey(n)){
 				Vector2 v = aims[n];
 				aims[n] = rotate(v, 15f);
-				instance.attack("Weapon" + n.ToString(), target, 0);
+				battleObject.attack("Weapon" + n.ToString(), target, 0);
 			}
 
 		}
@@ -66,7 +66,7 @@ public class test : MonoBehaviour {
 			if (aims.ContainsKey(n)){
 				Vector2 v = aims[n];
 				aims[n] = rotate(v, 15f);
-				instance.attack("Weapon" + n.ToString(), target, 0);
+				battleObject.attack("Weapon" + n.ToString(), target, 0);
 			}
 
 		}
@@ -75,7 +75,7 @@ public class test : MonoBehaviour {
 			if (aims.ContainsKey(n)){
 				Vector2 v = aims[n];
 				aims[n] = rotate(v, 15f);
-				instance.attack("Weapon" + n.ToString(), target, 0);
+				battleObject.attack("Weapon" + n.ToString(), target, 0);
 			}
 
 		}

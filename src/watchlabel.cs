@@ -47,20 +47,19 @@ public class WatchLabel : MonoBehaviour
 		{
 			WatchLabel wl = NGUITools.AddMissingComponent<WatchLabel>(lab.gameObject);
 			
-			double? d;
-			d = null;
+			double? interval = null;
 			// The interval may be a double or an int. Anything else gives 0, which requests on
 			// every frame.
 			if (ls.Count >= 5)
-				d = ls[4] as double?;
+				interval = ls[4] as double?;
 			
-			if (ls.Count >= 5 && !d.HasValue)
+			if (ls.Count >= 5 && !interval.HasValue)
 			{
 				long? i = ls[4] as long?;
-				d = i.HasValue ? (double)i.Value : (double?)null;
+				interval = i.HasValue ? (double)i.Value : (double?)null;
 			}
 			
-			wl.Init((ls[1] as string), (ls[3] as List<object>), d.HasValue ? d.Value : 0);
+			wl.Init((ls[1] as string), (ls[3] as List<object>), interval.HasValue ? interval.Value : 0);
 			lab.text = (ls[2] as string);
 			
 			return ((ls[1] as string) + "_Pong");
