@@ -226,9 +226,9 @@ public class Arrow : MonoBehaviour {
         // The target must carry a UIWidget, or this throws.
         Vector2 target_size = target.GetComponent<UIWidget>().localSize;
         Vector3 top_pos = top(target_pos, arrow_size, widget_h, target_size);
-        Vector3 buttom_pos = buttom(target_pos, arrow_size, widget_h, target_size);
+        Vector3 bottom_pos = bottom(target_pos, arrow_size, widget_h, target_size);
         Vector3 left_pos = left(target_pos, arrow_size, widget_w, target_size);
-        Vector3 rigth_pos = right(target_pos, arrow_size, widget_w, target_size);
+        Vector3 right_pos = right(target_pos, arrow_size, widget_w, target_size);
 
         // uiのしたに表示
         if (FitsOnScreen(top_pos, widget_h, widget_w))
@@ -237,10 +237,10 @@ public class Arrow : MonoBehaviour {
             screen_pos = top_pos;
         }
         // ui の上に表示
-        else if (FitsOnScreen(buttom_pos, widget_h, widget_w))
+        else if (FitsOnScreen(bottom_pos, widget_h, widget_w))
         {
             SetArrow(2, arrow_size, widget_h, widget_w);
-            screen_pos = buttom_pos;
+            screen_pos = bottom_pos;
         }
         else if (FitsOnScreen(left_pos, widget_h, widget_w))
         {
@@ -250,7 +250,7 @@ public class Arrow : MonoBehaviour {
         else
         {
             SetArrow(4, arrow_size, widget_h, widget_w);
-            screen_pos = rigth_pos;
+            screen_pos = right_pos;
 
         }
         // Converts with the camera of the target's layer, found in SetTarget.
@@ -390,7 +390,7 @@ public class Arrow : MonoBehaviour {
         return new Vector3(tpos.x, tpos.y, tpos.z);
     }
 
-    Vector3 buttom(Vector3 tpos, float arrow_w, float h, Vector2 tsize)
+    Vector3 bottom(Vector3 tpos, float arrow_w, float h, Vector2 tsize)
     {
         tpos.y = tpos.y + (arrow_w + h / 2 + tsize.y / 2) * rate.y;
         return new Vector3(tpos.x, tpos.y, tpos.z);

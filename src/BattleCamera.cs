@@ -375,7 +375,7 @@ public class BattleCamera : MonoBehaviour
     /// </summary>
     public void OnMapDrag ()
     {
-        int touchState = DetectNGUIInputForCamera.TouchChangeed(UICamera.currentTouchID);
+        int touchState = DetectNGUIInputForCamera.TouchChanged(UICamera.currentTouchID);
         
         if (touchState == 2)
         {

@@ -16,28 +16,28 @@ public class DetectNGUIInputForCamera{
 	public static float turnAngle      = 0.0f;
 	public static float pinchDistanceDelta = 0.0f;
 	public static float pinchDistance = 0.0f;
-    public static float pinchPrecentDelta = 0.0f;
+    public static float pinchPercentDelta = 0.0f;
 
     public static float pitchDistanceDelta = 0.0f;
 
     static List<int> mTouchs = new List<int>();
 
 	//touch
-    public static Vector2 movePrecentDelta;
+    public static Vector2 movePercentDelta;
 
     /// <summary>
     /// Registers the touch and recomputes all gesture outputs from scratch, so any value not set
     /// this call is zero.
     /// </summary>
-    public static int TouchChangeed(int touchID)
+    public static int TouchChanged(int touchID)
     {
         if (!mTouchs.Contains(touchID))
             mTouchs.Add(touchID);
         
         pinchDistance = pinchDistanceDelta = 0f;
-        pinchPrecentDelta = 0f;
+        pinchPercentDelta = 0f;
         turnAngle = turnAngleDelta = 0.0f;
-        movePrecentDelta.Set(0f, 0f);
+        movePercentDelta.Set(0f, 0f);
         pitchDistanceDelta = 0f;
 
         //Turn Pinch
@@ -56,7 +56,7 @@ public class DetectNGUIInputForCamera{
             // 0.25.
             float prevDist = (touch1.pos - touch1.delta - (touch2.pos - touch2.delta)).magnitude;
             pinchDistanceDelta = pinchDistance - prevDist;
-            if (prevDist > 0f) pinchPrecentDelta = pinchDistanceDelta / prevDist;
+            if (prevDist > 0f) pinchPercentDelta = pinchDistanceDelta / prevDist;
             
             if (Mathf.Abs(pinchDistanceDelta) > 0f)
             {
@@ -103,13 +103,13 @@ public class DetectNGUIInputForCamera{
             // With one finger, pinchDistanceDelta is set to 1 only as a flag that a zoom value is
             // present; the zoom itself is the vertical movement divided by 100.
             pinchDistanceDelta = 1;
-            pinchPrecentDelta = touch1.delta.y / 100f;
+            pinchPercentDelta = touch1.delta.y / 100f;
 
-            movePrecentDelta = touch1.delta;
+            movePercentDelta = touch1.delta;
             // Both axes are divided by the screen height so that panning speed is the same
             // horizontally and vertically on any aspect ratio.
-            movePrecentDelta.x /= Screen.height;
-            movePrecentDelta.y /= Screen.height;
+            movePercentDelta.x /= Screen.height;
+            movePercentDelta.y /= Screen.height;
 
             return 1;
         }

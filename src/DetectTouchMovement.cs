@@ -11,11 +11,11 @@ public class DetectTouchMovement {
 	public static float turnAngle      = 0.0f;
 	public static float pinchDistanceDelta = 0.0f;
     public static float pinchDistance = 0.0f;
-    public static float pinchPrecentDelta = 0.0f;
+    public static float pinchPercentDelta = 0.0f;
 
     public static float pitchDistanceDelta = 0.0f;
 
-    public static Vector2 movePrecentDelta;
+    public static Vector2 movePercentDelta;
 
     static Vector2 lastmousePosition;
     static bool mouseIsDown = false;
@@ -27,9 +27,9 @@ public class DetectTouchMovement {
     public static void Calculate()
     {
 		pinchDistance = pinchDistanceDelta = 0f;
-        pinchPrecentDelta = 0f;
+        pinchPercentDelta = 0f;
         turnAngle = turnAngleDelta = 0.0f;
-        movePrecentDelta.Set(0f, 0f);
+        movePercentDelta.Set(0f, 0f);
         pitchDistanceDelta = 0f;
 
         //Turn Pinch
@@ -46,7 +46,7 @@ public class DetectTouchMovement {
                 pinchDistance = (touch1.position - touch2.position).magnitude;
                 float prevDist = (touch1.position - touch1.deltaPosition - (touch2.position - touch2.deltaPosition)).magnitude;
                 pinchDistanceDelta = pinchDistance - prevDist;
-                if (prevDist > 0f) pinchPrecentDelta = pinchDistanceDelta / prevDist;
+                if (prevDist > 0f) pinchPercentDelta = pinchDistanceDelta / prevDist;
 
                 if (Mathf.Abs(pinchDistanceDelta) > 0f)
                 {
@@ -95,16 +95,16 @@ public class DetectTouchMovement {
                 if (lastmousePosition.x != 0 || lastmousePosition.y != 0)
                 {
                     
-                    movePrecentDelta = touch.position - lastmousePosition;
+                    movePercentDelta = touch.position - lastmousePosition;
                     // filter out-ranged touch
-                    if (Mathf.Abs(movePrecentDelta.x / touch.deltaPosition.x) > 60 || Mathf.Abs(movePrecentDelta.y / touch.deltaPosition.y) > 60)
+                    if (Mathf.Abs(movePercentDelta.x / touch.deltaPosition.x) > 60 || Mathf.Abs(movePercentDelta.y / touch.deltaPosition.y) > 60)
                     {
-                        movePrecentDelta.Set(0f, 0f);
+                        movePercentDelta.Set(0f, 0f);
                     }
                     else
                     {
-                        movePrecentDelta.x /= Screen.height;
-                        movePrecentDelta.y /= Screen.height;
+                        movePercentDelta.x /= Screen.height;
+                        movePercentDelta.y /= Screen.height;
                     }
                 }
                 
@@ -130,9 +130,9 @@ public class DetectTouchMovement {
             {
                 Vector2 thisPosition = new Vector2(Input.mousePosition.x, Input.mousePosition.y);
 
-                movePrecentDelta = thisPosition - lastmousePosition;
-                movePrecentDelta.x /= Screen.height;
-                movePrecentDelta.y /= Screen.height;
+                movePercentDelta = thisPosition - lastmousePosition;
+                movePercentDelta.x /= Screen.height;
+                movePercentDelta.y /= Screen.height;
 
                 lastmousePosition = thisPosition;
 
@@ -146,7 +146,7 @@ public class DetectTouchMovement {
 			// the wheel amount used as the zoom fraction.
 			if (Input.GetAxis ("Mouse ScrollWheel") != 0) {
 				pinchDistanceDelta = 1;
-				pinchPrecentDelta = Input.GetAxis ("Mouse ScrollWheel");
+				pinchPercentDelta = Input.GetAxis ("Mouse ScrollWheel");
 			}
 
             if (Input.GetKey(KeyCode.LeftShift) && Input.GetMouseButton(1))

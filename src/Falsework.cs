@@ -51,29 +51,29 @@ public class Falsework : MonoBehaviour {
 
 
         GameObject falsework = null;
-        Transform falsewrok_top = null;
+        Transform falsework_top = null;
         switch (type) 
         {
             case 1:
                 falsework = small_falsework;
-                falsewrok_top = small_falsework_top;
+                falsework_top = small_falsework_top;
             break;
             case 2:
                 falsework = medium_falsework;
-                falsewrok_top = medium_falsework_top;
+                falsework_top = medium_falsework_top;
             break;
             case 3:
                 falsework = big_falsework;
-                falsewrok_top = big_falsework_top;
+                falsework_top = big_falsework_top;
             break;
         }
 
-        if (falsework && falsewrok_top)
+        if (falsework && falsework_top)
         {
             // Lowers the scaffolding so its top lines up with the building's Top point. The offset
             // is clamped to the range -5..0. For example, a point at 3 with the top 10 above the
             // scaffolding's base gives -7, which is clamped to -5. A point above the top gives 0.
-            float y = point.transform.position.y - (falsewrok_top.position.y - falsework.transform.position.y);
+            float y = point.transform.position.y - (falsework_top.position.y - falsework.transform.position.y);
             y = y > 0 ? 0 : y;
             y = y < -5 ? -5 : y;
             falsework.transform.position = new Vector3(building.position.x, y, building.position.z);

@@ -150,7 +150,7 @@ public class FormManagerMember : MonoBehaviour
         isClosing = false;
     }
 
-    public IEnumerator FixScalaBug(GameObject go)
+    public IEnumerator FixScaleBug(GameObject go)
     {
         yield return new WaitForSeconds(0.1f);
         UIWidget[] widgets = go.GetComponentsInChildren<UIWidget>();
@@ -161,7 +161,7 @@ public class FormManagerMember : MonoBehaviour
     void OnShowed()
 	{
 		anim.Finish();
-        StartCoroutine(FixScalaBug(gameObject));
+        StartCoroutine(FixScaleBug(gameObject));
 		FormManager.Ins().AddBringForwardObjects(gameObject);
 		DebugColorLogger.Log("Showed " + name);
     }

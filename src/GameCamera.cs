@@ -21,7 +21,7 @@ public class GameCamera:MonoBehaviour
 
 	float mFOV;
 	float mTanFOV;
-	float mViewHight;
+	float mViewHeight;
 
 	float mPitch;
 	float mYaw;
@@ -86,7 +86,7 @@ public class GameCamera:MonoBehaviour
 			mCamera.transform.localPosition = pos;
 
 			// Ground span the view covers at this distance; drag deltas are scaled by it.
-			mViewHight = Far * mTanFOV * 2f;
+			mViewHeight = Far * mTanFOV * 2f;
 		}
 	}
 
@@ -118,7 +118,7 @@ public class GameCamera:MonoBehaviour
 		mFOV = fov;
 		mCamera.fieldOfView = mFOV;
 		mTanFOV = Mathf.Tan(Mathf.Deg2Rad * mFOV / 2f);
-		mViewHight = Far * mTanFOV * 2f;
+		mViewHeight = Far * mTanFOV * 2f;
 	}
 	void Awake()
 	{
@@ -166,7 +166,7 @@ public class GameCamera:MonoBehaviour
 		{
 			return;
 		}
-		int touchState = DetectNGUIInputForCamera.TouchChangeed(UICamera.currentTouchID);
+		int touchState = DetectNGUIInputForCamera.TouchChanged(UICamera.currentTouchID);
 
 		// A value of 1 is taken as single-touch input; anything else is handled as pinch and
 		// twist.
@@ -178,13 +178,13 @@ public class GameCamera:MonoBehaviour
 			}
 			else if (Input.GetKey(KeyCode.LeftAlt))
 			{
-				Far *= (1 - DetectNGUIInputForCamera.pinchPrecentDelta * 2);
+				Far *= (1 - DetectNGUIInputForCamera.pinchPercentDelta * 2);
 			}
 			else
 			{
 				// Movement scales with the visible ground, so the map follows the finger at any
 				// zoom.
-				transform.Translate(new Vector3(-mViewHight * DetectNGUIInputForCamera.movePrecentDelta.x, 0, -mViewHight * DetectNGUIInputForCamera.movePrecentDelta.y));
+				transform.Translate(new Vector3(-mViewHeight * DetectNGUIInputForCamera.movePercentDelta.x, 0, -mViewHeight * DetectNGUIInputForCamera.movePercentDelta.y));
 
 				Vector3 pos = transform.position;
 				// Pan is clamped to MoveRange, whose y range limits world z.
@@ -203,7 +203,7 @@ public class GameCamera:MonoBehaviour
 		}
 		else
 		{
-			Far *= (1 - DetectNGUIInputForCamera.pinchPrecentDelta * 2);
+			Far *= (1 - DetectNGUIInputForCamera.pinchPercentDelta * 2);
 			mHoldedYaw += DetectNGUIInputForCamera.turnAngleDelta;
 			// Rotation waits until the twist passes 40 degrees; the big value then keeps it
 			// unlocked until the next press resets it.

@@ -76,7 +76,7 @@ public class GoogleStore
         }
         else
         {
-            SA_Singleton<AndroidInAppPurchaseManager>.instance.addEventListener(AndroidInAppPurchaseManager.ON_RETRIEVE_PRODUC_FINISHED, Step2_OnAndroidRetriveProductsFinised);
+            SA_Singleton<AndroidInAppPurchaseManager>.instance.addEventListener(AndroidInAppPurchaseManager.ON_RETRIEVE_PRODUC_FINISHED, Step2_OnAndroidRetrieveProductsFinished);
 
             if (!SA_Singleton<AndroidInAppPurchaseManager>.instance.IsProductRetrievingInProcess)
             {
@@ -85,13 +85,13 @@ public class GoogleStore
         }
     }
 
-    static void Step2_OnAndroidRetriveProductsFinised(CEvent e)
+    static void Step2_OnAndroidRetrieveProductsFinished(CEvent e)
     {
         Debug.Log("OnAndroidRetriveProductsFinised");
 
         BillingResult result = e.data as BillingResult;
 
-        SA_Singleton<AndroidInAppPurchaseManager>.instance.removeEventListener(AndroidInAppPurchaseManager.ON_RETRIEVE_PRODUC_FINISHED, Step2_OnAndroidRetriveProductsFinised);
+        SA_Singleton<AndroidInAppPurchaseManager>.instance.removeEventListener(AndroidInAppPurchaseManager.ON_RETRIEVE_PRODUC_FINISHED, Step2_OnAndroidRetrieveProductsFinished);
 
 
         if (result.isSuccess)

@@ -34,7 +34,7 @@ public class Login : MonoBehaviour {
     }
 
     Dictionary<string, List<string>> mDownloadList;
-    int mNowDonwloadOKCount;
+    int mNowDownloadOKCount;
 
     private static bool mStopDownload;
     private static bool mDownloadComplete;
@@ -302,10 +302,10 @@ public class Login : MonoBehaviour {
                 }
 
 
-                mNowDonwloadOKCount++;
+                mNowDownloadOKCount++;
                 // For example, with 4 bundles, after the second one the bar is 0.1 + 0.1 + 2 ×
                 // 0.15 = 0.5.
-                loadingBar.value = LOADING_PROGRESS[0] + LOADING_PROGRESS[1] + mNowDonwloadOKCount * (LOADING_PROGRESS[2] / mDownloadList.Count);
+                loadingBar.value = LOADING_PROGRESS[0] + LOADING_PROGRESS[1] + mNowDownloadOKCount * (LOADING_PROGRESS[2] / mDownloadList.Count);
             }
 
             mDownloadComplete = true;
@@ -339,7 +339,7 @@ public class Login : MonoBehaviour {
             loadingBar.value = mAsync.progress * LOADING_PROGRESS[3] + p;
         }
         else if (Global.Instance.AssetBundleMgr != null && Global.Instance.AssetBundleMgr.Download != null) {
-            loadingBar.value = LOADING_PROGRESS[0] + LOADING_PROGRESS[1] + mNowDonwloadOKCount * (LOADING_PROGRESS[2] / mDownloadList.Count);
+            loadingBar.value = LOADING_PROGRESS[0] + LOADING_PROGRESS[1] + mNowDownloadOKCount * (LOADING_PROGRESS[2] / mDownloadList.Count);
             loadingBar.value += (LOADING_PROGRESS[2] / mDownloadList.Count) * Global.Instance.AssetBundleMgr.Download.progress;
         }
 

@@ -63,7 +63,7 @@ public class SpawnAnchor : MonoBehaviour
             {
                 bulletDuration = elps;
             }
-            StartCoroutine(WaitAndshoot(target, bulletDuration, bulletDelay));
+            StartCoroutine(WaitAndShoot(target, bulletDuration, bulletDelay));
         }
     }
 
@@ -75,12 +75,12 @@ public class SpawnAnchor : MonoBehaviour
             {
                 bulletDuration = elps;
             }
-            StartCoroutine(WaitAndshoot(target, bulletDuration, bulletDelay));
+            StartCoroutine(WaitAndShoot(target, bulletDuration, bulletDelay));
         }
     }
 
 	//それぞれの射撃
-    IEnumerator WaitAndshoot(GameObject target, float elps, float waitTime)
+    IEnumerator WaitAndShoot(GameObject target, float elps, float waitTime)
 	{
         if (delaySound)
         {
@@ -124,7 +124,7 @@ public class SpawnAnchor : MonoBehaviour
         
 	}
 
-    IEnumerator WaitAndshoot(Vector3 target, float elps, float waitTime)
+    IEnumerator WaitAndShoot(Vector3 target, float elps, float waitTime)
     {
         if (delaySound)
         {

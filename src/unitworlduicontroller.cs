@@ -81,7 +81,7 @@ public class UnitWorldUIController : MonoBehaviour
 	/// prefab child each time. If the follower is created and the bundle manager is then missing,
 	/// the follower stays registered even though null is returned.
 	/// </summary>
-	public GameObject AddFollowUI(string followedObjectID, GameObject followedObject, string prefebName, FollowPoint type)
+	public GameObject AddFollowUI(string followedObjectID, GameObject followedObject, string prefabName, FollowPoint type)
 	{
 		GameObject goUI;
 
@@ -106,16 +106,16 @@ public class UnitWorldUIController : MonoBehaviour
 
 		if (Global.Instance == null || Global.Instance.AssetBundleMgr == null)
 		{
-			Debug.LogWarning("Global.Instance is null, FormManager.AddForm: " + prefebName);
+			Debug.LogWarning("Global.Instance is null, FormManager.AddForm: " + prefabName);
 			return null;
 		}
 
-		GameObject prefab = Global.Instance.AssetBundleMgr.LoadBundleBlocked<GameObject>(prefebName);
+		GameObject prefab = Global.Instance.AssetBundleMgr.LoadBundleBlocked<GameObject>(prefabName);
 
 		// A missing prefab throws instead of returning null, unlike the missing-manager case
 		// above.
 		if (prefab == null)
-			throw new System.Exception("FormManager.AddForm: load Form faild:" + prefebName);
+			throw new System.Exception("FormManager.AddForm: load Form faild:" + prefabName);
 
 		GameObject go = NGUITools.AddChild(goUI, prefab);
 		goUI.GetComponent<UIFollowTargetEx>().UpdateVisible();

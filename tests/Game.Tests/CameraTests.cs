@@ -178,14 +178,14 @@ public class CameraTests
 		DetectTouchMovement.Calculate();
 		Host.SetTouches(new Touch { position = new Vector2(164, 100), deltaPosition = new Vector2(64, 1), phase = TouchPhase.Moved });
 		DetectTouchMovement.Calculate();
-		Assert.Equal(new Vector2(0.1f, 0f), DetectTouchMovement.movePrecentDelta);
+		Assert.Equal(new Vector2(0.1f, 0f), DetectTouchMovement.movePercentDelta);
 		Host.SetTouches(new Touch { position = new Vector2(900, 100), deltaPosition = new Vector2(2, 1), phase = TouchPhase.Moved });
 		DetectTouchMovement.Calculate();
-		Assert.Equal(Vector2.zero, DetectTouchMovement.movePrecentDelta);
+		Assert.Equal(Vector2.zero, DetectTouchMovement.movePercentDelta);
 
 		Host.SetTouches();
 		Host.SetAxis("Mouse ScrollWheel", 0.25f);
 		DetectTouchMovement.Calculate();
-		Assert.Equal((1f, 0.25f), (DetectTouchMovement.pinchDistanceDelta, DetectTouchMovement.pinchPrecentDelta));
+		Assert.Equal((1f, 0.25f), (DetectTouchMovement.pinchDistanceDelta, DetectTouchMovement.pinchPercentDelta));
 	}
 }
