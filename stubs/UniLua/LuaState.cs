@@ -425,11 +425,11 @@ namespace UniLua
 
 		public ThreadStatus PCall(int nargs, int nresults, int errfunc)
 		{
-			int fi = stack.Count - nargs - 1;
-			DynValue fn = stack[fi];
-			DynValue[] args = stack.GetRange(fi + 1, nargs).ToArray();
+			int funcIndex = stack.Count - nargs - 1;
+			DynValue fn = stack[funcIndex];
+			DynValue[] args = stack.GetRange(funcIndex + 1, nargs).ToArray();
 			DynValue handler = errfunc != 0 ? At(errfunc) : null;
-			stack.RemoveRange(fi, nargs + 1);
+			stack.RemoveRange(funcIndex, nargs + 1);
 			int savedBase = frameBase;
 			string savedName = funcName;
 			var results = new List<DynValue>();
@@ -439,8 +439,8 @@ namespace UniLua
 			catch (Exception e) {
 				frameBase = savedBase;
 				funcName = savedName;
-				if (stack.Count > fi)
-					stack.RemoveRange(fi, stack.Count - fi);
+				if (stack.Count > funcIndex)
+					stack.RemoveRange(funcIndex, stack.Count - funcIndex);
 				var ie = e as InterpreterException;
 				DynValue msg = DynValue.NewString(ie != null && ie.DecoratedMessage != null ? ie.DecoratedMessage : e.Message);
 				if (handler == null) {

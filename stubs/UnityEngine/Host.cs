@@ -254,7 +254,7 @@ namespace UnityEngine
 
         // At a frame's start the load moves on (0.5, then 1); a loaded scene is activated at that frame's end,
         // after OnGUI, and only then isDone.
-        static void LoadScene()
+        static void AdvanceSceneLoad()
         {
             if (pendingLoad != null) pendingOp.progress = pendingOp.progress < 0.5f ? 0.5f : 1f;
         }
@@ -276,7 +276,7 @@ namespace UnityEngine
         internal static void Step(float dt)
         {
             Time.Advance(dt);
-            LoadScene();
+            AdvanceSceneLoad();
             int count;
             do { count = behaviours.Count; Phase(START, false); } while (behaviours.Count != count);
             for (fixedTime += dt; fixedTime >= Time.fixedDeltaTime; fixedTime -= Time.fixedDeltaTime)

@@ -24,8 +24,8 @@ namespace UnityEngine
         public static implicit operator bool(Object o) { return Alive(o); }
         public static bool operator ==(Object a, Object b)
         {
-            bool la = Alive(a), lb = Alive(b);
-            return la && lb ? ReferenceEquals(a, b) : la == lb;
+            bool aliveA = Alive(a), aliveB = Alive(b);
+            return aliveA && aliveB ? ReferenceEquals(a, b) : aliveA == aliveB;
         }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
 
@@ -103,9 +103,9 @@ namespace UnityEngine
             }
             foreach (Transform child in s.children)
             {
-                GameObject cc = CopyTree(child.gameObject, map);
-                cc.transform.parentT = d;
-                d.children.Add(cc.transform);
+                GameObject childCopy = CopyTree(child.gameObject, map);
+                childCopy.transform.parentT = d;
+                d.children.Add(childCopy.transform);
             }
             return go;
         }

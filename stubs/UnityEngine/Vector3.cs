@@ -1,5 +1,4 @@
 // Stand-in for the Unity engine (UnityEngine): Vector3, with Unity's math and equality.
-using System;
 using System.Globalization;
 
 namespace UnityEngine

@@ -1,6 +1,5 @@
 // Stand-in for NGUI 3.7 (NGUITools): helpers for activation, hierarchy, depth and cameras.
 using System;
-using System.Collections.Generic;
 using UnityEngine;
 
 public static class NGUITools
