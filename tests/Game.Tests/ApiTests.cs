@@ -4,7 +4,7 @@ using UniLua;
 using UnityEngine;
 using Xunit;
 
-// Job 2: the server API queue, retries and reply events, the Lua GsAPI library, the web socket and the ping.
+// The server API queue, retries and reply events, the Lua GsAPI library, the web socket and the ping.
 public class ApiTests
 {
     // OnEvent gets every event: name=first argument/whether the request queue was empty then.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 15: the tutorial arrow, shown and hidden by a script through the "Arrow.cs" library.
+// The tutorial arrow, shown and hidden by a script through the "Arrow.cs" library.
 public class ArrowTests
 {
     Arrow arrow;

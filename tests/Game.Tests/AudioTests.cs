@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 11: audio (AudioManager, AudioObject): volumes kept in PlayerPrefs, music and sound clips, button click sounds.
+// Audio (AudioManager, AudioObject): volumes kept in PlayerPrefs, music and sound clips, button click sounds.
 public class AudioTests
 {
     public AudioTests() { TestEnv.Reset(); Fresh(); }
@@ -30,12 +30,12 @@ public class AudioTests
     [Fact]
     public void VolumesAreSavedAndUsedOnTheNextStart()
     {
-        AudioManager am = Manager();
+        Manager();
         AudioManager.SetSEVolume(0.25f);
         AudioManager.SetBGMVolume(0.5f);
         Host.Reset();
         Fresh();
-        am = Manager();
+        AudioManager am = Manager();
         AudioManager.ChangeBGM("theme");
         Host.Step();
         Assert.Equal(0.5f, am.bgm.volume);

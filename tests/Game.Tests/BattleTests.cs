@@ -1,8 +1,7 @@
-using System;
 using UnityEngine;
 using Xunit;
 
-// Job 9: battle scripting through the BattleEngine Lua library.
+// Battle scripting through the BattleEngine Lua library.
 public class BattleTests
 {
 	const string Ship = "{\"name\":\"Ship\",\"components\":[{\"type\":\"BoxCollider\",\"fields\":{\"size\":[100,100,100]}}],"

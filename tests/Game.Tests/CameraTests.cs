@@ -1,10 +1,9 @@
-using System;
 using System.Collections;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
 
-// Job 14: map and battle cameras driven by touches, mouse and scroll through NGUI's UICamera.
+// Map and battle cameras driven by touches, mouse and scroll through NGUI's UICamera.
 public class CameraTests
 {
 	public CameraTests()

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 7: city scripting. A Lua script run by the game's LuaRunner drives the CityEngine library over the
+// City scripting. A Lua script run by the game's LuaRunner drives the CityEngine library over the
 // objects the City scene holds (built here as the code expects them).
 public class CityTests
 {
@@ -16,20 +16,20 @@ public class CityTests
         "{'name':'T','components':[{'type':'UILabel'}]},{'name':'U','components':[{'type':'UILabel'}]},{'name':'D','components':[{'type':'UILabel'}]}," +
         "{'name':'P','components':[{'type':'UILabel'}]},{'name':'S','components':[{'type':'UISlider'},{'type':'UILabel'}]}]}";
 
-    static string J(string s) { return s.Replace('\'', '"'); }
+    static string Json(string s) { return s.Replace('\'', '"'); }
 
     static UIFloatButtonController ctl;
-    static Falsework fw;
+    static Falsework falsework;
     static Material glow;
 
     // Logs in, builds the City scene's objects, then runs the script as the scene's InsertGlobalLua does.
     static LuaRunner City(string script)
     {
-        TestEnv.Asset("Resources/House.prefab", J("{'name':'House','components':[{'type':'BoxCollider','fields':{'size':[4,6,4],'center':[0,3,0]}},{'type':'MeshRenderer'}],'children':[{'name':'Text_Top','position':[0,8,0],'components':[{'type':'MeshRenderer'}]}]}"));
-        TestEnv.Asset("Resources/Tower.prefab", J("{'name':'Tower','components':[{'type':'BoxCollider','fields':{'size':[2,9,2]}}]}"));
-        TestEnv.Asset("UI/Bar.prefab", J("{'name':'Bar','components':[{'type':'UISlider'}],'children':[{'name':'L','components':[{'type':'UILabel'}]}]}"));
-        TestEnv.Asset("UI/Tip.prefab", J("{'name':'Tip','children':[{'name':'L','components':[{'type':'UILabel'}]}]}"));
-        TestEnv.Asset("UI/Icon.prefab", J("{'name':'I','components':[{'type':'UISprite'},{'type':'OnIconCollect','fields':{'Icon':{'ref':'I'},'OutLine':{'ref':'I/O'},'Arrows':{'ref':'I/O'}}}],'children':[{'name':'O','components':[{'type':'UISprite'}]}]}"));
+        TestEnv.Asset("Resources/House.prefab", Json("{'name':'House','components':[{'type':'BoxCollider','fields':{'size':[4,6,4],'center':[0,3,0]}},{'type':'MeshRenderer'}],'children':[{'name':'Text_Top','position':[0,8,0],'components':[{'type':'MeshRenderer'}]}]}"));
+        TestEnv.Asset("Resources/Tower.prefab", Json("{'name':'Tower','components':[{'type':'BoxCollider','fields':{'size':[2,9,2]}}]}"));
+        TestEnv.Asset("UI/Bar.prefab", Json("{'name':'Bar','components':[{'type':'UISlider'}],'children':[{'name':'L','components':[{'type':'UILabel'}]}]}"));
+        TestEnv.Asset("UI/Tip.prefab", Json("{'name':'Tip','children':[{'name':'L','components':[{'type':'UILabel'}]}]}"));
+        TestEnv.Asset("UI/Icon.prefab", Json("{'name':'I','components':[{'type':'UISprite'},{'type':'OnIconCollect','fields':{'Icon':{'ref':'I'},'OutLine':{'ref':'I/O'},'Arrows':{'ref':'I/O'}}}],'children':[{'name':'O','components':[{'type':'UISprite'}]}]}"));
         TestEnv.Script("city", Lib + script);
         TestEnv.Start();
 
@@ -45,22 +45,22 @@ public class CityTests
         ui.gameCamera = game;
         ui.uiCamera = NGUITools.AddChild(root).AddComponent<Camera>();
         ui.uiCamera.orthographic = true;
-        GameObject fb = NGUITools.AddChild(root);
-        fb.AddComponent<UIWidget>();
-        fb.AddComponent<Animation>().clip = new AnimationClip { name = "show", length = 0.2f };
-        ctl = fb.AddComponent<UIFloatButtonController>();
-        ctl.labelTitle = NGUITools.AddChild(fb).AddComponent<UILabel>();
-        ctl.buttonPrefab = Prefab.Load(J(Btn));
+        GameObject floatButtons = NGUITools.AddChild(root);
+        floatButtons.AddComponent<UIWidget>();
+        floatButtons.AddComponent<Animation>().clip = new AnimationClip { name = "show", length = 0.2f };
+        ctl = floatButtons.AddComponent<UIFloatButtonController>();
+        ctl.labelTitle = NGUITools.AddChild(floatButtons).AddComponent<UILabel>();
+        ctl.buttonPrefab = Prefab.Load(Json(Btn));
         new GameObject("Glow").AddComponent<GlowFlash>().glowMaterial = glow = new Material(Shader.Find("Glow")) { name = "glow" };
         new GameObject("HighLighter").AddComponent<HighLighter>();
         GameObject top = NGUITools.AddChild(root);
         top.AddComponent<DisplayHUDText>();
         top.AddComponent<TopAnnounce>();
-        var fwgo = new GameObject("Falsework");
-        fwgo.SetActive(false);
-        fw = fwgo.AddComponent<Falsework>();
-        fw.small_falsework = Scaffold(20); fw.medium_falsework = Scaffold(10); fw.big_falsework = Scaffold(5);
-        fwgo.SetActive(true);
+        var falseworkObject = new GameObject("Falsework");
+        falseworkObject.SetActive(false);
+        falsework = falseworkObject.AddComponent<Falsework>();
+        falsework.small_falsework = Scaffold(20); falsework.medium_falsework = Scaffold(10); falsework.big_falsework = Scaffold(5);
+        falseworkObject.SetActive(true);
         var fx = new GameObject("Effect").AddComponent<Effect>();
         fx.effect_research = new GameObject("Research");
         fx.effect_research.AddComponent<ParticleSystem>().playOnAwake = false;
@@ -135,8 +135,8 @@ H['Event.ChangeValue'] = function(a) supplies = a.Value end");
         Assert.Equal(Color.red, hud.color);
         UILabel news = TopAnnounce.LastInstance.GetComponentInChildren<UILabel>();
         Assert.Equal(("Complete!", Color.yellow), (news.text, news.color));
-        Assert.True(fw.medium_falsework.activeSelf);
-        Assert.Equal(new Vector3(10, -2, 5), fw.medium_falsework.transform.position);
+        Assert.True(falsework.medium_falsework.activeSelf);
+        Assert.Equal(new Vector3(10, -2, 5), falsework.medium_falsework.transform.position);
         Assert.Equal(new Vector3(10, 0, 5), Effect.LastInstance.effect_research.transform.position);
         Assert.True(Effect.LastInstance.effect_research.GetComponent<ParticleSystem>().isPlaying);
 
@@ -157,17 +157,17 @@ H['Event.ChangeValue'] = function(a) supplies = a.Value end");
         Assert.True(ctl.gameObject.activeSelf);
         Assert.Equal("Farm Lv3", ctl.labelTitle.text);
         Assert.Equal("Farm", Lua(r, "CE.GetSelectedBuilding()"));
-        GameObject b0 = GameObject.Find("Farm-up"), b1 = GameObject.Find("Farm-go");
-        Assert.Equal((-65f, 65f), (b0.transform.localPosition.x, b1.transform.localPosition.x));
+        GameObject upButton = GameObject.Find("Farm-up"), goButton = GameObject.Find("Farm-go");
+        Assert.Equal((-65f, 65f), (upButton.transform.localPosition.x, goButton.transform.localPosition.x));
         Assert.Equal(new Vector3(230, 100, 1), ctl.GetComponent<BoxCollider>().size);
-        var f0 = b0.GetComponent<UIFloatButton>();
-        Assert.Equal(("Complete", "top", 0.25f), (f0.LabelUpText.text, f0.LabelTopText.text, f0.PorgressBar_Slider.value));
-        Assert.True(b0.GetComponent<UIButton>().isEnabled);
-        Assert.False(b1.GetComponent<UIButton>().isEnabled);
-        Assert.Equal("Locked", b1.GetComponent<UIFloatButton>().LabelDisableText.text);
+        var upFloatButton = upButton.GetComponent<UIFloatButton>();
+        Assert.Equal(("Complete", "top", 0.25f), (upFloatButton.LabelUpText.text, upFloatButton.LabelTopText.text, upFloatButton.PorgressBar_Slider.value));
+        Assert.True(upButton.GetComponent<UIButton>().isEnabled);
+        Assert.False(goButton.GetComponent<UIButton>().isEnabled);
+        Assert.Equal("Locked", goButton.GetComponent<UIFloatButton>().LabelDisableText.text);
 
         // Pressing a button fires its event with its data; the script unselects.
-        UIEventListener.Get(b0).onClick(b0);
+        UIEventListener.Get(upButton).onClick(upButton);
         Assert.Equal("7", Lua(r, "up"));
         Assert.Same(orig, rend.sharedMaterial);
         Assert.Equal("", Lua(r, "CE.GetSelectedBuilding()"));
@@ -180,7 +180,7 @@ H['Event.ChangeValue'] = function(a) supplies = a.Value end");
         Assert.Equal("bar", Lua(r, "timer"));
         Assert.Equal("Complete", bar.GetComponentInChildren<UILabel>().text);
         Assert.True(hud == null);
-        Assert.False(fw.medium_falsework.activeSelf);
+        Assert.False(falsework.medium_falsework.activeSelf);
         OnIconCollect icon = follow.GetComponentInChildren<OnIconCollect>();
         Assert.Equal(("gold", new Color(1f, 0.3f, 0.3f)), (icon.GetComponent<UISprite>().spriteName, icon.Icon.color));
 
@@ -209,7 +209,7 @@ H['Event.ChangeValue'] = function(a) supplies = a.Value end");
         new GameObject("Port");
         Lua(r, "for lv = 1, 2 do CE.CreateOrUpdateBuilding('Dock', {x=0,y=0,z=0}, 'House', 'Dock', lv, 'Port') end CE.ShowFalsework('Dock', 2)", false);
         Assert.Equal(1, GameObject.Find("Port").transform.childCount);
-        Assert.True(fw.medium_falsework.activeSelf);
+        Assert.True(falsework.medium_falsework.activeSelf);
     }
 
     // What a script does for a building other than the one shown leaves the shown one alone.
@@ -224,9 +224,9 @@ CE.ShowFalsework('Farm', 1) CE.SelectBuilding('Farm', true)");
         Lua(r, "CE.UnselectBuilding('Barn') CE.SetButtonProgressBar('Barn', 0, true, 2, 2) CE.HideFalsework('Barn', 1)", false);
         Host.RunFor(0.5f);
         Assert.True(ctl.gameObject.activeSelf);
-        Assert.Equal((0.25f, true, true), (slider.value, btn.GetComponent<UIButton>().isEnabled, fw.small_falsework.activeSelf));
+        Assert.Equal((0.25f, true, true), (slider.value, btn.GetComponent<UIButton>().isEnabled, falsework.small_falsework.activeSelf));
         Lua(r, "CE.SetButtonProgressBar('Farm', 0, true, 2, 2) CE.HideFalsework('Farm', 1)", false);
-        Assert.Equal((1f, false, false), (slider.value, btn.GetComponent<UIButton>().isEnabled, fw.small_falsework.activeSelf));
+        Assert.Equal((1f, false, false), (slider.value, btn.GetComponent<UIButton>().isEnabled, falsework.small_falsework.activeSelf));
         Assert.Equal("Farm", Lua(r, "CE.GetSelectedBuilding()"));
     }
 
@@ -239,8 +239,8 @@ CE.ShowFalsework('Farm', 1) CE.SelectBuilding('Farm', true)");
     public void FalseworkIsLoweredToTheBuildingTop(int type, float y)
     {
         City("Farm(1) for i = 1, 2 do CE.ShowFalsework('Farm', " + type + ") end");
-        GameObject s = type == 1 ? fw.small_falsework : type == 2 ? fw.medium_falsework : fw.big_falsework;
-        Assert.Equal(new Vector3(10, y, 5), s.transform.position);
+        GameObject scaffold = type == 1 ? falsework.small_falsework : type == 2 ? falsework.medium_falsework : falsework.big_falsework;
+        Assert.Equal(new Vector3(10, y, 5), scaffold.transform.position);
     }
 
     [Fact]

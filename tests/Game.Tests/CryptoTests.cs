@@ -6,7 +6,7 @@ using OpenSslCompat;
 using UnityEngine;
 using Xunit;
 
-// Job 3: session encryption.
+// Session encryption.
 public class CryptoTests : IDisposable
 {
     readonly List<EventManager.ResponseData> logins = new List<EventManager.ResponseData>();

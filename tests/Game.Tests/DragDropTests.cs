@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Job 16: dragging a ship between dock slots, through UICamera's drag input.
+// Dragging a ship between dock slots, through UICamera's drag input.
 public class DragDropTests
 {
 	public DragDropTests() { TestEnv.Reset(); }

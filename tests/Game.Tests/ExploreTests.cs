@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Job 8: explore space and the flagship, driven from Lua through CityEngine.
+// Explore space and the flagship, driven from Lua through CityEngine.
 public class ExploreTests
 {
     public ExploreTests() { TestEnv.Reset(); }

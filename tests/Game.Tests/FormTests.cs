@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 10: forms and message boxes through the FormManager library, from a Lua script the game's LuaRunner runs.
+// Forms and message boxes through the FormManager library, from a Lua script the game's LuaRunner runs.
 public class FormTests
 {
     public FormTests() { TestEnv.Reset(); }
@@ -56,16 +56,16 @@ end";
         NGUITools.AddChild(root).AddComponent<FormManager>();
         hud = NGUITools.AddChild(root);
         hud.AddComponent<UIPanel>().depth = 10;
-        GameObject d = Hidden(root, "Dimmer"), l = Hidden(root, "Loading");
-        UIDimmer dimmer = d.AddComponent<UIDimmer>();
-        dimmer.DimmerSprite = d.AddComponent<UISprite>();
+        GameObject dimmerObject = Hidden(root, "Dimmer"), loadingObject = Hidden(root, "Loading");
+        UIDimmer dimmer = dimmerObject.AddComponent<UIDimmer>();
+        dimmer.DimmerSprite = dimmerObject.AddComponent<UISprite>();
         dimmer.ExcludePanels = new UIPanel[0];
-        l.AddComponent<UILoading>().DimmerSprite = l.AddComponent<UISprite>();
-        d.SetActive(true); l.SetActive(true);
+        loadingObject.AddComponent<UILoading>().DimmerSprite = loadingObject.AddComponent<UISprite>();
+        dimmerObject.SetActive(true); loadingObject.SetActive(true);
         lua = TestEnv.RunScript(script);
     }
 
-    string G(string name)
+    string LuaGlobal(string name)
     {
         lua.Lua.GetGlobal(name);
         string s = lua.Lua.ToString(-1);
@@ -104,11 +104,11 @@ end";
 
     // A form added again is the one made before.
     [Fact]
-    public void AddingAFormThatNoBundleHoldsRaisesALuaError()
+    public void AFormAddedAgainIsReusedAndAMissingOneRaisesALuaError()
     {
         Start();
-        Assert.Contains("load Form faild:Forms/None.prefab", G("missing"));
-        Assert.Equal("true", G("again"));
+        Assert.Contains("load Form faild:Forms/None.prefab", LuaGlobal("missing"));
+        Assert.Equal("true", LuaGlobal("again"));
         Assert.Equal(3, FormManager.Ins().transform.childCount);
     }
 
@@ -121,7 +121,7 @@ end";
         Assert.NotNull(GameObject.Find("UIMessageBox/ButtonYes"));
         GameObject.Find("UIMessageBox/Input").GetComponent<UIInput>().value = "hi";
         Click("ButtonCancel");
-        Assert.Equal("7falsetruehi", G("seen"));
+        Assert.Equal("7falsetruehi", LuaGlobal("seen"));
     }
 
     // Gift messages queue: the second shows only when the first is closed.
@@ -178,9 +178,9 @@ end";
         DelayedEventManager.Fire(1f, "Event.Test.B", new System.Collections.Generic.Dictionary<string, object> { { "n", 1 } });
         Global.Instance.Server.SetApiCallWorkerStop(true);
         Host.RunFor(2f);
-        Assert.Equal("", G("seen"));
+        Assert.Equal("", LuaGlobal("seen"));
         DelayedEventManager.Fire(0f, "Event.Test.C", new System.Collections.Generic.Dictionary<string, object> { { "n", 2 } });
         Host.Step();
-        Assert.Equal("B1;C2;", G("seen"));
+        Assert.Equal("B1;C2;", LuaGlobal("seen"));
     }
 }

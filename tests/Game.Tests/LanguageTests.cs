@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 5: the language detected per platform, the stored preference, and the localization table.
+// The language detected per platform, the stored preference, and the localization table.
 public class LanguageTests
 {
     public LanguageTests() { TestEnv.Reset(); }

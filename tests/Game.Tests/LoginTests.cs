@@ -2,7 +2,7 @@ using System;
 using UnityEngine;
 using Xunit;
 
-// Job 1: login and update.
+// Login and update.
 public class LoginTests : IDisposable
 {
     public LoginTests() { TestEnv.Reset(); }

@@ -3,12 +3,12 @@ using UniLua;
 using UnityEngine;
 using Xunit;
 
-// Job 6: the Lua runtime (LuaRunner, UniLua.LuaFile, libraries, events both ways, GetFromLua).
+// The Lua runtime (LuaRunner, UniLua.LuaFile, libraries, events both ways, GetFromLua).
 public class LuaTests
 {
     public LuaTests() { TestEnv.Reset(); }
 
-    internal static object G(ILuaState lua, string name)
+    internal static object GetGlobal(ILuaState lua, string name)
     {
         lua.GetGlobal(name);
         object v = lua.Type(-1) == LuaType.LUA_TNUMBER ? lua.ToNumber(-1) : lua.Type(-1) == LuaType.LUA_TBOOLEAN ? lua.ToBoolean(-1) : (object)lua.ToString(-1);
@@ -41,9 +41,9 @@ end");
         new GameObject("FormManager").AddComponent<FormManager>();
         new GameObject("Lid").transform.parent = new GameObject("Box").transform;
         var lua = TestEnv.RunScript(main).Lua;
-        Assert.Equal("table,table,table,table,table,table,table,table", G(lua, "libs"));
-        Assert.Equal(7.0, G(lua, "k"));
-        Assert.Equal("Lid", G(lua, "box"));
+        Assert.Equal("table,table,table,table,table,table,table,table", GetGlobal(lua, "libs"));
+        Assert.Equal(7.0, GetGlobal(lua, "k"));
+        Assert.Equal("Lid", GetGlobal(lua, "box"));
 
         var fired = new List<EventManager.ResponseData>();
         EventManager.Subscribe("Event.Test.Now", r => fired.Add(r));
@@ -61,7 +61,7 @@ end");
         Assert.Single(fired);
         Host.RunFor(0.3f);
         Assert.Equal("Event.Test.Later", fired[1].data[0]);
-        Assert.Equal("Event.Test.Ping;Event.Test.Now;Event.Test.Later;", G(lua, "got"));
+        Assert.Equal("Event.Test.Ping;Event.Test.Now;Event.Test.Later;", GetGlobal(lua, "got"));
     }
 
     [Fact]
@@ -76,10 +76,10 @@ function OnEvent(name) error('bad handler') end
 error('bad script')");
         TestEnv.Start();
         var lua = TestEnv.RunScript(main).Lua;
-        Assert.Equal(false, G(lua, "ok1"));
-        Assert.Contains("Request 1 param", (string)G(lua, "e1"));
-        Assert.Contains("table expected", (string)G(lua, "e2"));
-        Assert.Contains("key only support string, number", (string)G(lua, "e3"));
+        Assert.Equal(false, GetGlobal(lua, "ok1"));
+        Assert.Contains("Request 1 param", (string)GetGlobal(lua, "e1"));
+        Assert.Contains("table expected", (string)GetGlobal(lua, "e2"));
+        Assert.Contains("key only support string, number", (string)GetGlobal(lua, "e3"));
         Assert.True(TestEnv.Logged("LuaRunner: Scripts/errs.lua:") && TestEnv.Logged("bad script"));
         EventManager.Fire("Event.Test.X");
         Assert.True(TestEnv.Logged("LuaRunner: OnEvent(Event.Test.X):"));

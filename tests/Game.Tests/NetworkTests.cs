@@ -1,8 +1,7 @@
-using UnionAssets.FLE;
 using UnityEngine;
 using Xunit;
 
-// Job 13: the game network (link UDID, Game Center sign-in, achievements) and local notifications.
+// The game network (link UDID, Game Center sign-in, achievements) and local notifications.
 public class NetworkTests
 {
     public NetworkTests() { TestEnv.Reset(); }

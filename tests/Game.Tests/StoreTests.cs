@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Job 12: the stores on the billing stand-ins, loaded and used from Lua through libStore.
+// The stores on the billing stand-ins, loaded and used from Lua through libStore.
 public class StoreTests
 {
     public StoreTests() { TestEnv.Reset(); }

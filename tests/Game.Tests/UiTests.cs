@@ -57,10 +57,10 @@ static class Ui
 
 	public static GameObject Template(string json) { return Prefab.Load(json.Replace('\'', '"')); }
 
-	public static Dictionary<object, object> D(object key, object value) { return new Dictionary<object, object> { { key, value } }; }
+	public static Dictionary<object, object> Dict(object key, object value) { return new Dictionary<object, object> { { key, value } }; }
 }
 
-// Job 16: the UI helpers.
+// The UI helpers.
 public class UiTests
 {
 	public UiTests() { TestEnv.Reset(); }
@@ -80,13 +80,13 @@ public class UiTests
 		Host.Step(halfInterval);
 		Assert.Single(c.Got);
 		Assert.Equal(7L, ((List<object>)c.Got[0][1])[0]);
-		EventManager.Fire("Event.Gold_Pong", Ui.D("Text", "120"));
+		EventManager.Fire("Event.Gold_Pong", Ui.Dict("Text", "120"));
 		Assert.Equal("120", lab.text);
 
 		// Plain text ends the watch: no more requests, a late reply changes nothing.
 		Assert.Equal("", WatchLabel.SetLabelSmart(lab, "plain"));
 		Host.RunFor(4 * halfInterval, halfInterval);
-		EventManager.Fire("Event.Gold_Pong", Ui.D("Text", "0"));
+		EventManager.Fire("Event.Gold_Pong", Ui.Dict("Text", "0"));
 		Assert.Equal("plain", lab.text);
 		Assert.Single(c.Got);
 	}
@@ -219,7 +219,7 @@ public class UiTests
 		{
 			kids[i] = Ui.Add<UISprite>("C" + i, grid.gameObject);
 			ObjectUserData.Get(kids[i].gameObject)["CommonEvent"] = "Event.ShowCommander";
-			ObjectUserData.Get(kids[i].gameObject)["CommonEvtData"] = Ui.D("Id", i);
+			ObjectUserData.Get(kids[i].gameObject)["CommonEvtData"] = Ui.Dict("Id", i);
 		}
 		Ui.Add<OnCommandCentered>("Commanders").gameObject.AddComponent<OnRecruitCentered>();
 		UiCatch c = Ui.Listen("Event.ShowCommander", "Event.SelectScrollCommander");
@@ -325,10 +325,10 @@ public class UiTests
 		var ship = new GameObject("Ship");
 		Transform top = Ui.Add<Transform>("Text_Top", ship, 0, 2);
 		GameObject hp = ctl.AddFollowUI("u1", ship, "UI/HpBar", UnitWorldUIController.FollowPoint.Top);
-		GameObject name = ctl.AddFollowUI("u1", ship, "UI/HpBar", UnitWorldUIController.FollowPoint.Top);
+		GameObject second = ctl.AddFollowUI("u1", ship, "UI/HpBar", UnitWorldUIController.FollowPoint.Top);
 		GameObject follower = ctl.GetFollowUI("u1", UnitWorldUIController.FollowPoint.Top);
 		Assert.Same(follower, hp.transform.parent.gameObject);
-		Assert.Same(follower, name.transform.parent.gameObject);
+		Assert.Same(follower, second.transform.parent.gameObject);
 		Assert.Same(top, follower.GetComponent<UIFollowTarget>().target);
 		Assert.Null(ctl.GetFollowUI("u1", UnitWorldUIController.FollowPoint.Center));
 		Host.Step();
